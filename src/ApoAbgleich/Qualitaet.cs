@@ -1,0 +1,32 @@
+namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
+{
+	/// <summary>
+	/// Match quality levels. A higher value means a stronger match.
+	/// </summary>
+	public class Qualitaet {
+        public enum Level {
+            PZN_UEBEREINSTUMMUNG = 10000,
+            ARTIKELNAME_UEBEREINSTIMMUNG = 5000,
+            PZN_UND_ARTIKELNAME_SUBSTITUTION = 4000,
+            PZN_MIT_SUBSTITUTION = 3000,
+            ARTIKELNAME_MIT_SUBSTITUTION = 2000,
+            KEINE_UEBEREINSTIMMUNG = 0
+        };
+
+        /// <summary>
+        /// Takes the int value of a Level. Any value not defined in Level, including values in
+        /// between, yields "unbekannt".
+        /// </summary>
+        public static string getQualitaetAsString(int qualitaet) {
+            switch (qualitaet) {
+                case 10000: return "PZN Übereinstimmung";
+                case 5000: return "Produktname Übereinstimmung";
+                case 4000: return "PZN u. Produktnamen Subsitution";
+                case 3000: return "PZN mit Subsitution";
+                case 2000: return "Produktnamen mit Subsitution";
+                case 0: return "Keine Übereinstimmungen";
+                default: return "unbekannt";
+            }
+        }
+    }
+}

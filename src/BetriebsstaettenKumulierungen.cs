@@ -1,0 +1,33 @@
+using System;
+using System.Data.SqlClient;
+using De.BradeFen.DBCoreLib;
+
+
+namespace De.BradeFen.CommonLib.Objects
+{
+	/// <summary>
+	/// Beschreibung von Betriebsstaettenkumulierungs.
+	/// </summary>
+	public class BetriebsstaettenKumulierungen : Kumulierungen
+	{
+		/////////////////////////////////////////////////////////////////////
+		// Standard-Konstruktoren
+		/////////////////////////////////////////////////////////////////////
+		public BetriebsstaettenKumulierungen(int jjjjmm) : base(jjjjmm, (byte)1)
+		{
+		}
+
+		/// <summary>
+		/// Takes year and quarter explicitly, instead of deriving the quarter from a month as the
+		/// other numeric constructor does. All three constructors pass the same fixed byte to the
+		/// base class.
+		/// </summary>
+		public BetriebsstaettenKumulierungen(int jjjj, int quartal) : base(jjjj, quartal, (byte)1)
+		{
+		}
+
+		public BetriebsstaettenKumulierungen(String jahrJJJJ) : base(jahrJJJJ, (byte)1)
+		{
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Xml.Serialization;
+
+namespace De.BradeFen.CommonLib.Objects.apocash.DTOs
+{
+	public class VerrechneterAbschlag
+	{
+
+		public int id { get; set; }
+
+		public Int64 verrechneterAbschlagsbetragInCent { get; set; }
+
+        public VerrechneterAbschlag()
+		{
+
+		}
+
+		/// <summary>
+		/// Equality and hash use only id. Two entries with the same id but different amounts count
+		/// as equal, e.g. in sets or Distinct.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			var reesult = obj as VerrechneterAbschlag;
+			return reesult != null && this.id == reesult.id;
+		}
+
+		public override int GetHashCode()
+		{
+			return 1877310944 + id.GetHashCode();
+		}
+
+		public override string ToString()
+		{
+			return "VerrechneterAbschlag [id=" + id + ", verrechneterAbschlagsbetragInCent=" + verrechneterAbschlagsbetragInCent + "]";
+		}
+
+
+    }
+
+}
