@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 
 using De.BradeFen.DBCoreLib;
 using De.BradeFen.CommonLib.Exceptions;
-using De.BradeFen.CommonLib.Parameter;
 
 
 namespace De.BradeFen.CommonLib.Objects

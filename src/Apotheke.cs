@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Data.SqlClient;
 using System.Text;
-using Log = De.BradeFen.CommonLib.Objects.Log;
+using Log = De.BradeFen.CommonLib.Log;
 
 using De.BradeFen.DBCoreLib;
 using De.BradeFen.CommonLib;

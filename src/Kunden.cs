@@ -1614,7 +1614,7 @@ namespace De.BradeFen.CommonLib.Objects
             if (alleAbrMonate.Length == 0)
                 return retVal;
 
-            List<VersichertenNr> versNrList = VersichertenNr.getAllVersNrForKundenNrAsObject(kundenNr);
+            List<VersichertenNr> versNrList = new List<VersichertenNr>(VersichertenNr.getAllVersNrForKundenNrAsObject(kundenNr));
             int paramIndex = 0;
             // Builds one placeholder per insurance number, e.g. "@VersNr0,@VersNr1,@VersNr2" for
             // three numbers, so the numbers are passed as parameters rather than spliced into the

@@ -3,7 +3,6 @@ using System.Data.SqlTypes;
 using System.Data.SqlClient;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Data;
-using De.BradeFen.CommonLib.Crypto;
 using System.Windows.Forms;
 using De.BradeFen.DBCoreLib;
 

@@ -1,4 +1,4 @@
-using De.BradeFen.CommonLib.Constants;
+using static De.BradeFen.CommonLib.Constants;
 using System;
 
 namespace De.BradeFen.CommonLib.Objects

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using De.BradeFen.CommonLib.Objects.CSVAbgleich.PositionCore;
+using static De.BradeFen.CommonLib.Objects.CSVAbgleich.PositionCore;
 using De.BradeFen.DBCoreLib;
 
 namespace De.BradeFen.CommonLib.Objects.ApoAbgleich

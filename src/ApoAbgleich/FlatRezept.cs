@@ -6,7 +6,7 @@ using System.Xml.Serialization;
 
 using DevExpress.Xpo;
 
-using De.BradeFen.CommonLib.Objects.Online.Enums;
+using static De.BradeFen.CommonLib.Objects.Online.Enums;
 
 namespace De.BradeFen.CommonLib.Objects.ApoAbgleich {
   [XmlRoot("FlatRezept")]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using De.BradeFen.CommonLib.Objects.Basic;
 
 namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 {

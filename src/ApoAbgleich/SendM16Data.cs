@@ -1,5 +1,4 @@
 using Core.LandeTro.Log;
-using De.BradeFen.CommonLib.Objects.Basic;
 using De.BradeFen.DBCoreLib;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ namespace De.BradeFen.CommonLib.Objects.ApokorrekturPlus
     /// </summary>
     public class Zustand
     {
-        int zustandId;
+        public int zustandId;
         string zustandGruppe;
         string zustandName;
 
@@ -99,6 +99,15 @@ namespace De.BradeFen.CommonLib.Objects.ApokorrekturPlus
         public const string GRUPPE_Abrechnungsmonat = "Abrechnungsmonat_1XX";
         public const string GRUPPE_Korrekturfax = "Korrekturfax_2XX";
         public const string GRUPPE_Korrekturvorgang = "Korrekturvorgang_3XX";
+
+        #region constructor 1
+        /// <summary>
+        /// For the XML deserialisation of the online DTOs (Abrechnungsmonat.zustand).
+        /// </summary>
+        public Zustand()
+        {
+        }
+        #endregion
 
         #region constructor 2
 

@@ -608,10 +608,10 @@ namespace De.BradeFen.CommonLib.Objects.CSVAbgleich {
             if (pzn == 0) {
                 return bezeichnung;
             }
-            De.BradeFen.CommonLib.Objects.ApoAbgleich.Arzneimitteldatensatz arzneimitteldatensatz = null;
+            De.BradeFen.CommonLib.Objects.Arzneimitteldatensatz arzneimitteldatensatz = null;
             try {
-                arzneimitteldatensatz = ApoAbgleich.Arzneimitteldatensatz.GetAktuellstenDatensatzForPZN(pzn);
-            } catch (Exceptions.NoDataFoundException) {
+                arzneimitteldatensatz = Arzneimitteldatensatz.GetAktuellstenDatensatzForPZN(pzn);
+            } catch (De.BradeFen.CommonLib.Exceptions.NoDataFoundException) {
                 return bezeichnung;
             }
 

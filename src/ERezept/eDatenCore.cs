@@ -1,7 +1,5 @@
 using System.Data.SqlClient;
-using De.BradeFen.CommonLib.Objects.Common.Entities;
 using De.BradeFen.CommonLib.Objects.ERezept.DTOs;
-using De.BradeFen.CommonLib.Objects.ERezept.DTOsApiPublic;
 using De.BradeFen.CommonLib.Objects.ERezept.Entities;
 using De.BradeFen.DBCoreLib;
 

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 using De.BradeFen.DBCoreLib;
-using De.BradeFen.CommonLib.Utils;
 
 namespace De.BradeFen.CommonLib.Objects.P105
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using De.BradeFen.DBManager;
 using DevExpress.Xpo;
-using De.BradeFen.CommonLib.Gui;
-using De.BradeFen.Util;
 
 namespace  De.BradeFen.CommonLib.Objects.PKVManager
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Xpo;
 using De.BradeFen.CommonLib.Objects.Online;
-using De.BradeFen.DBManager;
 using System.Data;
 
 namespace  De.BradeFen.CommonLib.Objects.PKVManager

@@ -81,7 +81,7 @@ namespace De.BradeFen.CommonLib.Objects.Rabattdaten
                 dataRow["Packungen"] = detailData.packungen;
                 // Whole factors lose their decimals, e.g. 2.00 becomes "2" and 1.5 stays "1.5";
                 // the string is stored in a decimal column and converted back there.
-                dataRow["Faktor"] = GetFaktorDezimalAsString(detailData.faktor);
+                dataRow["Faktor"] = GetFaktorDezimalAsString((decimal)detailData.faktor);
                 // Taxe is never nulled, so zero shows as 0.
                 dataRow["Taxe"] = Tools.GetEuroFromCent(detailData.taxeInCent);
                 dataRow["ApoIK"] = dto.apoIK;

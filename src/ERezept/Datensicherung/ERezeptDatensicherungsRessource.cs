@@ -92,11 +92,11 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.Datensicherung
                 {
                     dr["WarteschlangenPositionText"] = string.Empty;
                 }
-                else if (job.WarteschlangenPosition == 0 && (job.JobStatusId == (int)JobStatus.WAITING || job.JobStatusId == (int)JobStatus.AUSSTEHEND))
+                else if (job.WarteschlangenPosition == 0 && (job.JobStatusId == (int)JobStatus.Waiting || job.JobStatusId == (int)JobStatus.Downloading))
                 {
                     dr["WarteschlangenPositionText"] = "Download startet in Kürze";
                 }
-                else if (job.WarteschlangenPosition > 0 && (job.JobStatusId == (int)JobStatus.WAITING || job.JobStatusId == (int)JobStatus.AUSSTEHEND))
+                else if (job.WarteschlangenPosition > 0 && (job.JobStatusId == (int)JobStatus.Waiting || job.JobStatusId == (int)JobStatus.Downloading))
                 {
                     // Switches between plural and singular, for example 3 gives "3 Jobs vor diesem
                     // Job" and 1 gives "1 Job vor diesem Job".

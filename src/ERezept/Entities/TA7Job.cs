@@ -283,7 +283,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.Entities
                 Log.getInstance().error("HistorieOfDatensicherung", msg, ex);
                 // The original exception is logged here and replaced by a VerarbeitungsException
                 // that carries only the message.
-                throw new Exceptions.VerarbeitungsException(msg);
+                throw new De.BradeFen.CommonLib.Exceptions.VerarbeitungsException(msg);
             }
         }
 

@@ -1,4 +1,3 @@
-using De.BradeFen.CommonLib.Objects.OnlineKopf.ADB;
 using De.BradeFen.DBCoreLib;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
+using De.BradeFen.CommonLib.Objects.ApokorrekturPlus;
 
 namespace De.BradeFen.CommonLib.Objects.Online.Recherche
 {
