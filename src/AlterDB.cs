@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using DevExpress.XtraEditors;
 using System.Collections.Generic;
 using De.BradeFen.DBCoreLib;
 using de.bradefen.commonlib.Properties;

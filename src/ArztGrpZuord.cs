@@ -1,7 +1,6 @@
 namespace De.BradeFen.CommonLib.Objects {
   using System;
   using De.BradeFen.DBCoreLib;
-  using DevExpress.Utils;
   using System.Windows.Forms;
   using System.Data.SqlClient;
   using System.Data.SqlTypes;

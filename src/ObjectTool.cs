@@ -10,7 +10,6 @@ using System.Data;
 using De.BradeFen.CommonLib.Forms;
 using System.Windows.Forms;
 
-using DevExpress.XtraGrid.Columns;
 using System.Drawing;
 using System.Drawing.Printing;
 using De.BradeFen.CryptoLib;

@@ -1,7 +1,5 @@
 using System;
 using DevExpress.Xpo;
-using DevExpress.Data;
-using DevExpress.Xpo.DB;
 using System.Data.SqlClient;
 using De.BradeFen.CommonLib.Exceptions;
 

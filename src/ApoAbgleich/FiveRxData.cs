@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Xml.Serialization;
 using System.Data;
-using DevExpress.XtraEditors;
 using De.BradeFen.DBCoreLib;
 using System.Xml.Serialization;
 

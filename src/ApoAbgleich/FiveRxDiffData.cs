@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.Xml.Serialization;
-using DevExpress.XtraEditors;
 using System.Data;
 using De.BradeFen.DBCoreLib;
 using System.Xml.Serialization;

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
-using DevExpress.XtraEditors;
-using DevExpress.XtraGrid.Columns;
 using De.BradeFen.DBCoreLib; 
 
 namespace De.BradeFen.CommonLib.Objects.ERezept

@@ -1,4 +1,3 @@
-using DevExpress.XtraEditors.Filtering;
 
 namespace De.BradeFen.CommonLib.Objects.PKVManager
 {

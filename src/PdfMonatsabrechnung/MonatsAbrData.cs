@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using DevExpress.Utils;
 
 //Description: Data of the pdf-Abrechnung for the type "Monatsabrechung"
 

@@ -1,4 +1,3 @@
-using DevExpress.Utils;
 using De.BradeFen.CommonLib.Objects.Online;
 using System;
 using System.Collections.Generic;

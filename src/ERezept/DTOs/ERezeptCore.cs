@@ -1,6 +1,5 @@
 using De.BradeFen.CommonLib.Objects.ERezept.Entities;
 using De.BradeFen.DBCoreLib;
-using DevExpress.XtraEditors.Filtering;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using DevExpress.XtraGrid;
 
 using System.Text;
 using System.Data.SqlClient;
