@@ -1,10 +1,8 @@
-using Core.LandeTro.Log;
 using De.BradeFen.DBCoreLib;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Xml.Serialization;
-using static De.BradeFen.CommonLib.Logger.Log;
 
 namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 {

@@ -244,5 +244,176 @@ namespace de.bradefen.commonlib.Properties {
                 return ResourceManager.GetString("Alter7041", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerAbgerechnet.sql.
+        /// </summary>
+        internal static string EManagerAbgerechnet {
+            get {
+                return ResourceManager.GetString("EManagerAbgerechnet", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerAbgerechnetHinweisVerbesserbar.sql.
+        /// </summary>
+        internal static string EManagerAbgerechnetHinweisVerbesserbar {
+            get {
+                return ResourceManager.GetString("EManagerAbgerechnetHinweisVerbesserbar", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerAlleERezepte.sql.
+        /// </summary>
+        internal static string EManagerAlleERezepte {
+            get {
+                return ResourceManager.GetString("EManagerAlleERezepte", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerDetaildaten.sql.
+        /// </summary>
+        internal static string EManagerDetaildaten {
+            get {
+                return ResourceManager.GetString("EManagerDetaildaten", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerDetaildatenNichtAbgerechnetHinweis.sql.
+        /// </summary>
+        internal static string EManagerDetaildatenNichtAbgerechnetHinweis {
+            get {
+                return ResourceManager.GetString("EManagerDetaildatenNichtAbgerechnetHinweis", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerGrunddaten.sql.
+        /// </summary>
+        internal static string EManagerGrunddaten {
+            get {
+                return ResourceManager.GetString("EManagerGrunddaten", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerHandlungNotwendigFehlerNichtAbrechenbar.sql.
+        /// </summary>
+        internal static string EManagerHandlungNotwendigFehlerNichtAbrechenbar {
+            get {
+                return ResourceManager.GetString("EManagerHandlungNotwendigFehlerNichtAbrechenbar", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerHandlungOptionalEmpfohlen.sql.
+        /// </summary>
+        internal static string EManagerHandlungOptionalEmpfohlen {
+            get {
+                return ResourceManager.GetString("EManagerHandlungOptionalEmpfohlen", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerInAbrechnungFehlerfrei.sql.
+        /// </summary>
+        internal static string EManagerInAbrechnungFehlerfrei {
+            get {
+                return ResourceManager.GetString("EManagerInAbrechnungFehlerfrei", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerStorniertZurueckgefordert.sql.
+        /// </summary>
+        internal static string EManagerStorniertZurueckgefordert {
+            get {
+                return ResourceManager.GetString("EManagerStorniertZurueckgefordert", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EManagerVorPruefung.sql.
+        /// </summary>
+        internal static string EManagerVorPruefung {
+            get {
+                return ResourceManager.GetString("EManagerVorPruefung", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script EinlieferungsabgleichGrunddaten.sql.
+        /// </summary>
+        internal static string EinlieferungsabgleichGrunddaten {
+            get {
+                return ResourceManager.GetString("EinlieferungsabgleichGrunddaten", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script HochPreisArznei.sql.
+        /// </summary>
+        internal static string HochPreisArznei {
+            get {
+                return ResourceManager.GetString("HochPreisArznei", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script HochPreisArznei_Detail.sql.
+        /// </summary>
+        internal static string HochPreisArznei_Detail {
+            get {
+                return ResourceManager.GetString("HochPreisArznei_Detail", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script HochPreisArznei_Kumul.sql.
+        /// </summary>
+        internal static string HochPreisArznei_Kumul {
+            get {
+                return ResourceManager.GetString("HochPreisArznei_Kumul", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script MedListe_detailliert.sql.
+        /// </summary>
+        internal static string MedListe_detailliert {
+            get {
+                return ResourceManager.GetString("MedListe_detailliert", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script MedListe_erstellen.sql.
+        /// </summary>
+        internal static string MedListe_erstellen {
+            get {
+                return ResourceManager.GetString("MedListe_erstellen", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script MedListe_kumuliert.sql.
+        /// </summary>
+        internal static string MedListe_kumuliert {
+            get {
+                return ResourceManager.GetString("MedListe_kumuliert", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script PharnazeutischeDienstleistungen_SELECT.sql.
+        /// </summary>
+        internal static string PharnazeutischeDienstleistungen_SELECT {
+            get {
+                return ResourceManager.GetString("PharnazeutischeDienstleistungen_SELECT", resourceCulture);
+            }
+        }
     }
 }
