@@ -1,0 +1,4 @@
+-- Menüstruktur Online Updates (AlterDB.doInsertMenuestruckturOnlineUpdate, läuft in STAMM).
+-- Menüpunkte stehen in stamm..Funktionen (mit den Rechten in RechteBenutzerGrp); diese Bibliothek liest und
+-- schreibt stamm..Funktionen nicht und prüft für diese Menüpunkte keine Funktionsnummer. Für ihren Code ist am
+-- Katalog nichts anzupassen; der Schritt bleibt leer.

@@ -1,0 +1,3 @@
+-- Umbenennung RetaxAdmin, COMMONINFO => STAMM (AlterDB.doRenaming2RetaxAdmin, läuft in STAMM).
+-- Die Retax-Tabellen, die diese Bibliothek liest und schreibt, stehen in STAMM und werden von Alter4040 angelegt;
+-- COMMONINFO und RetaxAdmin kommen in ihrem Code nicht vor. Für ihn ist am Katalog nichts anzupassen; der Schritt bleibt leer.

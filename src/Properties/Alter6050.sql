@@ -1,0 +1,4 @@
+-- Hochpreis-Arzneimittel, TaxCash, APOINTERN2 (AlterDB.doHochpreis_Arzneimittel_apocash_etc, läuft in STAMM).
+-- Die Hochpreis-Auswertung liest nur die APOjjjj-Kataloge (Hochpreis/DataPool), apocash keine Tabelle; die
+-- genannten Einträge liest und schreibt diese Bibliothek nicht. Für ihren Code ist am Katalog nichts anzupassen;
+-- der Schritt bleibt leer.
