@@ -57,6 +57,96 @@ namespace de.bradefen.commonlib.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the SQL script AddBenutzer2FuncNr.sql.
+        /// </summary>
+        internal static string AddBenutzer2FuncNr {
+            get {
+                return ResourceManager.GetString("AddBenutzer2FuncNr", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter0502.sql.
+        /// </summary>
+        internal static string Alter0502 {
+            get {
+                return ResourceManager.GetString("Alter0502", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter0504.sql.
+        /// </summary>
+        internal static string Alter0504 {
+            get {
+                return ResourceManager.GetString("Alter0504", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter0511.sql.
+        /// </summary>
+        internal static string Alter0511 {
+            get {
+                return ResourceManager.GetString("Alter0511", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter0512.sql.
+        /// </summary>
+        internal static string Alter0512 {
+            get {
+                return ResourceManager.GetString("Alter0512", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter0512_II.sql.
+        /// </summary>
+        internal static string Alter0512_II {
+            get {
+                return ResourceManager.GetString("Alter0512_II", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter0515.sql.
+        /// </summary>
+        internal static string Alter0515 {
+            get {
+                return ResourceManager.GetString("Alter0515", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter0520.sql.
+        /// </summary>
+        internal static string Alter0520 {
+            get {
+                return ResourceManager.GetString("Alter0520", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter1050_Muster16ID.sql.
+        /// </summary>
+        internal static string Alter1050_Muster16ID {
+            get {
+                return ResourceManager.GetString("Alter1050_Muster16ID", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter1080.sql.
+        /// </summary>
+        internal static string Alter1080 {
+            get {
+                return ResourceManager.GetString("Alter1080", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to the SQL script Alter17120.sql.
         /// </summary>
         internal static string Alter17120 {
@@ -192,6 +282,42 @@ namespace de.bradefen.commonlib.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter2011.sql.
+        /// </summary>
+        internal static string Alter2011 {
+            get {
+                return ResourceManager.GetString("Alter2011", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter2014.sql.
+        /// </summary>
+        internal static string Alter2014 {
+            get {
+                return ResourceManager.GetString("Alter2014", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter2050.sql.
+        /// </summary>
+        internal static string Alter2050 {
+            get {
+                return ResourceManager.GetString("Alter2050", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter2082.sql.
+        /// </summary>
+        internal static string Alter2082 {
+            get {
+                return ResourceManager.GetString("Alter2082", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to the SQL script Alter21010.sql.
         /// </summary>
         internal static string Alter21010 {
@@ -228,6 +354,132 @@ namespace de.bradefen.commonlib.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter3030.sql.
+        /// </summary>
+        internal static string Alter3030 {
+            get {
+                return ResourceManager.GetString("Alter3030", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter3070.sql.
+        /// </summary>
+        internal static string Alter3070 {
+            get {
+                return ResourceManager.GetString("Alter3070", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter4010.sql.
+        /// </summary>
+        internal static string Alter4010 {
+            get {
+                return ResourceManager.GetString("Alter4010", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter4040.sql.
+        /// </summary>
+        internal static string Alter4040 {
+            get {
+                return ResourceManager.GetString("Alter4040", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter4090.sql.
+        /// </summary>
+        internal static string Alter4090 {
+            get {
+                return ResourceManager.GetString("Alter4090", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter4092.sql.
+        /// </summary>
+        internal static string Alter4092 {
+            get {
+                return ResourceManager.GetString("Alter4092", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter4112.sql.
+        /// </summary>
+        internal static string Alter4112 {
+            get {
+                return ResourceManager.GetString("Alter4112", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter4123.sql.
+        /// </summary>
+        internal static string Alter4123 {
+            get {
+                return ResourceManager.GetString("Alter4123", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter5040.sql.
+        /// </summary>
+        internal static string Alter5040 {
+            get {
+                return ResourceManager.GetString("Alter5040", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter5081.sql.
+        /// </summary>
+        internal static string Alter5081 {
+            get {
+                return ResourceManager.GetString("Alter5081", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter5110.sql.
+        /// </summary>
+        internal static string Alter5110 {
+            get {
+                return ResourceManager.GetString("Alter5110", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter6023.sql.
+        /// </summary>
+        internal static string Alter6023 {
+            get {
+                return ResourceManager.GetString("Alter6023", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter6034.sql.
+        /// </summary>
+        internal static string Alter6034 {
+            get {
+                return ResourceManager.GetString("Alter6034", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Alter6050.sql.
+        /// </summary>
+        internal static string Alter6050 {
+            get {
+                return ResourceManager.GetString("Alter6050", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to the SQL script Alter7030.sql.
         /// </summary>
         internal static string Alter7030 {
@@ -242,6 +494,33 @@ namespace de.bradefen.commonlib.Properties {
         internal static string Alter7041 {
             get {
                 return ResourceManager.GetString("Alter7041", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script AlterDB.sql.
+        /// </summary>
+        internal static string AlterDB {
+            get {
+                return ResourceManager.GetString("AlterDB", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script AlterExtendFaktor.sql.
+        /// </summary>
+        internal static string AlterExtendFaktor {
+            get {
+                return ResourceManager.GetString("AlterExtendFaktor", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script AlterPPK.sql.
+        /// </summary>
+        internal static string AlterPPK {
+            get {
+                return ResourceManager.GetString("AlterPPK", resourceCulture);
             }
         }
         
