@@ -1,6 +1,4 @@
 -- Alter 19.0.1.0: Neuer Menüpunkt KVdigital
-INSERT INTO Funktionen (FuncNr, Bezeichnung)
-SELECT n.FuncNr, n.Bezeichnung
-  FROM (VALUES (300050, 'KVdigital')) AS n (FuncNr, Bezeichnung)
- WHERE NOT EXISTS (SELECT * FROM Funktionen f WHERE f.FuncNr = n.FuncNr)
+IF NOT EXISTS (SELECT * FROM Funktionen WHERE Bezeichnung = 'KVdigital')
+    INSERT INTO Funktionen (FuncNr, Bezeichnung) SELECT ISNULL(MAX(FuncNr), 0) + 1, 'KVdigital' FROM Funktionen
 GO

@@ -1,6 +1,7 @@
 -- Alter 19.1.1.2: Neue Menüpunkte CSV-Bestandsabgleich und NVF-Analyse
-INSERT INTO Funktionen (FuncNr, Bezeichnung)
-SELECT n.FuncNr, n.Bezeichnung
-  FROM (VALUES (550010, 'CSV-Bestandsabgleich'), (550011, 'NVF-Analyse')) AS n (FuncNr, Bezeichnung)
- WHERE NOT EXISTS (SELECT * FROM Funktionen f WHERE f.FuncNr = n.FuncNr)
+IF NOT EXISTS (SELECT * FROM Funktionen WHERE Bezeichnung = 'CSV-Bestandsabgleich')
+    INSERT INTO Funktionen (FuncNr, Bezeichnung) SELECT ISNULL(MAX(FuncNr), 0) + 1, 'CSV-Bestandsabgleich' FROM Funktionen
+GO
+IF NOT EXISTS (SELECT * FROM Funktionen WHERE Bezeichnung = 'NVF-Analyse')
+    INSERT INTO Funktionen (FuncNr, Bezeichnung) SELECT ISNULL(MAX(FuncNr), 0) + 1, 'NVF-Analyse' FROM Funktionen
 GO

@@ -1,9 +1,7 @@
 -- Alter 19.0.7.9: Neuer Menüpunkt PKV-Manager und die Tabellen der PKV-Manager-Klassen (XPO, Katalog PKVTest
 -- wie in PkvConstants.InitialisiereXPO; AutoCreateOption.None, daher werden die Tabellen hier angelegt)
-INSERT INTO Funktionen (FuncNr, Bezeichnung)
-SELECT n.FuncNr, n.Bezeichnung
-  FROM (VALUES (600050, 'PKV-Manager')) AS n (FuncNr, Bezeichnung)
- WHERE NOT EXISTS (SELECT * FROM Funktionen f WHERE f.FuncNr = n.FuncNr)
+IF NOT EXISTS (SELECT * FROM Funktionen WHERE Bezeichnung = 'PKV-Manager')
+    INSERT INTO Funktionen (FuncNr, Bezeichnung) SELECT ISNULL(MAX(FuncNr), 0) + 1, 'PKV-Manager' FROM Funktionen
 GO
 IF DB_ID('PKVTest') IS NULL
     CREATE DATABASE PKVTest

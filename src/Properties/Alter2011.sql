@@ -1,4 +1,5 @@
 -- Menüstruktur Zuzahlung Seriendruck (AlterDB.doInsertMenuestruckturZuzahlungSeriendruck, läuft in STAMM).
--- Menüpunkte stehen in stamm..Funktionen (mit den Rechten in RechteBenutzerGrp); diese Bibliothek liest und
--- schreibt stamm..Funktionen nicht und prüft für diese Menüpunkte keine Funktionsnummer. Für ihren Code ist am
--- Katalog nichts anzupassen; der Schritt bleibt leer.
+-- Menüpunkte in stamm..Funktionen; die Funktionsnummer ist die nächste freie, ein schon vorhandener Menüpunkt bleibt.
+IF NOT EXISTS (SELECT * FROM Funktionen WHERE Bezeichnung = 'Zuzahlung Seriendruck')
+    INSERT INTO Funktionen (FuncNr, Bezeichnung) SELECT ISNULL(MAX(FuncNr), 0) + 1, 'Zuzahlung Seriendruck' FROM Funktionen
+GO

@@ -1,4 +1,5 @@
 -- Menüpunkt Parenteralia Verwurfsdaten online abrufen (AlterDB.doInsertMenuepunktParenteraliaVerwurfsdatenOnlineAbrufen, läuft in STAMM).
--- Menüpunkte stehen in stamm..Funktionen (mit den Rechten in RechteBenutzerGrp); diese Bibliothek liest und
--- schreibt stamm..Funktionen nicht und prüft für diese Menüpunkte keine Funktionsnummer. Für ihren Code ist am
--- Katalog nichts anzupassen; der Schritt bleibt leer.
+-- Menüpunkte in stamm..Funktionen; die Funktionsnummer ist die nächste freie, ein schon vorhandener Menüpunkt bleibt.
+IF NOT EXISTS (SELECT * FROM Funktionen WHERE Bezeichnung = 'Parenteralia Verwurfsdaten online abrufen')
+    INSERT INTO Funktionen (FuncNr, Bezeichnung) SELECT ISNULL(MAX(FuncNr), 0) + 1, 'Parenteralia Verwurfsdaten online abrufen' FROM Funktionen
+GO

@@ -1,9 +1,7 @@
 -- Alter 23.0.1.1: Erweiterung der Belegerfassung: Menüpunkt, Datenbank BELEGERFASSUNG, Tabelle Belege
 -- (Spaltenfolge wie Beleg.SaveToDB, Beträge in Cent)
-INSERT INTO Funktionen (FuncNr, Bezeichnung)
-SELECT n.FuncNr, n.Bezeichnung
-  FROM (VALUES (600060, 'Belegerfassung')) AS n (FuncNr, Bezeichnung)
- WHERE NOT EXISTS (SELECT * FROM Funktionen f WHERE f.FuncNr = n.FuncNr)
+IF NOT EXISTS (SELECT * FROM Funktionen WHERE Bezeichnung = 'Belegerfassung')
+    INSERT INTO Funktionen (FuncNr, Bezeichnung) SELECT ISNULL(MAX(FuncNr), 0) + 1, 'Belegerfassung' FROM Funktionen
 GO
 IF DB_ID('BELEGERFASSUNG') IS NULL
     CREATE DATABASE BELEGERFASSUNG
