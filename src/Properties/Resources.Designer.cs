@@ -57,6 +57,15 @@ namespace de.bradefen.commonlib.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the SQL script ATC.sql.
+        /// </summary>
+        internal static string ATC {
+            get {
+                return ResourceManager.GetString("ATC", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to the SQL script AddBenutzer2FuncNr.sql.
         /// </summary>
         internal static string AddBenutzer2FuncNr {
@@ -525,6 +534,87 @@ namespace de.bradefen.commonlib.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the SQL script ApoAbgleichCreateTables.sql.
+        /// </summary>
+        internal static string ApoAbgleichCreateTables {
+            get {
+                return ResourceManager.GetString("ApoAbgleichCreateTables", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script ApoKorrekturdaten_CREATE.sql.
+        /// </summary>
+        internal static string ApoKorrekturdaten_CREATE {
+            get {
+                return ResourceManager.GetString("ApoKorrekturdaten_CREATE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script ApothekenExtraDaten_Create.sql.
+        /// </summary>
+        internal static string ApothekenExtraDaten_Create {
+            get {
+                return ResourceManager.GetString("ApothekenExtraDaten_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Arzneidaten.sql.
+        /// </summary>
+        internal static string Arzneidaten {
+            get {
+                return ResourceManager.GetString("Arzneidaten", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script BlutzuckerTeststreifen_Create.sql.
+        /// </summary>
+        internal static string BlutzuckerTeststreifen_Create {
+            get {
+                return ResourceManager.GetString("BlutzuckerTeststreifen_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Create_EPositionsdaten.sql.
+        /// </summary>
+        internal static string Create_EPositionsdaten {
+            get {
+                return ResourceManager.GetString("Create_EPositionsdaten", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Create_ERezeptCore.sql.
+        /// </summary>
+        internal static string Create_ERezeptCore {
+            get {
+                return ResourceManager.GetString("Create_ERezeptCore", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Create_PerseuesMeldungenJJJJ.sql.
+        /// </summary>
+        internal static string Create_PerseuesMeldungenJJJJ {
+            get {
+                return ResourceManager.GetString("Create_PerseuesMeldungenJJJJ", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script DontShowDocNr_Create.sql.
+        /// </summary>
+        internal static string DontShowDocNr_Create {
+            get {
+                return ResourceManager.GetString("DontShowDocNr_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to the SQL script EManagerAbgerechnet.sql.
         /// </summary>
         internal static string EManagerAbgerechnet {
@@ -633,6 +723,24 @@ namespace de.bradefen.commonlib.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the SQL script Hersteller_Create.sql.
+        /// </summary>
+        internal static string Hersteller_Create {
+            get {
+                return ResourceManager.GetString("Hersteller_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Hilfsmittel_Create.sql.
+        /// </summary>
+        internal static string Hilfsmittel_Create {
+            get {
+                return ResourceManager.GetString("Hilfsmittel_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to the SQL script HochPreisArznei.sql.
         /// </summary>
         internal static string HochPreisArznei {
@@ -656,6 +764,60 @@ namespace de.bradefen.commonlib.Properties {
         internal static string HochPreisArznei_Kumul {
             get {
                 return ResourceManager.GetString("HochPreisArznei_Kumul", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Images.sql.
+        /// </summary>
+        internal static string Images {
+            get {
+                return ResourceManager.GetString("Images", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script ImportAbr_CREATE.sql.
+        /// </summary>
+        internal static string ImportAbr_CREATE {
+            get {
+                return ResourceManager.GetString("ImportAbr_CREATE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script ImportInfo_CREATE.sql.
+        /// </summary>
+        internal static string ImportInfo_CREATE {
+            get {
+                return ResourceManager.GetString("ImportInfo_CREATE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Importe_Create.sql.
+        /// </summary>
+        internal static string Importe_Create {
+            get {
+                return ResourceManager.GetString("Importe_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Kassen_Create.sql.
+        /// </summary>
+        internal static string Kassen_Create {
+            get {
+                return ResourceManager.GetString("Kassen_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script LoadData.sql.
+        /// </summary>
+        internal static string LoadData {
+            get {
+                return ResourceManager.GetString("LoadData", resourceCulture);
             }
         }
         
@@ -687,11 +849,218 @@ namespace de.bradefen.commonlib.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the SQL script NutzerDefRecherche_Create.sql.
+        /// </summary>
+        internal static string NutzerDefRecherche_Create {
+            get {
+                return ResourceManager.GetString("NutzerDefRecherche_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script OnlineArzneimittel_Create.sql.
+        /// </summary>
+        internal static string OnlineArzneimittel_Create {
+            get {
+                return ResourceManager.GetString("OnlineArzneimittel_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script OnlineEPositionsdaten.sql.
+        /// </summary>
+        internal static string OnlineEPositionsdaten {
+            get {
+                return ResourceManager.GetString("OnlineEPositionsdaten", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script OnlinePositionsdaten_Create.sql.
+        /// </summary>
+        internal static string OnlinePositionsdaten_Create {
+            get {
+                return ResourceManager.GetString("OnlinePositionsdaten_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script OnlineRezeptdaten_Create.sql.
+        /// </summary>
+        internal static string OnlineRezeptdaten_Create {
+            get {
+                return ResourceManager.GetString("OnlineRezeptdaten_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script OnlineRezeptsatzView_Create.sql.
+        /// </summary>
+        internal static string OnlineRezeptsatzView_Create {
+            get {
+                return ResourceManager.GetString("OnlineRezeptsatzView_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script ParenteraliaWirkstoffe_Create.sql.
+        /// </summary>
+        internal static string ParenteraliaWirkstoffe_Create {
+            get {
+                return ResourceManager.GetString("ParenteraliaWirkstoffe_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script PflHIMI_Create.sql.
+        /// </summary>
+        internal static string PflHIMI_Create {
+            get {
+                return ResourceManager.GetString("PflHIMI_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script PflHIMI_GenehmigungAntrag_Create.sql.
+        /// </summary>
+        internal static string PflHIMI_GenehmigungAntrag_Create {
+            get {
+                return ResourceManager.GetString("PflHIMI_GenehmigungAntrag_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to the SQL script PharnazeutischeDienstleistungen_SELECT.sql.
         /// </summary>
         internal static string PharnazeutischeDienstleistungen_SELECT {
             get {
                 return ResourceManager.GetString("PharnazeutischeDienstleistungen_SELECT", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Positionsdaten_CREATE.sql.
+        /// </summary>
+        internal static string Positionsdaten_CREATE {
+            get {
+                return ResourceManager.GetString("Positionsdaten_CREATE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script RezeptMemo_Create.sql.
+        /// </summary>
+        internal static string RezeptMemo_Create {
+            get {
+                return ResourceManager.GetString("RezeptMemo_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script RezeptdatenPlus_View_Create.sql.
+        /// </summary>
+        internal static string RezeptdatenPlus_View_Create {
+            get {
+                return ResourceManager.GetString("RezeptdatenPlus_View_Create", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script RezepteZuzahlungenAvPDaten_CREATE.sql.
+        /// </summary>
+        internal static string RezepteZuzahlungenAvPDaten_CREATE {
+            get {
+                return ResourceManager.GetString("RezepteZuzahlungenAvPDaten_CREATE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Apo_Jahr_vs_Vorjahr.sql.
+        /// </summary>
+        internal static string Statistik_Apo_Jahr_vs_Vorjahr {
+            get {
+                return ResourceManager.GetString("Statistik_Apo_Jahr_vs_Vorjahr", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Apo_Monat_vs_Vormonat.sql.
+        /// </summary>
+        internal static string Statistik_Apo_Monat_vs_Vormonat {
+            get {
+                return ResourceManager.GetString("Statistik_Apo_Monat_vs_Vormonat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Apo_Quartal_vs_VorQuartal.sql.
+        /// </summary>
+        internal static string Statistik_Apo_Quartal_vs_VorQuartal {
+            get {
+                return ResourceManager.GetString("Statistik_Apo_Quartal_vs_VorQuartal", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Arzt_Jahr_vs_Vorjahr.sql.
+        /// </summary>
+        internal static string Statistik_Arzt_Jahr_vs_Vorjahr {
+            get {
+                return ResourceManager.GetString("Statistik_Arzt_Jahr_vs_Vorjahr", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Arzt_Monat_vs_Vormonat.sql.
+        /// </summary>
+        internal static string Statistik_Arzt_Monat_vs_Vormonat {
+            get {
+                return ResourceManager.GetString("Statistik_Arzt_Monat_vs_Vormonat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Arzt_Quartal_vs_VorQuartal.sql.
+        /// </summary>
+        internal static string Statistik_Arzt_Quartal_vs_VorQuartal {
+            get {
+                return ResourceManager.GetString("Statistik_Arzt_Quartal_vs_VorQuartal", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Btr_Jahr_vs_Vorjahr.sql.
+        /// </summary>
+        internal static string Statistik_Btr_Jahr_vs_Vorjahr {
+            get {
+                return ResourceManager.GetString("Statistik_Btr_Jahr_vs_Vorjahr", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Btr_Monat_vs_Vormonat.sql.
+        /// </summary>
+        internal static string Statistik_Btr_Monat_vs_Vormonat {
+            get {
+                return ResourceManager.GetString("Statistik_Btr_Monat_vs_Vormonat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Btr_Quartal_vs_VorQuartal.sql.
+        /// </summary>
+        internal static string Statistik_Btr_Quartal_vs_VorQuartal {
+            get {
+                return ResourceManager.GetString("Statistik_Btr_Quartal_vs_VorQuartal", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to the SQL script Statistik_Kst_Monat_vs_Vormonat.sql.
+        /// </summary>
+        internal static string Statistik_Kst_Monat_vs_Vormonat {
+            get {
+                return ResourceManager.GetString("Statistik_Kst_Monat_vs_Vormonat", resourceCulture);
             }
         }
     }
