@@ -1,0 +1,61 @@
+using System.Text;
+using De.BradeFen.CommonLib.Exceptions;
+using De.BradeFen.CommonLib.Objects;
+using Xunit;
+
+namespace CommonLib.Tests
+{
+    public class RezeptdatenTests
+    {
+        // A month line of the ZDL prescription file: the portal layout without its month field,
+        // 44 fields, 45 with the e-prescription id.
+        private static string Zeile(long pic, int abgabedatum, string sprStB, int zuzahlung, int brutto, bool mitERezeptId)
+        {
+            string[] f = new string[mitERezeptId ? 45 : 44];
+            for (int i = 0; i < f.Length; i++) f[i] = "0";
+            f[0] = pic.ToString();
+            f[1] = "301234561";
+            f[13] = "A123456789";
+            f[25] = abgabedatum.ToString();
+            f[29] = sprStB;
+            f[34] = zuzahlung.ToString();
+            f[35] = brutto.ToString();
+            if (mitERezeptId) f[44] = "160.000.000.000.001.23";
+            return string.Join(";", f);
+        }
+
+        [Fact]
+        public void Rezeptdaten_reads_month_file_and_finds_figures_by_PIC()
+        {
+            string csv = "# Rezeptdaten 202403\r\n"
+                + Zeile(15, 20240311, "1", 500, 12345, false) + "\r\n"
+                + "\r\n"
+                + Zeile(16, 20240320, "0", 0, 990, true) + "\n";
+            var rezeptdaten = new Rezeptdaten(301234561, 202403, Encoding.UTF8.GetBytes(csv));
+
+            Rezeptdatensatz spr = rezeptdaten.getRezeptdatensatzForPIC(15);
+            Assert.Equal(20240311, spr.Abgabedatum);
+            Assert.True(spr.IsSprStB);
+            Assert.Equal(500, spr.GesamtZuzahlung);
+            Assert.Equal(12345, spr.GesamtBrutto);
+
+            Rezeptdatensatz eRezept = rezeptdaten.getRezeptdatensatzForPIC(16);
+            Assert.Equal(20240320, eRezept.Abgabedatum);
+            Assert.False(eRezept.IsSprStB);
+            Assert.Equal(990, eRezept.GesamtBrutto);
+
+            Assert.Throws<PicNotFoundException>(() => rezeptdaten.getRezeptdatensatzForPIC(17));
+        }
+
+        [Fact]
+        public void Rezeptdaten_rejects_line_with_wrong_field_count()
+        {
+            string zuKurz = Zeile(15, 20240311, "0", 0, 100, false);
+            zuKurz = zuKurz.Substring(0, zuKurz.LastIndexOf(';'));
+            string zuLang = Zeile(15, 20240311, "0", 0, 100, true) + ";x";
+
+            Assert.Throws<UngueltigeRezeptdatenDateiException>(() => new Rezeptdaten(301234561, 202403, Encoding.UTF8.GetBytes(zuKurz)));
+            Assert.Throws<UngueltigeRezeptdatenDateiException>(() => new Rezeptdaten(301234561, 202403, Encoding.UTF8.GetBytes(zuLang)));
+        }
+    }
+}
