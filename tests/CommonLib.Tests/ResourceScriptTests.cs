@@ -35,6 +35,9 @@ namespace CommonLib.Tests
                 if (!(entry.Value is string sql))
                     continue;
                 anzahl++;
+                // Markers that stand where only the caller's text parses get a text like the callers'.
+                sql = sql.Replace("###OHNE_VORPRUEFUNG###", "").Replace("###FILTER###", "")
+                         .Replace("###JJMM_BETWEEN###", "BETWEEN 2401 AND 2412");
                 parse(sql, out IList<ParseError> errors);
                 fehler.AddRange(errors.Select(e => entry.Key + "(" + e.Line + "," + e.Column + "): " + e.Message));
             }
