@@ -58,15 +58,15 @@ namespace De.BradeFen.CommonLib
         private static GlobalKonfigurationsParameter[] globalKonfigurationsParameterArray;
         private static readonly string applicationStartUpDir = Environment.CurrentDirectory;
         /// <summary>
-        /// Cuts the executable path at its last backslash to get the folder. For example,
+        /// Cuts the executable path at its last backslash or slash to get the folder. For example,
         /// "C:\App\prog.exe" gives "C:\App".
         /// </summary>
-        private static readonly string applicationDir = Application.ExecutablePath.Substring(0, Application.ExecutablePath.LastIndexOfAny("\\".ToCharArray()));
+        private static readonly string applicationDir = Application.ExecutablePath.Substring(0, Application.ExecutablePath.LastIndexOfAny("\\/".ToCharArray()));
         /// <summary>
         /// Drops the last folder of UserAppDataPath, so the path no longer ends in the
         /// version-specific subfolder.
         /// </summary>
-        private static readonly string applicationDataPath = Application.UserAppDataPath.Substring(0, Application.UserAppDataPath.LastIndexOfAny("\\".ToCharArray()));
+        private static readonly string applicationDataPath = Application.UserAppDataPath.Substring(0, Application.UserAppDataPath.LastIndexOfAny("\\/".ToCharArray()));
         /// <summary>
         /// Compares only the start of the version string, so this is true only for major version 6.
         /// For example, "10.0.x" gives false.

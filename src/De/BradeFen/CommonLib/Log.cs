@@ -90,9 +90,9 @@ namespace De.BradeFen.CommonLib
     {
       if (Log.log == null)
       {
-        // A backslash is always appended here, unlike the LogPath setter, which checks for one
-        // first.
-        logPath = loggingPath + "\\";
+        // The machine's directory separator is always appended here, unlike the LogPath setter,
+        // which checks for a backslash first.
+        logPath = loggingPath + System.IO.Path.DirectorySeparatorChar;
         Log.log = new Log();
       }
 
