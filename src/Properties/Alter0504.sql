@@ -1,6 +1,7 @@
 -- ARZNEI..Arzneidaten in die Form bringen, die Arzneimitteldatensatz liest und schreibt (AlterDB.doErweiterArzneimitteldaten).
 -- Die Tabelle wurde im selben Schritt geleert (doTruncateArzneidaten). getSQLInsertStatement schreibt ohne
--- Spaltenliste genau 47 Werte mit JJMM als letzter Spalte; hat die Tabelle diese Form nicht, wird sie neu angelegt.
+-- Spaltenliste genau 47 Werte mit JJMM als letzter Spalte; hat die Tabelle diese Form nicht, wird sie neu angelegt,
+-- so wie das Skript Arzneidaten sie anlegt.
 IF OBJECT_ID('Arzneidaten', 'U') IS NOT NULL
    AND ((SELECT COUNT(*) FROM sys.columns WHERE object_id = OBJECT_ID('Arzneidaten')) <> 47
         OR ISNULL(COLUMNPROPERTY(OBJECT_ID('Arzneidaten'), 'JJMM', 'ColumnId'), 0) <> 47)
@@ -11,12 +12,12 @@ CREATE TABLE Arzneidaten (
     PZN                         BIGINT       NOT NULL
   , Gueltig                     INT          NOT NULL
   , UnGueltig                   INT          NOT NULL
-  , Kurzname                    VARCHAR(130) NOT NULL
-  , Menge                       VARCHAR(7)   NOT NULL
-  , Einheit                     VARCHAR(3)   NOT NULL
-  , Form                        VARCHAR(3)   NOT NULL
+  , Kurzname                    VARCHAR(255) NOT NULL
+  , Menge                       VARCHAR(50)  NOT NULL
+  , Einheit                     VARCHAR(50)  NOT NULL
+  , Form                        VARCHAR(50)  NOT NULL
   , AnbieterNr                  INT          NOT NULL
-  , ATCCode                     VARCHAR(7)   NOT NULL
+  , ATCCode                     VARCHAR(20)  NOT NULL
   , Apothekenpflicht            TINYINT      NOT NULL
   , Arzneimittel                TINYINT      NOT NULL
   , Rezeptpflicht               TINYINT      NOT NULL

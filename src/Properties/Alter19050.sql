@@ -1,6 +1,6 @@
 -- Alter 25.07.0.0 (PFLHIMI): HIMIAntragKopf um den Abrechnungsstatus der Anlage-3 nach §105 erweitern,
 -- Tabelle Verarbeitungsstatus mit den Texten zum Abrechnungsstatus
-IF COL_LENGTH('HIMIAntragKopf', 'AbrechnungsStatus') IS NULL
+IF OBJECT_ID('HIMIAntragKopf', 'U') IS NOT NULL AND COL_LENGTH('HIMIAntragKopf', 'AbrechnungsStatus') IS NULL
     ALTER TABLE HIMIAntragKopf ADD
         AbrechnungsStatus int          NULL,
         AbgerechnetInYYMM int          NULL,

@@ -1,4 +1,5 @@
--- APOABGLEICH: Tabellen des Apo-Abgleichs (Auftraege, Images, FlatRezepte, 5Rx-Daten, gesendete M16-Daten, Pruefvermerke, Krankenkassen)
+-- APOABGLEICH: Tabellen des Apo-Abgleichs (Auftraege, Images, FlatRezepte mit dem Recherche-View, 5Rx-Daten, gesendete M16-Daten,
+-- Pruefvermerke, Krankenkassen)
 IF OBJECT_ID('Auftraege', 'U') IS NULL
 CREATE TABLE Auftraege (
     AuftragsId              int NOT NULL
@@ -132,6 +133,15 @@ CREATE TABLE FlatRezepte (
   , Sendedatum                    datetime NOT NULL
   , LastChangeDate                datetime NOT NULL
 )
+GO
+-- RezeptsatzRecherche: Quelle der ApoabgleichRecherche, die FlatRezepte mit PIC (die ImageId) und JJMMPic
+-- (JJMM und PIC hintereinander, wie JJMMPic.ToString), nach dem die Recherche sortiert
+IF OBJECT_ID('RezeptsatzRecherche', 'V') IS NULL
+EXEC ('CREATE VIEW RezeptsatzRecherche AS
+SELECT F.*
+     , F.ImageId AS PIC
+     , CONVERT(varchar(4), F.JJMM) + CONVERT(varchar(20), F.ImageId) AS JJMMPic
+FROM FlatRezepte F')
 GO
 IF OBJECT_ID('FiveRxData', 'U') IS NULL
 CREATE TABLE FiveRxData (

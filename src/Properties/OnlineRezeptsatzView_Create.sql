@@ -1,5 +1,6 @@
 -- TMPDB: Recherche-View ueber die Rezeptdaten einer Online-Portal-CSV-Datei, je Rezept eine Zeile mit den Positionen 1 bis 7
--- (PZN1..PZN7 usw., Betraege in Cent); Abgabedatum als Text JJJJMMTT, damit es sich in SmallDateTime wandeln laesst.
+-- (PZN1..PZN7 usw., Betraege in Cent, TaxeAusgewiesen1..7 in Euro wie in APOABGLEICH..FlatRezepte); Abgabedatum als Text JJJJMMTT,
+-- damit es sich in SmallDateTime wandeln laesst.
 -- Namen von View und Tabellen werden vom Aufrufer ersetzt; der View-Name ist erst danach gueltig, daher per EXEC.
 EXEC ('CREATE VIEW ###VIEW### AS
 SELECT
@@ -64,13 +65,13 @@ SELECT
   , IsNull(P5.Packungen, 0) AS Packungen5
   , IsNull(P6.Packungen, 0) AS Packungen6
   , IsNull(P7.Packungen, 0) AS Packungen7
-  , IsNull(P1.TaxeAusgewiesen, 0) AS TaxeAusgewiesen1
-  , IsNull(P2.TaxeAusgewiesen, 0) AS TaxeAusgewiesen2
-  , IsNull(P3.TaxeAusgewiesen, 0) AS TaxeAusgewiesen3
-  , IsNull(P4.TaxeAusgewiesen, 0) AS TaxeAusgewiesen4
-  , IsNull(P5.TaxeAusgewiesen, 0) AS TaxeAusgewiesen5
-  , IsNull(P6.TaxeAusgewiesen, 0) AS TaxeAusgewiesen6
-  , IsNull(P7.TaxeAusgewiesen, 0) AS TaxeAusgewiesen7
+  , CONVERT(money, IsNull(P1.TaxeAusgewiesen, 0)) / 100 AS TaxeAusgewiesen1
+  , CONVERT(money, IsNull(P2.TaxeAusgewiesen, 0)) / 100 AS TaxeAusgewiesen2
+  , CONVERT(money, IsNull(P3.TaxeAusgewiesen, 0)) / 100 AS TaxeAusgewiesen3
+  , CONVERT(money, IsNull(P4.TaxeAusgewiesen, 0)) / 100 AS TaxeAusgewiesen4
+  , CONVERT(money, IsNull(P5.TaxeAusgewiesen, 0)) / 100 AS TaxeAusgewiesen5
+  , CONVERT(money, IsNull(P6.TaxeAusgewiesen, 0)) / 100 AS TaxeAusgewiesen6
+  , CONVERT(money, IsNull(P7.TaxeAusgewiesen, 0)) / 100 AS TaxeAusgewiesen7
   , IsNull(P1.IsAutIdem, 0) AS IsAutIdem1
   , IsNull(P2.IsAutIdem, 0) AS IsAutIdem2
   , IsNull(P3.IsAutIdem, 0) AS IsAutIdem3
