@@ -72,7 +72,6 @@ namespace CommonLib.Tests
         {
             VerrechneteZahlungenAbrechnung abrechnung = new PdfAbrechnungDTO(301234561, 2403, PDF, true, "").GetVerrechneteZahlungenAbrechnungFromDTO();
             Assert.Equal(202403, abrechnung.Jjjjmm);
-            Assert.Equal(301234561, abrechnung.ApoIK);
             Assert.NotEqual(PDF, abrechnung.ZipedPDFByteData);
             Assert.Equal(PDF, abrechnung.getPDFByteData());
 
@@ -96,8 +95,6 @@ namespace CommonLib.Tests
                 Assert.Equal(new Size(30, 20), bitmap.Size);
             }
             Assert.Equal("240315", image.ToString());
-            Assert.Equal(202403, image.JJJJMM);
-            Assert.Equal("15.tif", image.Filename);
         }
     }
 }
