@@ -233,7 +233,16 @@ namespace De.BradeFen.CommonLib.Objects
 		{
 			if (isNeuEinlesen || listOfOnlinePPOKs == null)
 			{
-				listOfOnlinePPOKs = getAktuellePPOKsFromDB(null);
+				try
+				{
+					listOfOnlinePPOKs = getAktuellePPOKsFromDB(null);
+				}
+				catch (PrivatePublicOnlineKeyException) when (!isNeuEinlesen)
+				{
+					// Nachschlagen ohne erreichbare Datenbank: keine Apotheke ist online (schon geloggt);
+					// der nächste Aufruf liest erneut.
+					return new List<PrivatePublicOnlineKey>();
+				}
 			}
 			return listOfOnlinePPOKs;
 		}

@@ -3,7 +3,12 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
+using System.Collections.Generic;
+using System.Data;
 using De.BradeFen.CommonLib.Objects;
+using De.BradeFen.CommonLib.Objects.Dauerverordnungen;
+using De.BradeFen.CommonLib.Objects.Dauerverordnungen.Entities;
+using De.BradeFen.DBCoreLib;
 using De.BradeFen.CommonLib.Objects.HimiAnlage2u4;
 using De.BradeFen.CommonLib.Objects.Online;
 using De.BradeFen.CommonLib.Objects.Online.PdfAbrechnung;
@@ -95,6 +100,28 @@ namespace CommonLib.Tests
                 Assert.Equal(new Size(30, 20), bitmap.Size);
             }
             Assert.Equal("240315", image.ToString());
+        }
+
+        /// <summary>Without SQL Server the pharmacy name stays empty, the rest of the row is built.</summary>
+        [Fact]
+        public void Standing_prescription_list_offers_show_only_for_fetched_pdfs()
+        {
+            string server = DBWork.getDBServerName();
+            DBWork.setDBServerName("kein-server.invalid");
+            try
+            {
+                DataTable dt = new DauerverordnungDataResource(new List<PDFDauerverordnung> {
+                    new PDFDauerverordnung(301234561, 202403, PDF, true),
+                    new PDFDauerverordnung(301234561, 202402, PDF, false) }).GetDataTable();
+                Assert.Equal("Anzeigen", dt.Rows[0]["BtnAnzeigen"]);
+                Assert.Equal("", dt.Rows[1]["BtnAnzeigen"]);
+                Assert.Equal("Abruf erforderlich", dt.Rows[1]["Hinweis"]);
+                Assert.Equal("", dt.Rows[0]["ApoName"]);
+            }
+            finally
+            {
+                DBWork.setDBServerName(server);
+            }
         }
     }
 }
