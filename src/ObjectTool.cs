@@ -325,12 +325,12 @@ namespace De.BradeFen.CommonLib.Objects
                 StringWriter stringWriter = new StringWriter();
                 ser.Serialize(stringWriter, item, name_space);
 
-                // The serializer's output is an XML declaration plus the element; slicing from two
-                // characters before the first "<TypeName" drops the declaration. The line breaks
+                // The serializer's output is an XML declaration plus the element; slicing from one
+                // line break before the first "<TypeName" drops the declaration. The line breaks
                 // are removed only after the offset is found, so the offset still counts the
-                // "\r\n" that follows the declaration.
-                int removeFrom = stringWriter.ToString().IndexOf("<" + item.GetType().Name) - 2;
-                sb.AppendLine(stringWriter.ToString().Replace("\r\n", "").Substring(removeFrom));
+                // line break (Environment.NewLine) that follows the declaration.
+                int removeFrom = stringWriter.ToString().IndexOf("<" + item.GetType().Name) - Environment.NewLine.Length;
+                sb.AppendLine(stringWriter.ToString().Replace(Environment.NewLine, "").Substring(removeFrom));
             }
             return sb.ToString();
         }
