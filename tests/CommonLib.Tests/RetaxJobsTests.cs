@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text;
+using De.BradeFen.CommonLib;
+using De.BradeFen.CommonLib.Objects.Online.Retax;
+using De.BradeFen.CommonLib.Objects.Online.SammelRetaxation;
+using De.BradeFen.CommonLib.Objects.Online.SammelRetaxation.DTOs;
+using Xunit;
+
+namespace CommonLib.Tests
+{
+    public class RetaxJobsTests
+    {
+        [Fact]
+        public void Retax_objection_keeps_subject_and_letter_and_reads_the_test_centre()
+        {
+            RetaxV5 retax = new RetaxV5(301234561, 202403, 12345678, 11, 42, 101575519, "AOK", 7);
+            retax.setAnschreibenTextPlusBetreff("e1xydGY=", "Widerspruch");
+            retax.pruefZentrumName = "000000012Zentrum";
+
+            // without an objection neither subject nor letter is read
+            Assert.Equal("", retax.getBetreff());
+            Assert.Null(retax.getAnschreibenAsRTFByteArray());
+
+            retax.isEinspruch = true;
+            Assert.Equal("Widerspruch", retax.getBetreff());
+            Assert.Equal("{\\rtf", Encoding.ASCII.GetString(retax.getAnschreibenAsRTFByteArray()));
+            Assert.Equal(12, retax.getPruefZentrumsId());
+            Assert.Equal("Zentrum", retax.getPruefZentrumsName());
+
+            retax.pruefZentrumName = "Zentrum";
+            Assert.Equal(0, retax.getPruefZentrumsId());
+            Assert.Equal("", retax.getPruefZentrumsName());
+        }
+
+        [Fact]
+        public void Collective_retax_finds_receipt_and_newest_objection()
+        {
+            RetaxBeleg beleg = new RetaxBeleg { id = 5, jjjjmm = 202403, ta1 = 12345678 };
+            SammelRetax ohne = new SammelRetax { id = 1, setOfRetaxBelege = new List<RetaxBeleg>(), setOfRetaxEinsprueche = new List<RetaxEinspruch>() };
+            SammelRetax mit = new SammelRetax
+            {
+                id = 2,
+                setOfRetaxBelege = new List<RetaxBeleg> { beleg },
+                setOfRetaxEinsprueche = new List<RetaxEinspruch> { new RetaxEinspruch { id = 7 }, new RetaxEinspruch { id = 9 }, new RetaxEinspruch { id = 8 } },
+            };
+            RetaxHelper helper = new RetaxHelper();
+
+            Assert.Same(mit, helper.GetSammelRetaxFor(new List<SammelRetax> { ohne, mit }, 202403, 12345678));
+            Assert.Null(helper.GetSammelRetaxFor(new List<SammelRetax> { ohne, mit }, 202402, 12345678));
+            Assert.Same(beleg, helper.GetRetaxBelegFor(mit, 202403, 12345678));
+            Assert.Equal(9, helper.GetAktuellstenRetaxEinspruchFrom(mit).id);
+            Assert.Null(helper.GetAktuellstenRetaxEinspruchFrom(ohne));
+        }
+
+        [Fact]
+        public void Removing_an_objection_keeps_the_numbers_of_the_others()
+        {
+            var resource = new RetaxEinspruchResource(new List<RetaxEinspruch>
+            {
+                new RetaxEinspruch { id = 10, betreff = "a" },
+                new RetaxEinspruch { id = 11, betreff = "b" },
+                new RetaxEinspruch { id = 12, betreff = "c" },
+            });
+
+            DataTable dt = resource.RemoveRetaxEinspruchByNr(2);
+
+            Assert.Equal(new[] { 1, 3 }, dt.Rows.Cast<DataRow>().Select(r => (int)r["Nr"]));
+            Assert.Null(resource.GetRetaxBelegByNr(2));
+            Assert.Equal(12, resource.GetRetaxBelegByNr(3).id);
+        }
+
+        [Fact]
+        public void Collective_objection_text_is_unzipped()
+        {
+            byte[] gezippt = Zipping.KomprimiereDaten(Encoding.UTF8.GetBytes("Hallo"));
+            var text = new SammelEinspruchsText(1, "Vorlage", gezippt, gezippt.Length, DateTime.Now);
+
+            Assert.Equal("Hallo", text.EinspruchsTextAsPlainString());
+            Assert.Equal("", new SammelEinspruchsText(2, "leer", null, 0, DateTime.Now).EinspruchsTextAsPlainString());
+            Assert.Empty(new SammelEinspruchsText(2, "leer", null, 0, DateTime.Now).EinspruchsTextAsRtfByteDataUnzipped());
+        }
+    }
+}
