@@ -181,6 +181,24 @@ namespace CommonLib.Tests
         }
 
         [Fact]
+        public void RSA_round_trip_with_the_online_key_pair()
+        {
+            var generator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+            generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 2048));
+            var paar = generator.GenerateKeyPair();
+            var key = new PrivatePublicOnlineKey(IK, 20240301,
+                Convert.ToBase64String(Org.BouncyCastle.X509.SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(paar.Public).GetDerEncoded()),
+                Convert.ToBase64String(Org.BouncyCastle.Pkcs.PrivateKeyInfoFactory.CreatePrivateKeyInfo(paar.Private).GetDerEncoded()),
+                "Apotheke", "0000", 2);
+            byte[] aesKey = De.BradeFen.CryptoLib.Cipher.createAESKey256Bit();
+
+            EnCryptedRSAData verschluesselt = new EnCryptedRSAData(aesKey, key);
+
+            Assert.Equal(256, verschluesselt.length());
+            Assert.Equal(aesKey, new DeCryptedRSAData(verschluesselt.getEnCryptedData(), key).getDeCryptedData());
+        }
+
+        [Fact]
         public void Entities_become_one_xml_line_each_zipped()
         {
             var entity2XML = new Entity2XML<SimpleArzneiData>(new List<SimpleArzneiData>
