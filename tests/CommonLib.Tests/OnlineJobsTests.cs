@@ -102,6 +102,7 @@ namespace CommonLib.Tests
             Assert.Equal(11, weich.originalPIC);
             Assert.False(hart.isAnderemRezeptZugeordnet);
         }
+
         [Fact]
         public void Parenteralia_counts_only_errors_whose_reason_sends_the_prescription_back()
         {
