@@ -476,7 +476,7 @@ namespace De.BradeFen.CommonLib.Objects
 
 
         /// <summary>
-        /// Löscht alle Apodaten der Apotheke aus der Datenbank
+        /// Löscht alle Apodaten der Apotheke des Jahres jjjj aus der Datenbank
         /// </summary>
         /// <param name="apoIK"></param>
         /// <param name="jjjj"></param>
@@ -491,11 +491,10 @@ namespace De.BradeFen.CommonLib.Objects
                 dbCommand = dbConnection.CreateCommand();
                 dbConnection.Open();
                 dbCommand.CommandText = "IF EXISTS (SELECT name FROM sysobjects WHERE name = 'ApoPlanerdaten' AND type = 'U')";
-                // Despite the jjjj parameter, this deletes every month of the pharmacy. The year
-                // is never used in the query.
-                dbCommand.CommandText += "DELETE FROM ApoPlanerdaten WHERE  ApoIK = @apoIK";
+                dbCommand.CommandText += "DELETE FROM ApoPlanerdaten WHERE  ApoIK = @apoIK AND JJJJMM / 100 = @jjjj";
                 dbCommand.Parameters.Add("@apoIK", SqlDbType.Int);
                 dbCommand.Parameters["@apoIK"].Value = apoIK;
+                dbCommand.Parameters.Add("@jjjj", SqlDbType.Int).Value = jjjj;
                 dbCommand.Prepare();
                 dbCommand.ExecuteNonQuery();
             }

@@ -2169,7 +2169,7 @@ namespace De.BradeFen.CommonLib.Objects
 
                 // Prepare command for repeated execution 
                 command.Parameters.Add("@apoIK", System.Data.SqlDbType.Int);
-                command.Parameters.Add("@interneNr", System.Data.SqlDbType.Int);
+                command.Parameters.Add("@interneNr", System.Data.SqlDbType.VarChar, 5);
 
                 command.Parameters["@apoIK"].Value = apoIK;
                 command.Parameters["@interneNr"].Value = interneNr;

@@ -669,15 +669,14 @@ namespace De.BradeFen.CommonLib.Objects
           sqlComm.CommandText =
             "IF EXISTS (SELECT name FROM sysobjects WHERE name = 'ApoMonat' AND type = 'U')";
             sqlComm.CommandText = sqlComm.CommandText + "  BEGIN";
-            // No Zeitraum condition here, so every month row of this pharmacy in the four month
-            // tables is removed.
-            sqlComm.CommandText = sqlComm.CommandText + "    DELETE FROM ApoMonat  WHERE Identifier = @apoIK";
-            sqlComm.CommandText = sqlComm.CommandText + "    DELETE FROM ArztMonat WHERE Identifier LIKE '" + apoIK.ToString() + "%'";
-            sqlComm.CommandText = sqlComm.CommandText + "    DELETE FROM BtrMonat  WHERE Identifier LIKE '" + apoIK.ToString() + "%'";
-            sqlComm.CommandText = sqlComm.CommandText + "    DELETE FROM KstMonat  WHERE Identifier LIKE '" + apoIK.ToString() + "%'";
+            sqlComm.CommandText = sqlComm.CommandText + "    DELETE FROM ApoMonat  WHERE Identifier = @apoIK AND Zeitraum / 100 = @jj";
+            sqlComm.CommandText = sqlComm.CommandText + "    DELETE FROM ArztMonat WHERE Identifier LIKE '" + apoIK.ToString() + "%' AND Zeitraum / 100 = @jj";
+            sqlComm.CommandText = sqlComm.CommandText + "    DELETE FROM BtrMonat  WHERE Identifier LIKE '" + apoIK.ToString() + "%' AND Zeitraum / 100 = @jj";
+            sqlComm.CommandText = sqlComm.CommandText + "    DELETE FROM KstMonat  WHERE Identifier LIKE '" + apoIK.ToString() + "%' AND Zeitraum / 100 = @jj";
             sqlComm.CommandText = sqlComm.CommandText + "  END";
           sqlComm.Parameters.Add("@apoIK", System.Data.SqlDbType.VarChar, 22);
           sqlComm.Parameters["@apoIK"].Value = apoIK;
+          sqlComm.Parameters.Add("@jj", System.Data.SqlDbType.SmallInt).Value = jjjj - 2000;
           sqlComm.Prepare();
           int nol =  sqlComm.ExecuteNonQuery();
           Log.getInstance().debug("ApothekenBenchmark"

@@ -18,7 +18,7 @@ public class OnlineEPositionsdaten : OnlineDaten
         // get the same name.
         this.tableName = "T_POS_" + Tools.getTimeInMilliSecSince1970();
         StringBuilder sb = new StringBuilder();
-        sb.AppendLine(de.bradefen.commonlib.Properties.Resources.OnlineEPositionsdaten);
+        sb.AppendLine(de.bradefen.commonlib.Properties.Resources.OnlineEPositionsdaten.Replace(PLATZHALTER, tableName));
         foreach (string datenzeile in csvDaten)
         {
             if (!datenzeile.StartsWith("#") && !datenzeile.Equals(""))

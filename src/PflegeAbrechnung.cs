@@ -185,9 +185,6 @@ namespace De.BradeFen.CommonLib.Objects {
             }
         }
 
-        /// <summary>
-        /// Deletes every month of the IK, because jjjj is not used in the WHERE clause.
-        /// </summary>
         public static void DeleteJahrFromDB(int apoIK, int jjjj) {
             SqlConnection cn = null;
             SqlCommand cmd = null;
@@ -196,10 +193,11 @@ namespace De.BradeFen.CommonLib.Objects {
                 cmd = cn.CreateCommand();
                 cn.Open();
                 cmd.CommandText = "IF EXISTS (SELECT name FROM sysobjects WHERE name = 'PflegeAbr' AND type = 'U')";
-                cmd.CommandText += "   DELETE FROM PflegeAbr WHERE  ApoIK = @apoIK";
+                cmd.CommandText += "   DELETE FROM PflegeAbr WHERE  ApoIK = @apoIK AND JJJJMM / 100 = @jjjj";
                 cmd.Parameters.Add("@apoIK", SqlDbType.Int);
 
                 cmd.Parameters["@apoIK"].Value = apoIK;
+                cmd.Parameters.Add("@jjjj", SqlDbType.Int).Value = jjjj;
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
             } catch (Exception e) {

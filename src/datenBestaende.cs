@@ -144,10 +144,8 @@ namespace De.BradeFen.CommonLib.Objects {
 
                     datenBestand.Clear();
                     foreach (DataRow dataRow in dsDatenbestand.Tables["PDFAbr"].Rows) {
-                        // Adding 200000 to the month shifts the year by 20, for example 0403
-                        // becomes 200403; fallback entries have an empty name and are never marked
-                        // online.
-                        datenBestand.Add(new datenBestaende((int)dataRow["JJJJMM"] + 200000, "", (int)dataRow["ApoIK"], false));
+                        // Fallback entries have an empty name and are never marked online.
+                        datenBestand.Add(new datenBestaende((int)dataRow["JJJJMM"], "", (int)dataRow["ApoIK"], false));
                     }
 
                     // Returning here still runs the finally block, so the connection is closed on

@@ -410,7 +410,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 						sqlReader.GetInt32(iTaxe5), 
 						sqlReader.GetInt32(iTaxe6), 
 						sqlReader.GetInt32(iTaxe7), 
-						Tools.getUnixTimestampFromDateTimeInSekunden(sqlReader.GetDateTime(iAbgabedatum)), 0
+						Tools.getUnixTimestampFromDateTimeInSekunden(sqlReader.GetDateTime(iAbgabedatum)) * 1000L, 0
 						);
 
 					list.Add(fiveRxData);

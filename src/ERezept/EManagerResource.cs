@@ -222,11 +222,11 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
                     return;
                 }
 
-                // This must run before any detail table is filled, because
+                // EManager mode only. This must run before any detail table is filled, because
                 // FillDataTablesWithDetaildaten reads the Fehlercodes column from this dictionary.
                 // It uses its own connection on the yearly catalog, so it does not need the
                 // temporary table.
-                FillDictionaryWithFehlercodesForERezeptIds();
+                if (IsModusEManager()) FillDictionaryWithFehlercodesForERezeptIds();
 
                 // false yields a leading " AND " fragment that is appended to an existing WHERE.
                 // It is an empty string when nothing is hidden.

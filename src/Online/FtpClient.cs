@@ -105,6 +105,7 @@ namespace De.BradeFen.CommonLib.Objects.Online
 			        this.is2ndTry = false;
 
 			        this.startDownload();
+			        return;
 				}
 				else {
                     this.updateStatus("Fehler beim Download!", "");
@@ -123,7 +124,7 @@ namespace De.BradeFen.CommonLib.Objects.Online
 
 			    isUpdateDownloadRunning = false;
 
-				if (this.isExecuteOnFinsh && this.isErfolgreich) {
+				if (this.isExecuteOnFinsh && this.isErfolgreich && !this.isDone) {
 					this.doExecute();
 				}
 

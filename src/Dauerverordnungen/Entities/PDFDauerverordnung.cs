@@ -249,10 +249,6 @@ namespace De.BradeFen.CommonLib.Objects.Dauerverordnungen.Entities
         }
 
 
-        /// <summary>
-        /// The filter uses only ApoIK, so this deletes every month of the pharmacy. The jjjj
-        /// parameter is not used in the query.
-        /// </summary>
         public static void DeleteJahrFromDB(int apoIK, int jjjj)
         {
             SqlConnection conn = null;
@@ -265,10 +261,11 @@ namespace De.BradeFen.CommonLib.Objects.Dauerverordnungen.Entities
                 conn.Open();
 
                 cmd.CommandText = "IF EXISTS (SELECT name FROM sysobjects WHERE name = 'PDFDauerVO' AND type = 'U')";
-                cmd.CommandText += "   DELETE FROM PDFDauerVO WHERE  ApoIK = @apoIK";
+                cmd.CommandText += "   DELETE FROM PDFDauerVO WHERE  ApoIK = @apoIK AND JJJJMM / 100 = @jjjj";
 
                 cmd.Parameters.Add("@apoIK", System.Data.SqlDbType.Int);
                 cmd.Parameters["@apoIK"].Value = apoIK;
+                cmd.Parameters.Add("@jjjj", System.Data.SqlDbType.Int).Value = jjjj;
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
             }

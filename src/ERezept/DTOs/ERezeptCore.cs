@@ -360,7 +360,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
 
             try
             {
-                sqlCon = DBWork.getConnectionForCatalogEREZEPT();
+                sqlCon = DBWork.getConnectionForCatalog("EREZEPT" + Tools.getJJJJFromJJMM(this.jjmm));
 
                 sqlCon.Open();
                 SqlCommand sqlCmd = sqlCon.CreateCommand();
@@ -420,7 +420,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
             }
             catch (Exception sqlEx)
             {
-                Log.getInstance().error(this, "Fehler beim INSERT EREZEPT..EPositionsdaten.", sqlEx);
+                Log.getInstance().error(this, "Fehler beim INSERT EREZEPT..ERezeptCore.", sqlEx);
                 throw;
             }
             finally

@@ -171,8 +171,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
 
         /// <summary>
         /// Writes the current description and bytes back by Id and stamps LastChange with the
-        /// server time; sizeOfData is never changed after construction, so replacing the bytes with
-        /// a longer array truncates them on save.
+        /// server time.
         /// </summary>
         public void Update()
         {
@@ -196,6 +195,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
                     "LastChange     = getDate() " +
                     "WHERE Id = @id";
 
+                this.sizeOfData = this.einspruchsTextAsZippedByteArray.Length;
                 dbCommand.Parameters.Add("@id", SqlDbType.Int);
                 dbCommand.Parameters.Add("@beschreibung", SqlDbType.VarChar, 100);
                 dbCommand.Parameters.Add("@einspruchsText", SqlDbType.VarBinary, sizeOfData);
