@@ -74,15 +74,14 @@ namespace De.BradeFen.CommonLib.Objects
         }
 
         /// <summary>
-        /// Unzips on every call; overwrites an existing file at the path. Does not set the
-        /// pathFileName field, so DeleteFromFileSystem will not remove this file unless the field
-        /// is set elsewhere.
+        /// Unzips on every call; overwrites an existing file at the path.
         /// </summary>
         public void writeToFile(String pathFileName)
         {
             byte[] data = CryptoLib.Tools.UnZIP(ZipedPDFByteData);
 
             File.WriteAllBytes(pathFileName, data);
+            this.pathFileName = pathFileName;
 
             isExistingOnFileSystem = true;
         }

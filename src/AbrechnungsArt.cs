@@ -36,10 +36,8 @@ namespace De.BradeFen.CommonLib.Objects
                 return "§300";
             }
 
-            // Code 31 falls in the range 22 to 40, so it is answered here as "§302". The §105
-            // branch below is therefore reached only for 6.
             if (art == 2 || art == 5 || art == 9 ||
-                (art >= 22 && art <= 40)
+                (art >= 22 && art <= 40 && art != 31)
 
                 )
             {
@@ -87,7 +85,7 @@ namespace De.BradeFen.CommonLib.Objects
             }
 
             if (art == 2 || art == 5 || art == 9 ||
-                (art >= 22 && art <= 40)
+                (art >= 22 && art <= 40 && art != 31)
                 )
             {
                 return "nach §302 abgerechnet";

@@ -51,6 +51,7 @@ namespace De.BradeFen.CommonLib.Objects
         public void writeToFile(string pathFileName) {
             byte[] pdfData = CryptoLib.Tools.UnZIP(this.ZipedPDFByteData);
             File.WriteAllBytes(pathFileName, pdfData);
+            this.pathFileName = pathFileName;
             this.isExistingOnFileSystem = true;
         }
 

@@ -89,12 +89,11 @@ namespace De.BradeFen.CommonLib.Objects
 
 
         /// <summary>
-        /// The execute flag is always set to true here, whatever isExecuting is passed. The given
-        /// list is kept by reference, not copied, so later changes by the caller show up in this
-        /// object. benutzerNr and benutzergruppenNr stay at 0.
+        /// The given list is kept by reference, not copied, so later changes by the caller show up
+        /// in this object. benutzerNr and benutzergruppenNr stay at 0.
         /// </summary>
         public ZugriffsrechtsInfo(int funcNr, bool isExecuting, List<int> allowedApothekengruppenNrnListe) :
-            this(funcNr, true, true, true, true, true)
+            this(funcNr, isExecuting, true, true, true, true)
         {
             this.allowedApothekenGrpNrListe = allowedApothekengruppenNrnListe;
         }

@@ -31,8 +31,8 @@ namespace De.BradeFen.CommonLib.Objects.CSVAbgleich
             this.apothekenIK = apothekenIK;
             this.einzelTaxeInCent = einzelTaxeInCent;
             this.schwellwertDesGesamtBruttowertesInCent = schwellwertDesGesamtBruttowertesInCent;
-            this.sendeDatumVon = sendeDatumVon;
-            this.sendDatumBis = sendDatumBis;
+            this.SendeDatumVon = sendeDatumVon;
+            this.SendDatumBis = sendDatumBis;
             this.jjjjmm = jjjjmm;
             this.listOfFiveRxDiffData = listOfFiveRxDiffData;
         }

@@ -1525,7 +1525,6 @@ namespace De.BradeFen.CommonLib.Objects.Online
                         dataRow["JJMM"] = pad.jjmm;
                     }
                     dataRow["JJJJ"] = pad.jjjj;
-                    dataRow["JJMM"] = pad.jjmm;
                     dataRow["ApoIK"] = pad.apoIK;
                     dataRow["TransactionNr"] = pad.transaktionsNr;
                     dataRow["RequestId"] = pad.requestID;

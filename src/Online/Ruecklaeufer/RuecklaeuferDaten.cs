@@ -946,7 +946,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Ruecklaeufer
             dataTable.Columns.Add("IsSaved", System.Type.GetType("System.Boolean"));
 
             dataTable.Columns.Add("VersNr", System.Type.GetType("System.String"));
-            dataTable.Columns.Add("BetrSt", System.Type.GetType("System.Int32"));
+            dataTable.Columns.Add("BetrSt", System.Type.GetType("System.String"));
             dataTable.Columns.Add("PZN1", System.Type.GetType("System.Int64"));
             dataTable.Columns.Add("PZN2", System.Type.GetType("System.Int64"));
             dataTable.Columns.Add("PZN3", System.Type.GetType("System.Int64"));
@@ -1359,11 +1359,9 @@ namespace De.BradeFen.CommonLib.Objects.Online.Ruecklaeufer
                         searchResultDetailsData.originalPIC      = detailsDataRuecklaeufer.pic;
                         searchResultDetailsData.originalTA1      = detailsDataRuecklaeufer.ta1;
                         searchResultDetailsData.originalStapelId = detailsDataRuecklaeufer.stapelId;
-                        // The method returns at the first match of any search result, so search
-                        // results after it are not checked in this call.
                         searchResultDetailsData.isAnderemRezeptZugeordnet = true;
                         /* aktuellen Satz gefunden => raus */
-                        return;
+                        goto naechsterSuchtreffer;
                     }
                 }
 
@@ -1381,9 +1379,10 @@ namespace De.BradeFen.CommonLib.Objects.Online.Ruecklaeufer
                         searchResultDetailsData.originalStapelId = detailsDataFolgemonat.stapelId;
                         searchResultDetailsData.isAnderemRezeptZugeordnet = true;
                         /* aktuellen Satz gefunden => raus */
-                        return;
+                        break;
                     }
                 }
+                naechsterSuchtreffer: ;
             }
 
         }

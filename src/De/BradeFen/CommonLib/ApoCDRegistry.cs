@@ -133,14 +133,12 @@ namespace De.BradeFen.CommonLib
             // reusing the ones just closed.
             if (readFromKonfiguration)
             {
-                // druckerNameEtiketten is not copied here and keeps its current value, which
-                // doWriteRegistry then stores.
                 isIndividuelleDruckSteuerung = Konfiguration.isIndividuelleDruckSteuerung;
                 druckerNameImages = Konfiguration.druckerNameImages;
                 druckerNameEinwilligungserklärung = Konfiguration.druckerNameEinwilligungserklärung;
                 druckerNameZuzahlungQuittungMed = Konfiguration.druckerNameZuzahlungQuittungMed;
                 druckerNameZuzahlungQuittungSeriendruck = Konfiguration.druckerNameZuzahlungQuittungSeriendruck;
-                druckerNameSonstige = Konfiguration.druckerNameSonstige;
+                druckerNameEtiketten = Konfiguration.druckerNameEtiketten;
                 druckerNameSonstige = Konfiguration.druckerNameSonstige;
                 druckerNameChart = Konfiguration.druckerNameChart;
 
