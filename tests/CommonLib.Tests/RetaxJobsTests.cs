@@ -7,6 +7,7 @@ using De.BradeFen.CommonLib;
 using De.BradeFen.CommonLib.Objects.Online.Retax;
 using De.BradeFen.CommonLib.Objects.Online.SammelRetaxation;
 using De.BradeFen.CommonLib.Objects.Online.SammelRetaxation.DTOs;
+using De.BradeFen.DBCoreLib;
 using Xunit;
 
 namespace CommonLib.Tests
@@ -81,6 +82,27 @@ namespace CommonLib.Tests
             Assert.Equal("Hallo", text.EinspruchsTextAsPlainString());
             Assert.Equal("", new SammelEinspruchsText(2, "leer", null, 0, DateTime.Now).EinspruchsTextAsPlainString());
             Assert.Empty(new SammelEinspruchsText(2, "leer", null, 0, DateTime.Now).EinspruchsTextAsRtfByteDataUnzipped());
+        }
+
+        /// <summary>Without SQL Server no pharmacy has an online key: the overview still lists the cases.</summary>
+        [Fact]
+        public void Collective_retax_overview_keeps_only_the_newest_version_of_a_case()
+        {
+            string server = DBWork.getDBServerName();
+            DBWork.setDBServerName("kein-server.invalid");
+            try
+            {
+                SammelRetaxResource resource = new SammelRetaxResource(new List<SammelRetax> {
+                    new SammelRetax { id = 1, apoIK = 301234561, angelegtAm = new DateTime(2024, 1, 1), setOfRetaxBelege = new List<RetaxBeleg>(), setOfRetaxEinsprueche = new List<RetaxEinspruch>() },
+                    new SammelRetax { id = 1, apoIK = 301234561, angelegtAm = new DateTime(2024, 2, 1), setOfRetaxBelege = new List<RetaxBeleg>(), setOfRetaxEinsprueche = new List<RetaxEinspruch>() } });
+                DataRow row = Assert.Single(resource.DataTableSammelRetaxeForAllApoIKs.Rows.Cast<DataRow>());
+                Assert.Equal(new DateTime(2024, 2, 1), row["AngelegtAm"]);
+                Assert.Equal(new List<int> { 301234561 }, resource.listOfApoIKsWithFehlendePPOKs);
+            }
+            finally
+            {
+                DBWork.setDBServerName(server);
+            }
         }
     }
 }
