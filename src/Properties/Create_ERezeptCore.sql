@@ -11,7 +11,7 @@ CREATE TABLE ERezeptCore (
   , SignierungsDatum    datetime     NULL
   , EinreichungsDatum   datetime     NULL
   , AusstellungsDatum   datetime     NULL
-  , GeburtsdatumDatum   datetime     NULL
+  , Geburtsdatum        datetime     NULL
   , VersichertenNr      varchar(12)  NULL
   , ArztNr              varchar(9)   NULL
   , BetriebsstaettenNr  varchar(9)   NULL

@@ -55,6 +55,10 @@ namespace CommonLib.Tests
             Form[] info = clickWhenShown("Installation beginnen");
             InfoMessageBox.ShowBox(null, "Bitte apokompass beenden.", "Hinweis", "Installation beginnen");
             Assert.Equal(DialogResult.OK, info[0].DialogResult);
+
+            Form[] abbruch = clickWhenShown("Abbruch");
+            CancelMessageBox.ShowBox(null, "Daten werden geladen ...", "Bitte warten", false);
+            Assert.Equal(DialogResult.Cancel, abbruch[0].DialogResult);
         }
 
         [Fact]
