@@ -8,6 +8,7 @@ using De.BradeFen.CommonLib.Objects.Belegerfassung;
 using De.BradeFen.CommonLib.Objects.Herstellerrabatte;
 using De.BradeFen.CommonLib.Objects.Herstellerrabatte.DTOs;
 using De.BradeFen.CommonLib.Objects.Hochpreis;
+using De.BradeFen.CommonLib.Objects.ImportAnalyse;
 using De.BradeFen.CommonLib.Objects.MedCheck;
 using De.BradeFen.CommonLib.Objects.Mehrkosten;
 using De.BradeFen.CommonLib.Objects.MwSt;
@@ -61,6 +62,26 @@ namespace CommonLib.Tests
             Assert.Equal(DBNull.Value, kassen.Rows[0]["AnteilF3"]);
             // the filter drops the insurer without packages of factor 2 to 9
             Assert.Equal("AOK", Assert.Single(resource.GetKostentraegerDataTable2For(4, 0, 5, true).Rows.Cast<DataRow>())["Name"]);
+        }
+
+        /// <summary>ToolsJobsTests checks ImportKassenDaten's sums; here the grid takes the month from the first mandant.</summary>
+        [Fact]
+        public void Import_quota_grid_per_type_and_pharmacy()
+        {
+            ImportAnalyseResult result = new ImportAnalyseResult();
+            result.ListOfMandanten.Add(new De.BradeFen.CommonLib.Objects.ImportAnalyse.Mandant { apothekenIK = 301234561, jjmm = 2403 });
+            result.ListOfImportKassenDaten.Add(new ImportKassenDaten
+            {
+                typ = "R", apoIK = 301234561, theoretischerUmsatz = 10000, wertOriginale = 5000, importUmsatz = 4700, guthabenAlt = 500, guthabenNeu = 0
+            });
+
+            ImportResource resource = new ImportResource(result);
+
+            DataRow row = Assert.Single(((DataTable)resource.getKassenDataTableFor(new TypApoIK("R", 301234561))).Rows.Cast<DataRow>());
+            Assert.Equal(200.0, row["ZuErzieltendeEinsparung"]);
+            Assert.Equal(300.0, row["ErzielteEinsparung"]);
+            Assert.Equal(500.0, row["EffektiveKuerzung"]);
+            Assert.Null(resource.getKassenDataTableFor(new TypApoIK("F", 301234561)));
         }
 
         [Fact]
