@@ -12,6 +12,7 @@ using Xunit;
 
 namespace CommonLib.Tests
 {
+    [Collection("DBWork")] // these tests switch DBWork's server, a process-wide setting
     public class RetaxJobsTests
     {
         [Fact]
