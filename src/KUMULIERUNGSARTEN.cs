@@ -2,13 +2,10 @@ namespace De.BradeFen.CommonLib.Objects
 {
     /// <summary>
     /// Arten der Kumulierung, wie sie der Konstruktor von Kumulierung als typeOfKumulierung erwartet
-    /// (dieselben Werte wie Kumulierung.TYPE_..._KUMULIERUNG).
+    /// (derselbe Wert wie Kumulierung.TYPE_KOSTENTRAEGER_KUMULIERUNG).
     /// </summary>
     public static class KUMULIERUNGSARTEN
     {
-        public const byte APOTHEKE         = (byte)0;
-        public const byte ARZT             = (byte)1;
-        public const byte BETRIEBSSTAETTE  = (byte)2;
-        public const byte KOSTENTRAEGER    = (byte)3;
+        public const byte KOSTENTRAEGER = (byte)3;
     }
 }

@@ -19,12 +19,6 @@ namespace De.BradeFen.CommonLib.Objects
             this.gueltigBis = gueltigBis;
         }
 
-        public long Pzn { get => pzn; }
-
-        public int GueltigVon { get => gueltigVon; }
-
-        public int GueltigBis { get => gueltigBis; }
-
         public override bool Equals(Object obj)
         {
             //Check for null and compare run-time types.

@@ -36,7 +36,7 @@ namespace DevExpress.Xpo
         public static IDataLayer DataLayer { get; set; }
 
         /// <summary>The default session works on DataLayer as it is set when the session is used.</summary>
-        public static Session Session { get; set; } = new Session();
+        public static Session Session { get; } = new Session();
 
         public static IDataLayer GetDataLayer(string connectionString, AutoCreateOption autoCreateOption)
         {
@@ -46,15 +46,9 @@ namespace DevExpress.Xpo
 
     public class Session
     {
-        private readonly IDataLayer dataLayer;
-
-        public Session() { }
-
-        public Session(IDataLayer dataLayer) { this.dataLayer = dataLayer; }
-
         private SqlConnection openConnection()
         {
-            IDataLayer layer = dataLayer ?? XpoDefault.DataLayer;
+            IDataLayer layer = XpoDefault.DataLayer;
             if (layer == null) throw new InvalidOperationException("XpoDefault.DataLayer is not set.");
             SqlConnection connection = new SqlConnection(layer.ConnectionString);
             connection.Open();

@@ -15,7 +15,7 @@ namespace CommonLib.Tests
                 + "<mandantbereich>2</mandantbereich></Abrechnungsmonat>";
             var monat = (Abrechnungsmonat)new XmlSerializer(typeof(Abrechnungsmonat)).Deserialize(new StringReader(xml));
             var status = new AKPStatus(new List<Abrechnungsmonat> { monat },
-                new List<ApoIkSubMandant> { new ApoIkSubMandant(301234561, "NRW") });
+                new List<ApoIkSubMandant> { new ApoIkSubMandant { apoIK = 301234561, subMandant = "NRW" } });
 
             Assert.True(status.isRueckforderungVonRZMoeglich(301234561, 2403));
             Assert.False(status.isRueckforderungVonRZMoeglich(301234561, 2402));

@@ -18,11 +18,5 @@ namespace De.BradeFen.CommonLib.Objects.Online.Recherche
         public ApoIkSubMandant()
         {
         }
-
-        public ApoIkSubMandant(int apoIK, string subMandant)
-        {
-            this.apoIK = apoIK;
-            this.subMandant = subMandant;
-        }
     }
 }
