@@ -886,7 +886,7 @@ namespace De.BradeFen.CommonLib.Objects
 		/// <summary>
 		/// Entschlüsselt den Key mit dem Schlüssel, welcher dem DLL hartkodiert hinterlegt ist.
 		/// </summary>
-		private static string GetDecryptedKeyAsBase64From(string cryptedBase64Key)
+		internal static string GetDecryptedKeyAsBase64From(string cryptedBase64Key)
 		{
 			Cipher cipher = new Cipher();
 			// The data key is recovered on every call by decrypting the wrapped key in
@@ -901,7 +901,7 @@ namespace De.BradeFen.CommonLib.Objects
 			return Convert.ToBase64String(cipher.entschluesselByteDataMitAES256(Convert.FromBase64String(cryptedBase64Key), E0));
 		}
 
-		private static string GetEncryptedKeyAsBase64From(string decryptedBase64Key)
+		internal static string GetEncryptedKeyAsBase64From(string decryptedBase64Key)
 		{
 			Cipher cipher = new Cipher();
 			// The key is derived the same way as for decryption, so a value written here can only

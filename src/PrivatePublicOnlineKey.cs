@@ -7,8 +7,8 @@ namespace De.BradeFen.CommonLib.Objects
 {
 	/// <summary>
 	/// This is an immutable value object for the online key pair of a pharmacy, with its name and
-	/// PIN, and static helpers for the STAMM table PrivatePublicOnlineKeys. The keys are held as
-	/// Base64, in memory as in the table: FlatRezeptSQL passes PuK and PrK to the constructor as read.
+	/// PIN, and static helpers for the STAMM table PrivatePublicOnlineKeys. In memory the keys are
+	/// held decrypted as Base64. In the table they are encrypted like those of PrivatePublicKey.
 	/// </summary>
 	public class PrivatePublicOnlineKey
 	{
@@ -99,8 +99,9 @@ namespace De.BradeFen.CommonLib.Objects
 
 				cmd.Parameters.Add("@apoIK", System.Data.SqlDbType.Int).Value = apoIK;
 				cmd.Parameters.Add("@gueltigAb", System.Data.SqlDbType.Int).Value = gueltigAbJJJJMMTT;
-				cmd.Parameters.Add("@publicKeyBase64", System.Data.SqlDbType.VarChar, 2000).Value = publicKeyBase64;
-				cmd.Parameters.Add("@privateKeyBase64", System.Data.SqlDbType.VarChar, 8000).Value = privateKeyBase64;
+				// As in PrivatePublicKey the sizes limit the encrypted Base64 text, not the raw key.
+				cmd.Parameters.Add("@publicKeyBase64", System.Data.SqlDbType.VarChar, 2000).Value = PrivatePublicKey.GetEncryptedKeyAsBase64From(publicKeyBase64);
+				cmd.Parameters.Add("@privateKeyBase64", System.Data.SqlDbType.VarChar, 8000).Value = PrivatePublicKey.GetEncryptedKeyAsBase64From(privateKeyBase64);
 				cmd.Parameters.Add("@apoName", System.Data.SqlDbType.VarChar, 255).Value = apoName;
 				cmd.Parameters.Add("@pin", System.Data.SqlDbType.VarChar, 50).Value = pin;
 				cmd.Parameters.Add("@keyInfo", System.Data.SqlDbType.Int).Value = keyInfo;
@@ -293,8 +294,8 @@ namespace De.BradeFen.CommonLib.Objects
 				{
 					ppoks.Add(new PrivatePublicOnlineKey(reader.GetInt32(apoIKOrdinal),
 						reader.GetInt32(gueltigAbOrdinal),
-						reader.GetString(publicKeyBase64Ordinal),
-						reader.GetString(privateKeyBase64Ordinal),
+						PrivatePublicKey.GetDecryptedKeyAsBase64From(reader.GetString(publicKeyBase64Ordinal)),
+						PrivatePublicKey.GetDecryptedKeyAsBase64From(reader.GetString(privateKeyBase64Ordinal)),
 						reader.GetString(apoNameOrdinal),
 						reader.GetString(pinOrdinal),
 						reader.GetInt32(keyInfoOrdinal)));

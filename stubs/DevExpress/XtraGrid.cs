@@ -33,6 +33,13 @@ namespace DevExpress.XtraGrid.Columns
     public class GridColumnCollection : Collection<GridColumn>
     {
         public GridColumn this[string fieldName] => this.FirstOrDefault(c => c.FieldName == fieldName);
+
+        public GridColumn AddVisible(string fieldName)
+        {
+            GridColumn column = new GridColumn { FieldName = fieldName, VisibleIndex = Count };
+            Add(column);
+            return column;
+        }
     }
 }
 
