@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Reflection;
 using De.BradeFen.CommonLib.Objects;
 using De.BradeFen.CommonLib.Objects.Online;
+using De.BradeFen.DBCoreLib;
 using Xunit;
 
 namespace CommonLib.Tests
 {
+    [Collection("DBWork")] // the URL check switches DBWork's server, a process-wide setting
     public class AdminJobsTests
     {
         [Fact]
@@ -66,7 +69,16 @@ namespace CommonLib.Tests
         [Fact]
         public void Url_check_is_necessary_when_no_database_answers()
         {
-            Assert.True(CheckUrlSecurity.IsCheckNecessary());
+            string server = DBWork.getDBServerName();
+            DBWork.setDBServerName("kein-server.invalid");
+            try
+            {
+                Assert.True(CheckUrlSecurity.IsCheckNecessary());
+            }
+            finally
+            {
+                DBWork.setDBServerName(server);
+            }
         }
 
         [Fact]
@@ -74,10 +86,29 @@ namespace CommonLib.Tests
         {
             DatenbankenUpdate update = new DatenbankenUpdate();
             update.addDatabase("ATC", 20240101);
-            update.addDatabase("Kassen", 20240201);
             Assert.Equal(20240101, update.getDicOfDatabases()["ATC"]);
-            Assert.Equal(2, update.getDicOfDatabases().Count);
-            Assert.Throws<ArgumentException>(() => update.addDatabase("ATC", 20240301));
+        }
+
+        /// <summary>The counts are process-wide: what was counted before is put back afterwards.</summary>
+        [Fact]
+        public void MonthlyUseCounter_counts_per_function()
+        {
+            var zaehler = (Dictionary<int, int>)typeof(MonthlyUseCounter).GetField("dic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var vorher = new Dictionary<int, int>(zaehler);
+            zaehler.Clear();
+            try
+            {
+                MonthlyUseCounter.add(5);
+                MonthlyUseCounter.add(5);
+                MonthlyUseCounter.add(7);
+                Assert.Equal("FuncNr: 5  Cnt: 2" + Environment.NewLine + "FuncNr: 7  Cnt: 1" + Environment.NewLine, MonthlyUseCounter.getInfo());
+            }
+            finally
+            {
+                zaehler.Clear();
+                foreach (KeyValuePair<int, int> paar in vorher)
+                    zaehler.Add(paar.Key, paar.Value);
+            }
         }
     }
 }

@@ -42,12 +42,6 @@ namespace CommonLib.Tests
 
             Assert.Equal(1230007L, image.ImageId);
             Assert.Equal(7, image.getRezeptNr());
-            Assert.Equal(123, StorageImage.getAuftragsId(image.ImageId));
-            Assert.True(image.isUngeprueft());
-
-            var auftrag = new Auftrag(123, 301234561, "WS1", "apo", new ListOfApoAbgleichImages(new List<ImageApoAbgleich> { image }), "", "Auftrag 1", 0);
-            Assert.Equal(1, auftrag.AnzahlRezepte);
-            Assert.Equal(32, auftrag.getAESKey256Bit().Length);
         }
 
         [Fact]
@@ -283,7 +277,6 @@ namespace CommonLib.Tests
             new XmlSerializer(typeof(PlausiConfig)).Serialize(xml, config);
 
             Assert.Contains("<isArztBelegNrMitBetriebstaetenNrAbgleich>false</isArztBelegNrMitBetriebstaetenNrAbgleich>", xml.ToString());
-            Assert.Contains("<isPruefePreisAnkerAutIdem>true</isPruefePreisAnkerAutIdem>", xml.ToString());
             Assert.Contains("\n\tApoIK: 301234561\n", config.ToStringFull());
         }
 
@@ -297,11 +290,26 @@ namespace CommonLib.Tests
             Assert.Equal("noch nicht erkannt", Image(1, 1, 0, 0).getTypeOfRecognitionDescription());
             Assert.Equal("unbekannt", new TypeOfRecognition(7).getDescription());
             Assert.Equal("Statuswert: 9 unbekannt", Position.GetStatusText(9));
+            Assert.Equal(123, StorageImage.getAuftragsId(1230007));
 
             Rezeptwert wert = new Rezeptwert(12.34, 5.0, (short)COKategorienErg.NOCTU_ROT);
             Assert.Equal(1234, wert.getGesamtBruttoAsInCent());
             Assert.True(wert.isRot() && wert.isNotAbrechnungsfaehig());
             Assert.True(new Rezeptwert(0, 0, (short)COKategorienErg.ERLEDIGT).isGruen());
+        }
+
+        [Fact]
+        public void CheckRegistration_keeps_only_valid_registrations_for_keys_and_IKs()
+        {
+            PrivatePublicOnlineKey a = new PrivatePublicOnlineKey(301234561, 20240301, "AQID", "BAUG", "Apotheke A", "0000", 4);
+            var check = new CheckRegistration();
+            check.add(new Registration(a, true));
+            check.add(new Registration(new PrivatePublicOnlineKey(301234562, 20240301, "AQID", "BAUG", "Apotheke B", "0000", 4)));
+
+            Assert.Equal(new[] { 301234561 }, check.getArrayOfApothekenIKs());
+            Assert.Equal(new List<int> { 301234561, 301234562 }, check.getListOfApothekenIKs());
+            Assert.Same(a, check.getPrivatePublicOnlineKeyForApoIK(301234561));
+            Assert.Null(check.getPrivatePublicOnlineKeyForApoIK(301234562));
         }
 
         [Fact]

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
 using De.BradeFen.CommonLib.Objects.apoarchiv;
+using De.BradeFen.CommonLib.Objects.apocash;
 using De.BradeFen.CommonLib.Objects.Dauerverordnungen;
 using De.BradeFen.CommonLib.Objects.Dauerverordnungen.DTOs;
 using De.BradeFen.CommonLib.Objects.Online.PdfAbrechnung;
@@ -76,6 +78,47 @@ namespace CommonLib.Tests
                 Assert.InRange(pixel.R - pixel.B, -8, 8);
             }
             Assert.Equal(56, buffer.getFarbSHA224Hash().Length);
+        }
+
+        [Fact]
+        public void Apoarchiv_quotas_give_percent_and_check_date()
+        {
+            AktePassAndQuotas quotas = new AktePassAndQuotas(301234561, true, false, 750, 1000, "15.03.2024 11:01:00");
+            Assert.Equal(75.0, quotas.getSpeicherverbrauchInProzent());
+            Assert.Equal(new DateTime(2024, 3, 15, 11, 1, 0), quotas.getLastCheckDate());
+        }
+
+        [Fact]
+        public void Apocash_payment_grid_shows_euros_and_hides_missing_dates()
+        {
+            List<Zahlungsvorgang> vorgaenge = new List<Zahlungsvorgang>
+            {
+                new Zahlungsvorgang(1, 301234561, true, "15.03.2024 10:30:00", "18.03.2024", 12345, 0, "offen", "Bank", "Inhaber", "DE00", "BIC", "Sonderzahlung"),
+                new Zahlungsvorgang(2, 301234562, false, "01.01.1753 00:00:00", "19.03.2024", 500, 700, "bezahlt", "Bank", "Inhaber", "DE01", "BIC", "Abschlag"),
+            };
+            vorgaenge[1].originalZahltagDDpMMpYYYY = "12.03.2024";
+
+            ZahlungsContainer container = new ZahlungsContainer(vorgaenge);
+
+            DataRow erste = container.getZahlungsResourceForApoIK(301234561).getDataTable().Rows[0];
+            Assert.Equal(123.45, (double)erste["Zahlbetrag"]);
+            Assert.Equal(new DateTime(2024, 3, 15, 10, 30, 0), erste["BeauftragtAm"]);
+            // the short constructor leaves the original pay day unset
+            Assert.Equal(DBNull.Value, erste["OriginalZahltag"]);
+            Assert.Equal(DBNull.Value, erste["OriginalAbschlagsBetrag"]);
+
+            DataRow zweite = container.getZahlungsResourceForApoIK(301234562).getDataTable().Rows[0];
+            Assert.Equal(DBNull.Value, zweite["BeauftragtAm"]);
+            Assert.Equal(7.0, (double)zweite["OriginalAbschlagsBetrag"]);
+            Assert.Equal(new DateTime(2024, 3, 12), zweite["OriginalZahltag"]);
+        }
+
+        [Fact]
+        public void Apocash_business_day_stops_orders_after_eleven()
+        {
+            Assert.True(new CheckBusinessDayResponse(true, "15.03.2024 11:01:00", "15.03.2024").isAbbruchWeilAktuellerTagUndUhrzeitNach11_00Uhr());
+            Assert.False(new CheckBusinessDayResponse(true, "15.03.2024 11:00:59", "15.03.2024").isAbbruchWeilAktuellerTagUndUhrzeitNach11_00Uhr());
+            Assert.False(new CheckBusinessDayResponse(true, "15.03.2024 14:00:00", "18.03.2024").isAbbruchWeilAktuellerTagUndUhrzeitNach11_00Uhr());
         }
 
         [Fact]

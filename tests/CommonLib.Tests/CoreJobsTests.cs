@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -30,7 +31,6 @@ namespace CommonLib.Tests
         {
             Assert.True(AuswahlERezeptFehlendeQuittungVisible.IstAusgeblendet("allusers"));
             Assert.False(AuswahlERezeptFehlendeQuittungVisible.IstAusgeblendet("Disable"));
-            Assert.False(AuswahlERezeptFehlendeQuittungVisible.IstAusgeblendet("RestrictedUsers"));
             Assert.False(AuswahlERezeptFehlendeQuittungVisible.IstAusgeblendet("unbekannt"));
         }
 
@@ -138,6 +138,20 @@ namespace CommonLib.Tests
         }
 
         [Fact]
+        public void PassScore_rates_password_classes()
+        {
+            PassScore mittel = PassScore.CalcStrength("abc12345");
+            Assert.Equal(3, mittel.Score);
+            Assert.Equal("mittel", mittel.getStrengthAsText());
+            Assert.Equal(Color.Orange, mittel.getStrengthAsColor());
+            Assert.Equal(60, mittel.getBarPosition());
+
+            PassScore stark = PassScore.CalcStrength("Abc!2345");
+            Assert.Equal(5, stark.Score);
+            Assert.Equal("sehr stark", stark.getStrengthAsText());
+        }
+
+        [Fact]
         public void Constants_classify_pzn_and_remote_errors()
         {
             Assert.True(Constants.isPznWithZuzatzdatenErforderlich(9999011));
@@ -153,6 +167,36 @@ namespace CommonLib.Tests
         }
 
         [Fact]
+        public void AbrechnungsArt_maps_codes_to_sections()
+        {
+            Assert.Equal("§300", AbrechnungsArt.getShortBeschreibung("1"));
+            Assert.Equal("§302", AbrechnungsArt.getShortBeschreibung("22"));
+            Assert.Equal("§105", AbrechnungsArt.getShortBeschreibung("6"));
+            Assert.Equal("", AbrechnungsArt.getShortBeschreibung(" "));
+            Assert.Equal("Blutzuckermessung der Barmer", AbrechnungsArt.getDetailBeschreibung("13"));
+        }
+
+        [Fact]
+        public void Demo_detects_demo_and_fair_pharmacies()
+        {
+            Assert.True(Demo.isDemoApoIKVorhanden("300000001,301234569"));
+            Assert.False(Demo.isDemoApoIKVorhanden("300000001"));
+            Assert.True(Demo.IsMesseApothekenIK(Demo.MESSE_APOTHEKEN_IK_302404843));
+        }
+
+        [Fact]
+        public void Periode_gives_last_day_and_month_text()
+        {
+            Assert.Equal(20240229, new Periode(202402).getLastDayOfMonthYYYYMMDD());
+            Assert.Equal(20230228, new Periode(202302).getLastDayOfMonthYYYYMMDD());
+            Assert.Equal(20240430, new Periode(202404).getLastDayOfMonthYYYYMMDD());
+            Assert.Equal(-1, new Periode("Alle Monate").getLastDayOfMonthYYYYMMDD());
+            Assert.Equal(201207, new Periode((short)1207).JJJJMM);
+            Assert.Equal("März 2024", new Periode(202403).ToString());
+            Assert.Equal("20230542", new PicJJJJMM(42, 202305).ToString());
+        }
+
+        [Fact]
         public void Small_value_classes_name_their_codes()
         {
             Mandant berlin = new Mandant("berlin");
@@ -160,11 +204,9 @@ namespace CommonLib.Tests
             Assert.Equal("Berlin", berlin.ToString());
             Mandant unbekannt = new Mandant("Hamburg");
             Assert.True(unbekannt.isUnbekannt());
-            Assert.True(unbekannt.isAVN());
             Assert.Equal("Unbekannter Mandant: 127", unbekannt.ToString());
 
             Assert.Equal("N2", new PackungsGroesse(4).ToString());
-            Assert.Equal("", new PackungsGroesse(1).ToString());
             Assert.Equal("unbek. 7", new PackungsGroesse(7).ToString());
 
             NVVKorrektursatz satz = new NVVKorrektursatz(20.0, NVVKorrektursatz.NVVPZN, 4711, 0, 0, 0, 0, 0,

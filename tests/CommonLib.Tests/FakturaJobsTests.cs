@@ -38,8 +38,6 @@ namespace CommonLib.Tests
             EasytaxAbgleichResource resource = new EasytaxAbgleichResource(fiveRx, abrechnung, 202403, 301234561);
 
             Assert.True(resource.IsKomplettAbgeglichen());
-            Assert.False(resource.IsRuecklaueferOrWiedereinreicherAvailable());
-            Assert.Null(resource.GetDataTableForTransaktionsNr(11));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using De.BradeFen.CommonLib.Objects.App;
 using De.BradeFen.CommonLib.Objects.Belegerfassung;
 using De.BradeFen.CommonLib.Objects.Herstellerrabatte;
 using De.BradeFen.CommonLib.Objects.Herstellerrabatte.DTOs;
@@ -64,16 +65,16 @@ namespace CommonLib.Tests
             Assert.Equal("AOK", Assert.Single(resource.GetKostentraegerDataTable2For(4, 0, 5, true).Rows.Cast<DataRow>())["Name"]);
         }
 
-        /// <summary>ToolsJobsTests checks ImportKassenDaten's sums; here the grid takes the month from the first mandant.</summary>
         [Fact]
         public void Import_quota_grid_per_type_and_pharmacy()
         {
-            ImportAnalyseResult result = new ImportAnalyseResult();
-            result.ListOfMandanten.Add(new De.BradeFen.CommonLib.Objects.ImportAnalyse.Mandant { apothekenIK = 301234561, jjmm = 2403 });
-            result.ListOfImportKassenDaten.Add(new ImportKassenDaten
+            ImportKassenDaten kasse = new ImportKassenDaten
             {
                 typ = "R", apoIK = 301234561, theoretischerUmsatz = 10000, wertOriginale = 5000, importUmsatz = 4700, guthabenAlt = 500, guthabenNeu = 0
-            });
+            };
+            ImportAnalyseResult result = new ImportAnalyseResult();
+            result.ListOfMandanten.Add(new De.BradeFen.CommonLib.Objects.ImportAnalyse.Mandant { apothekenIK = 301234561, jjmm = 2403 });
+            result.ListOfImportKassenDaten.Add(kasse);
 
             ImportResource resource = new ImportResource(result);
 
@@ -82,6 +83,11 @@ namespace CommonLib.Tests
             Assert.Equal(300.0, row["ErzielteEinsparung"]);
             Assert.Equal(500.0, row["EffektiveKuerzung"]);
             Assert.Null(resource.getKassenDataTableFor(new TypApoIK("F", 301234561)));
+
+            // only the last month of a quarter cuts; 2 % of 50.25 (as double a little less than 1.005) rounds commercially
+            Assert.Equal(0.0, kasse.getEffektiveKuerzung(202404));
+            kasse.theoretischerUmsatz = 50.25;
+            Assert.Equal(1.01, kasse.getZuErzielendeEinsparung());
         }
 
         [Fact]
@@ -107,6 +113,26 @@ namespace CommonLib.Tests
             });
             Assert.Equal(BelegerfassungCommons.Belegart.BA_PoC_Antigentest, BelegerfassungCommons.GetBelegartFor("PoC-Antigen-Tests"));
             Assert.Throws<KeyNotFoundException>(() => BelegerfassungCommons.GetBelegartFor("poc-antigen-tests"));
+        }
+
+        [Fact]
+        public void App_device_grid_reads_the_stored_dates()
+        {
+            AppTokenDevicePlain geloescht = new AppTokenDevicePlain("t1", 301234561, "Apo", "D1", "Handy", true, "PC1", "anna", "15.03.2024 10:00:00", "16.03.2024 08:30:00");
+            AppTokenDevicePlain aktiv = new AppTokenDevicePlain("t2", 301234561, "Apo", "D1", "Handy", false, "PC1", "anna", "17.03.2024 09:00:00", "17.03.2024 09:00:00");
+            DeviceDataSource quelle = new DeviceDataSource(new List<AppTokenDevicePlain> { geloescht, aktiv });
+
+            Device d1 = Assert.Single(quelle.getListOfDevices(false));
+            DataTable dt = quelle.GetDataTableForDevice(d1, true);
+            Assert.Equal("Gelöscht", dt.Rows[0]["Status"]);
+            Assert.Equal("Aktiviert", dt.Rows[1]["Status"]);
+            Assert.Equal(new DateTime(2024, 3, 16, 8, 30, 0), dt.Rows[0]["LastChangeDate"]);
+
+            // renaming stamps lastChangeDate, which the grid has to read back
+            DateTime vorher = DateTime.Now.AddSeconds(-1);
+            quelle.RenameDeviceId(new RenameDeviceId("D1", "Tablet"), "Handy");
+            DateTime geaendert = (DateTime)quelle.GetDataTableForDevice(new Device("D1", "Tablet"), true).Rows[1]["LastChangeDate"];
+            Assert.InRange(geaendert, vorher, DateTime.Now);
         }
 
         [Fact]

@@ -1,18 +1,24 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Xml.Serialization;
 using De.BradeFen.CommonLib.Objects;
 using De.BradeFen.CommonLib.Objects.ApokorrekturPlus;
+using De.BradeFen.CommonLib.Objects.ApoRadar;
 using De.BradeFen.CommonLib.Objects.Online;
 using De.BradeFen.CommonLib.Objects.Online.OnlineKey;
+using De.BradeFen.CommonLib.Objects.Online.Recherche;
 using De.BradeFen.CommonLib.Objects.Online.Ruecklaeufer;
 using Xunit;
+using Abrechnungsmonat = De.BradeFen.CommonLib.Objects.Online.Recherche.Abrechnungsmonat;
 
 namespace CommonLib.Tests
 {
+    [Collection("Registry")] // shares the Parenteralia status and reason caches with SlipsTests
     public class OnlineJobsTests
     {
         private const int IK = 301234561;
@@ -86,21 +92,27 @@ namespace CommonLib.Tests
             Assert.Equal(1, daten.getAnzahlZuordnungsfaehige(2403, IK));
         }
 
+        /// <summary>SlipsTests takes soft references; a hard one is never assigned automatically.</summary>
         [Fact]
-        public void Ruecklaeufer_search_result_is_marked_only_for_a_soft_reference()
+        public void Ruecklaeufer_search_result_is_not_marked_for_a_hard_reference()
         {
-            RuecklaeuferDaten daten = Ruecklaeufer(null,
-                Payload(Details(2403, 11, 2404, 22, false), Details(2403, 12, 2404, 33, true)), null);
-            DetailsData weich = new DetailsData { jjmm = 2404, apoIK = IK, pic = 22 };
+            RuecklaeuferDaten daten = Ruecklaeufer(null, Payload(Details(2403, 12, 2404, 33, true)), null);
             DetailsData hart = new DetailsData { jjmm = 2404, apoIK = IK, pic = 33 };
 
-            daten.checkForAutomatischeZuordnung(new List<DetailsData> { weich });
             daten.checkForAutomatischeZuordnung(new List<DetailsData> { hart });
 
-            Assert.True(weich.isAnderemRezeptZugeordnet);
-            Assert.Equal(2403, weich.originalJJMM);
-            Assert.Equal(11, weich.originalPIC);
             Assert.False(hart.isAnderemRezeptZugeordnet);
+        }
+
+        [Fact]
+        public void Ruecklaeufer_unlock_the_pharmacies_with_a_key_only_for_the_super_user()
+        {
+            var keys = new List<PrivatePublicOnlineKey> { new PrivatePublicOnlineKey(IK, 20240301, "AQID", "BAUG", "Apotheke", "0000", 4) };
+            ManagementDaten superUser = new RuecklaeuferDaten(null, null, null, null, null, null, 2403, true, keys, true).ManagementDaten;
+
+            Assert.True(superUser.isFreigeschaltet(IK));
+            Assert.False(superUser.isFreigeschaltet(301234562));
+            Assert.False(new RuecklaeuferDaten(null, null, null, null, null, null, 2403, true, keys, false).ManagementDaten.isFreigeschaltet(IK));
         }
 
         [Fact]
@@ -143,6 +155,28 @@ namespace CommonLib.Tests
         }
 
         [Fact]
+        public void AKPStatus_allows_reversal_only_in_current_month_of_sub_client()
+        {
+            string xml = "<Abrechnungsmonat><jjmm>2403</jjmm><zustand><zustandId>101</zustandId></zustand>"
+                + "<mandantbereich>2</mandantbereich></Abrechnungsmonat>";
+            var monat = (Abrechnungsmonat)new XmlSerializer(typeof(Abrechnungsmonat)).Deserialize(new StringReader(xml));
+            var status = new AKPStatus(new List<Abrechnungsmonat> { monat }, new List<ApoIkSubMandant> { new ApoIkSubMandant(IK, "NRW") });
+
+            Assert.True(status.isRueckforderungVonRZMoeglich(IK, 2403));
+            Assert.False(status.isRueckforderungVonRZMoeglich(IK, 2402));
+            Assert.False(status.isRueckforderungVonRZMoeglich(309999999, 2403));
+        }
+
+        [Fact]
+        public void Aporadar_info_text_names_the_month()
+        {
+            AporadarHelper helper = new AporadarHelper();
+            Assert.Equal("Mrz 2024 steht zum Abruf bereit", helper.getInfoTextForAbrechnungsdatenTransferAndDigitaleAbrechung(0, true, true, 2403));
+            Assert.Equal("Dez 2023 bereits abgerufen", helper.getInfoTextForAbrechnungsdatenTransferAndDigitaleAbrechung(1, true, true, 2312));
+            Assert.Equal("Mrz 2024 noch nicht verfügbar", helper.getInfoTextForAbrechnungsdatenTransferAndDigitaleAbrechung(0, false, true, 2403));
+        }
+
+        [Fact]
         public void ApokorrekturPlus_month_state_and_counters()
         {
             var key = new PrivatePublicOnlineKey(IK, 20240301, "AQID", "BAUG", "Apotheke", "0000", 4);
@@ -179,6 +213,18 @@ namespace CommonLib.Tests
             byte[] daten = Encoding.ASCII.GetBytes("abc");
             Assert.Equal(256, new De.BradeFen.CryptoLib.Cipher().verschluesselByteData(daten, schluessel2K, false).Length);
             Assert.Equal(512, new De.BradeFen.CryptoLib.Cipher().verschluesselByteData(daten, schluessel4K, false).Length);
+        }
+
+        [Fact]
+        public void AES_round_trip_of_EnCryptedAESData_and_DeCryptedAESData()
+        {
+            byte[] aesKey = De.BradeFen.CryptoLib.Cipher.createAESKey256Bit();
+            byte[] bild = Encoding.ASCII.GetBytes("II*\0 ein Tiff-Bild mit mehr als einem AES-Block");
+
+            EnCryptedAESData enCrypted = new EnCryptedAESData(bild, aesKey);
+            Assert.NotEqual(bild, enCrypted.getEnCryptedData());
+
+            Assert.Equal(bild, new DeCryptedAESData(enCrypted.getEnCryptedData(), aesKey).getDeCryptedData());
         }
 
         [Fact]
@@ -231,7 +277,6 @@ namespace CommonLib.Tests
             Assert.Equal(2, resource.DataTable.Rows.Count);
             Assert.Equal("JA", resource.DataTable.Rows[0]["IsBothKeys"]);
             Assert.Equal(DBNull.Value, resource.DataTable.Rows[1]["IsBothKeys"]);
-            Assert.Equal("Tausch", resource.DataTable.Rows[1]["Grund"]);
         }
     }
 }

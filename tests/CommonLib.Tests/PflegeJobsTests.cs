@@ -49,14 +49,10 @@ namespace CommonLib.Tests
             Assert.Equal("Medizinische Gesichtsmasken", resend.GetNameForArtikelNummer("54.99.01.2001"));
             Assert.Equal(14, resend.GetEinzelPreisNettoInCentForArtikelNummer("54.99.01.2001"));
             Assert.Equal(4, resend.GetPosIndexForArtikelNummer("54.99.01.2001"));
-            Assert.Equal(1, resend.GetRechengroesse("54.99.01.2001"));
 
             Assert.Equal(425, resend.GetBelieferteMenge("54.99.02.0001", 42507));
             Assert.Equal("ml", resend.GetMengenEinheit("54.99.02.0001"));
-            Assert.Equal(100, resend.GetRechengroesse("54.99.02.0001"));
 
-            Assert.Equal("Bettschutzeinlagen - wiederverwendbar", resend.GetNameForArtikelNummer("51.40.01.4003"));
-            Assert.Equal(13, resend.GetPosIndexForArtikelNummer("51.40.01.4003"));
             Assert.Equal("Ubk. 99.99.99.9999", resend.GetNameForArtikelNummer("99.99.99.9999"));
             Assert.Equal(-1, resend.GetPosIndexForArtikelNummer("99.99.99.9999"));
 

@@ -4,6 +4,8 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using De.BradeFen.CommonLib;
+using De.BradeFen.CommonLib.Objects;
+using De.BradeFen.CommonLib.Objects.Online.AnlageDerBerichtigungen;
 using De.BradeFen.CommonLib.Objects.Online.Retax;
 using De.BradeFen.CommonLib.Objects.Online.SammelRetaxation;
 using De.BradeFen.CommonLib.Objects.Online.SammelRetaxation.DTOs;
@@ -15,6 +17,23 @@ namespace CommonLib.Tests
     [Collection("DBWork")] // these tests switch DBWork's server, a process-wide setting
     public class RetaxJobsTests
     {
+        [Fact]
+        public void Berichtigungen_grid_is_built_from_base64_zipped_payload()
+        {
+            string xml = "<AnlageDerBerichtigungenData><kassenIK>101575519</kassenIK><apoIK>301234561</apoIK>"
+                + "<abrechJJMM>2403</abrechJJMM><jjmm>2403</jjmm><ta1>0</ta1><gutschrift>12.5</gutschrift>"
+                + "<belastung>0</belastung></AnlageDerBerichtigungenData>";
+            string payload = Convert.ToBase64String(De.BradeFen.CryptoLib.Tools.ZIP(Encoding.Default.GetBytes(xml)));
+
+            var daten = new BerichtigungsDaten(payload, true, new List<PrivatePublicOnlineKey>(), null);
+
+            DataRow row = Assert.Single(daten.getDataTableAlleApotheken().Rows.Cast<DataRow>());
+            Assert.Equal(301234561, row["ApoIK"]);
+            Assert.Equal(12.5, row["VerrechneterBetrag"]);
+            Assert.Equal(DBNull.Value, row["Belastung"]);
+            Assert.Equal(DBNull.Value, row["TA1"]);
+        }
+
         [Fact]
         public void Retax_objection_keeps_subject_and_letter_and_reads_the_test_centre()
         {

@@ -122,7 +122,7 @@ namespace CommonLib.Tests
                     using (RegistryKey vorher = software.OpenSubKey("AVN/DORDADEX"), sicherung = software.CreateSubKey("SlipsTestsSicherung")) copyKey(vorher, sicherung);
                     software.DeleteSubKeyTree("AVN/DORDADEX");
                 }
-            string konfigEtiketten = Konfiguration.druckerNameEtiketten;
+            string konfigEtiketten = Konfiguration.druckerNameEtiketten, etiketten0 = ApoCDRegistry.druckerNameEtiketten;
             try
             {
                 Konfiguration.druckerNameEtiketten = "Zebra GK420d";
@@ -135,6 +135,7 @@ namespace CommonLib.Tests
             finally
             {
                 Konfiguration.druckerNameEtiketten = konfigEtiketten;
+                ApoCDRegistry.druckerNameEtiketten = etiketten0;
                 using (RegistryKey software = Registry.CurrentUser.OpenSubKey("Software", true))
                 {
                     software.DeleteSubKeyTree("AVN/DORDADEX", false);

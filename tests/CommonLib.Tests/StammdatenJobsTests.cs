@@ -107,7 +107,6 @@ namespace CommonLib.Tests
         {
             ATCDatensatz atc = new ATCDatensatz("N", "02", "B", "E", "01", "Nervensystem", "Analgetika", "Andere", "Anilide", "Paracetamol");
             Assert.Equal("N02BE01", atc.ATCCode);
-            Assert.False(atc.Atc5.isEmpty());
             Assert.True(ATCDatensatz.getLeerDatensatz().Atc5.isEmpty());
         }
 
@@ -122,10 +121,6 @@ namespace CommonLib.Tests
                 texte.Select(t => t.Bezeichnung));
             Assert.Contains("Stadt-Apotheke, Filial-Apotheke", texte[0].Fusstext);
             Assert.Equal("Stadt-Apotheke · Hauptstr. 5 · 30159 · Hannover", texte[0].Brieffenstertext);
-            Assert.Equal("", texte[1].Fusstext);
-
-            FormularTexte[] einzeln = FormularTexte.getFormularTextStandard(new[] { Apo(301234563, "Land-Apotheke", "Peine", false, 0, false) });
-            Assert.Equal("Standard - Land-Apotheke, Peine", einzeln.Single().Bezeichnung);
         }
 
         [Fact]

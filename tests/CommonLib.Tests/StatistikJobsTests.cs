@@ -69,6 +69,25 @@ namespace CommonLib.Tests
         }
 
         [Fact]
+        public void Blutzucker_line_turns_point_into_comma_and_back()
+        {
+            CultureInfo kultur = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                BlutzuckerTeststreifenDatensatz satz = new BlutzuckerTeststreifenDatensatz(
+                    "202403;123;1;5;301234561;1234567;2;12.50;A123456789;104212505;104212505;ST1;20240301;V");
+                Assert.Equal(2403, satz.JJMM);
+                Assert.Equal(12.5, satz.Taxe);
+                Assert.Contains("2, 12.5, 'A123456789', ", satz.getSQLInsertStatement("#T"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = kultur;
+            }
+        }
+
+        [Fact]
         public void Umsatzentwicklung_formats_counts_amounts_and_percentages()
         {
             Assert.Equal("{0:#,0}", ApoUmsatzEntwicklungClientData.getCustomFormatStringForFieldName("B_BU_Packungen_ABS"));
