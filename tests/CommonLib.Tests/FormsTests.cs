@@ -9,11 +9,17 @@ using Xunit;
 
 namespace CommonLib.Tests
 {
+    /// <summary>The dialogs run alone: no other test may show a form while they look for theirs.</summary>
+    [CollectionDefinition("Forms", DisableParallelization = true)]
+    public class FormsCollection { }
+
+    [Collection("Forms")]
     public class FormsTests
     {
         /// <summary>
-        /// Clicks the button with this text on the dialog as soon as it is shown; a dialog without
-        /// such a button is closed (DialogResult.Cancel) so that the test fails instead of waiting.
+        /// Clicks the button with this text on the dialog as soon as it is shown and hands the dialog
+        /// back; a dialog without such a button is closed and none is handed back, so that the test
+        /// fails instead of waiting.
         /// </summary>
         private static Form[] clickWhenShown(string buttonText)
         {
@@ -24,9 +30,10 @@ namespace CommonLib.Tests
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
                 if (dialog == null) return;
                 timer.Stop();
-                shown[0] = dialog;
                 Button button = findButton(dialog, buttonText);
-                if (button != null) button.PerformClick(); else dialog.Close();
+                if (button == null) { dialog.Close(); return; }
+                shown[0] = dialog;
+                button.PerformClick();
             };
             timer.Start();
             return shown;
@@ -54,10 +61,12 @@ namespace CommonLib.Tests
 
             Form[] info = clickWhenShown("Installation beginnen");
             InfoMessageBox.ShowBox(null, "Bitte apokompass beenden.", "Hinweis", "Installation beginnen");
+            Assert.NotNull(info[0]);
             Assert.Equal(DialogResult.OK, info[0].DialogResult);
 
             Form[] abbruch = clickWhenShown("Abbruch");
             CancelMessageBox.ShowBox(null, "Daten werden geladen ...", "Bitte warten", false);
+            Assert.NotNull(abbruch[0]);
             Assert.Equal(DialogResult.Cancel, abbruch[0].DialogResult);
         }
 

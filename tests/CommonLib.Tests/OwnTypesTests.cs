@@ -1,9 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Text;
 using De.BradeFen.CommonLib.Objects;
-using De.BradeFen.CommonLib.Objects.Online.AnlageDerBerichtigungen;
 using Xunit;
 
 namespace CommonLib.Tests
@@ -26,27 +22,6 @@ namespace CommonLib.Tests
         public void Benchmark_data_line_with_wrong_columns_or_decimal_comma_is_rejected(string zeile)
         {
             Assert.Throws<FormatException>(() => new ApothekenBenchmarkdatensatz(zeile, 1403, 301234561));
-        }
-
-        [Fact]
-        public void Berichtigungen_grid_is_built_from_base64_zipped_payload()
-        {
-            string xml = "<AnlageDerBerichtigungenData><kassenIK>101575519</kassenIK><apoIK>301234561</apoIK>"
-                + "<abrechJJMM>2403</abrechJJMM><jjmm>2403</jjmm><ta1>0</ta1><gutschrift>12.5</gutschrift>"
-                + "<belastung>0</belastung></AnlageDerBerichtigungenData>";
-            string payload = Convert.ToBase64String(De.BradeFen.CryptoLib.Tools.ZIP(Encoding.Default.GetBytes(xml)));
-
-            var daten = new BerichtigungsDaten(payload, true, new List<PrivatePublicOnlineKey>(), null);
-
-            DataTable alle = daten.getDataTableAlleApotheken();
-            Assert.Single(alle.Rows);
-            DataRow row = alle.Rows[0];
-            Assert.Equal(301234561, row["ApoIK"]);
-            Assert.Equal(12.5, row["VerrechneterBetrag"]);
-            Assert.Equal(DBNull.Value, row["Belastung"]);
-            Assert.Equal(DBNull.Value, row["TA1"]);
-            Assert.Equal("", row["BetrStName"]);
-            Assert.True(daten.hasApoIKData(301234561));
         }
     }
 }

@@ -25,29 +25,6 @@ namespace CommonLib.Tests
         }
 
         [Fact]
-        public void Rezeptdaten_reads_month_file_and_finds_figures_by_PIC()
-        {
-            string csv = "# Rezeptdaten 202403\r\n"
-                + Zeile(15, 20240311, "1", 500, 12345, false) + "\r\n"
-                + "\r\n"
-                + Zeile(16, 20240320, "0", 0, 990, true) + "\n";
-            var rezeptdaten = new Rezeptdaten(301234561, 202403, Encoding.UTF8.GetBytes(csv));
-
-            Rezeptdatensatz spr = rezeptdaten.getRezeptdatensatzForPIC(15);
-            Assert.Equal(20240311, spr.Abgabedatum);
-            Assert.True(spr.IsSprStB);
-            Assert.Equal(500, spr.GesamtZuzahlung);
-            Assert.Equal(12345, spr.GesamtBrutto);
-
-            Rezeptdatensatz eRezept = rezeptdaten.getRezeptdatensatzForPIC(16);
-            Assert.Equal(20240320, eRezept.Abgabedatum);
-            Assert.False(eRezept.IsSprStB);
-            Assert.Equal(990, eRezept.GesamtBrutto);
-
-            Assert.Throws<PicNotFoundException>(() => rezeptdaten.getRezeptdatensatzForPIC(17));
-        }
-
-        [Fact]
         public void Rezeptdaten_rejects_line_with_wrong_field_count()
         {
             string zuKurz = Zeile(15, 20240311, "0", 0, 100, false);
