@@ -178,7 +178,7 @@ namespace De.BradeFen.CommonLib.Objects
 
 		public static bool IsOnlineKeyForApothekenIK301234569Existing()
 		{
-			return IsApothekeOnline(301234569);
+			return IsApothekeOnline(Demo.DEMO_HAUS_INTERNES_APOIK_301234569);
 		}
 
 		/// <summary>
