@@ -4,7 +4,6 @@ using System.Data;
 using System.Reflection;
 using De.BradeFen.CommonLib.Objects;
 using De.BradeFen.CommonLib.Objects.Online;
-using De.BradeFen.DBCoreLib;
 using Xunit;
 
 namespace CommonLib.Tests
@@ -69,16 +68,10 @@ namespace CommonLib.Tests
         [Fact]
         public void Url_check_is_necessary_when_no_database_answers()
         {
-            string server = DBWork.getDBServerName();
-            DBWork.setDBServerName("kein-server.invalid");
-            try
+            OhneSqlServer.Ausfuehren(() =>
             {
                 Assert.True(CheckUrlSecurity.IsCheckNecessary());
-            }
-            finally
-            {
-                DBWork.setDBServerName(server);
-            }
+            });
         }
 
         [Fact]

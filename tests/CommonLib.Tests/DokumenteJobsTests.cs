@@ -8,7 +8,6 @@ using System.Data;
 using De.BradeFen.CommonLib.Objects;
 using De.BradeFen.CommonLib.Objects.Dauerverordnungen;
 using De.BradeFen.CommonLib.Objects.Dauerverordnungen.Entities;
-using De.BradeFen.DBCoreLib;
 using De.BradeFen.CommonLib.Objects.HimiAnlage2u4;
 using De.BradeFen.CommonLib.Objects.Online;
 using De.BradeFen.CommonLib.Objects.Online.PdfAbrechnung;
@@ -107,9 +106,7 @@ namespace CommonLib.Tests
         [Fact]
         public void Standing_prescription_list_offers_show_only_for_fetched_pdfs()
         {
-            string server = DBWork.getDBServerName();
-            DBWork.setDBServerName("kein-server.invalid");
-            try
+            OhneSqlServer.Ausfuehren(() =>
             {
                 DataTable dt = new DauerverordnungDataResource(new List<PDFDauerverordnung> {
                     new PDFDauerverordnung(301234561, 202403, PDF, true),
@@ -118,11 +115,7 @@ namespace CommonLib.Tests
                 Assert.Equal("", dt.Rows[1]["BtnAnzeigen"]);
                 Assert.Equal("Abruf erforderlich", dt.Rows[1]["Hinweis"]);
                 Assert.Equal("", dt.Rows[0]["ApoName"]);
-            }
-            finally
-            {
-                DBWork.setDBServerName(server);
-            }
+            });
         }
     }
 }

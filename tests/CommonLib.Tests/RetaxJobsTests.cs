@@ -9,7 +9,6 @@ using De.BradeFen.CommonLib.Objects.Online.AnlageDerBerichtigungen;
 using De.BradeFen.CommonLib.Objects.Online.Retax;
 using De.BradeFen.CommonLib.Objects.Online.SammelRetaxation;
 using De.BradeFen.CommonLib.Objects.Online.SammelRetaxation.DTOs;
-using De.BradeFen.DBCoreLib;
 using Xunit;
 
 namespace CommonLib.Tests
@@ -108,9 +107,7 @@ namespace CommonLib.Tests
         [Fact]
         public void Collective_retax_overview_keeps_only_the_newest_version_of_a_case()
         {
-            string server = DBWork.getDBServerName();
-            DBWork.setDBServerName("kein-server.invalid");
-            try
+            OhneSqlServer.Ausfuehren(() =>
             {
                 SammelRetaxResource resource = new SammelRetaxResource(new List<SammelRetax> {
                     new SammelRetax { id = 1, apoIK = 301234561, angelegtAm = new DateTime(2024, 1, 1), setOfRetaxBelege = new List<RetaxBeleg>(), setOfRetaxEinsprueche = new List<RetaxEinspruch>() },
@@ -118,11 +115,7 @@ namespace CommonLib.Tests
                 DataRow row = Assert.Single(resource.DataTableSammelRetaxeForAllApoIKs.Rows.Cast<DataRow>());
                 Assert.Equal(new DateTime(2024, 2, 1), row["AngelegtAm"]);
                 Assert.Equal(new List<int> { 301234561 }, resource.listOfApoIKsWithFehlendePPOKs);
-            }
-            finally
-            {
-                DBWork.setDBServerName(server);
-            }
+            });
         }
     }
 }
