@@ -8,7 +8,6 @@ using Xunit;
 
 namespace CommonLib.Tests
 {
-    [Collection("DBWork")] // the URL check switches DBWork's server, a process-wide setting
     public class AdminJobsTests
     {
         [Fact]

@@ -15,7 +15,6 @@ using Xunit;
 
 namespace CommonLib.Tests
 {
-    [Collection("Registry")] // the registry tests share one key and must not run side by side
     public class CoreJobsTests
     {
         [Fact]

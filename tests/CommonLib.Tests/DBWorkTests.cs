@@ -6,7 +6,6 @@ using Xunit;
 
 namespace CommonLib.Tests
 {
-    [Collection("DBWork")] // these tests switch DBWork's server, a process-wide setting
     public class DBWorkTests
     {
         private static void AssertConnection(string dataSource, string catalog, SqlConnection conn)

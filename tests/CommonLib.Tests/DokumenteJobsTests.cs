@@ -15,7 +15,6 @@ using Xunit;
 
 namespace CommonLib.Tests
 {
-    [Collection("DBWork")] // these tests switch DBWork's server, a process-wide setting
     public class DokumenteJobsTests
     {
         private static readonly byte[] PDF = Encoding.ASCII.GetBytes("%PDF-1.4\n1 0 obj << /Type /Catalog >> endobj\n%%EOF\n");

@@ -9,11 +9,6 @@ using Xunit;
 
 namespace CommonLib.Tests
 {
-    /// <summary>The dialogs run alone: no other test may show a form while they look for theirs.</summary>
-    [CollectionDefinition("Forms", DisableParallelization = true)]
-    public class FormsCollection { }
-
-    [Collection("Forms")]
     public class FormsTests
     {
         /// <summary>

@@ -18,7 +18,6 @@ using Abrechnungsmonat = De.BradeFen.CommonLib.Objects.Online.Recherche.Abrechnu
 
 namespace CommonLib.Tests
 {
-    [Collection("Registry")] // shares the Parenteralia status and reason caches with SlipsTests
     public class OnlineJobsTests
     {
         private const int IK = 301234561;

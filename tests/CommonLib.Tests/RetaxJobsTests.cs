@@ -13,7 +13,6 @@ using Xunit;
 
 namespace CommonLib.Tests
 {
-    [Collection("DBWork")] // these tests switch DBWork's server, a process-wide setting
     public class RetaxJobsTests
     {
         [Fact]

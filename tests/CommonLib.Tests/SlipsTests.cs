@@ -16,7 +16,6 @@ namespace CommonLib.Tests
     /// <summary>
     /// Issue 17: the slips on the jobs' paths, each through the job that showed the wrong result.
     /// </summary>
-    [Collection("Registry")] // the registry tests share one key and must not run side by side
     public class SlipsTests
     {
         private static string zippedXml(params string[] lines) =>
