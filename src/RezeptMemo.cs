@@ -46,8 +46,6 @@ namespace De.BradeFen.CommonLib.Objects
 			return CATALOGNAME + ".." + TABLENAME;
 		}
 
-        private int id = -1;
-
         public RezeptMemo(TiffImage tiffimage, byte[] rtfData, string headerLine, DateTime dateFrom, int kategorieNr, int statusNr, int id)
 		{
 			this.tiffimage = tiffimage;
@@ -368,7 +366,7 @@ namespace De.BradeFen.CommonLib.Objects
 
         public void delete()
         {
-            if (id == -1)
+            if (RezeptMemoId == -1)
             {
                 return;
             }

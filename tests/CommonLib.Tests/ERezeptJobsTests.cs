@@ -75,6 +75,11 @@ namespace CommonLib.Tests
             Assert.Equal(new DateTime(1980, 5, 17), zurueck.geburtsdatum);
             Assert.Equal(2403, zurueck.jjmm);
             Assert.Equal("F01", Assert.Single(zurueck.listOfMeldungen).fehlercode);
+
+            EPositionsdaten position = (EPositionsdaten)new XmlSerializer(typeof(EPositionsdaten)).Deserialize(new StringReader(
+                "<EPositionsdaten><abgabedatum>2024-03-05</abgabedatum><mehrkosten>120</mehrkosten><kostenVersicherter>500</kostenVersicherter></EPositionsdaten>"));
+            Assert.Equal(120, position.mehrkosten);
+            Assert.Equal(500, position.kostenVersicherter);
         }
 
         [Fact]

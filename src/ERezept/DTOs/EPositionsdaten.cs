@@ -259,8 +259,6 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs {
                 sqlCommandRezept.Parameters["@Sonderkennzeichen"].Value = this.isSonderkennzeichen;
                 sqlCommandRezept.Parameters["@SprStBedarf"].Value = this.isSprStBedarf;
                 sqlCommandRezept.Parameters["@ZusatzdatenVorhanden"].Value = this.isZusatzdatenVorhanden;
-                // mehrkosten and kostenVersicherter are private. They are set nowhere in this
-                // file, so they keep their default of 0 unless they are assigned inside the class.
                 sqlCommandRezept.Parameters["@Mehrkosten"].Value = this.mehrkosten;
                 sqlCommandRezept.Parameters["@KostenVersicherter"].Value = this.kostenVersicherter;
 
@@ -279,13 +277,10 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs {
             }
         }
 
-        /// <summary>
-        /// Private, so XmlSerializer neither writes nor reads it.
-        /// </summary>
-        private long mehrkosten { get; set; }  //Diese Props nicht löschen! Das sind derzeit die tatsächlich im RohdatenExport verwendeten Props.
+        public long mehrkosten { get; set; }  //Diese Props nicht löschen! Das sind derzeit die tatsächlich im RohdatenExport verwendeten Props.
 
 
-        private long kostenVersicherter { get; set; }
+        public long kostenVersicherter { get; set; }
 
         /// <summary>
         /// Makes sure the year database EREZEPT plus jjjj exists, then runs the bundled table

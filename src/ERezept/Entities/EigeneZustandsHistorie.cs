@@ -72,9 +72,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.Entities
                 cmd = conn.CreateCommand();
                 conn.Open();
                 cmd.CommandText = "DELETE FROM EigeneZustandsHistorie WHERE ERezeptId = @eRezeptId";
-                // Without a length the VarChar size comes from the value itself, unlike the length
-                // of 22 used by the other statements.
-                cmd.Parameters.Add("@eRezeptId", SqlDbType.VarChar);
+                cmd.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
                 cmd.Parameters["@eRezeptId"].Value = eRezeptId;
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
