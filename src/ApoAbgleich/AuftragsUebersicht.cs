@@ -32,9 +32,9 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
             {
                 foreach (DataTable dt in listOfDataTables)
                 {
-                    // Matching by suffix means IK 123 would also match the table named
-                    // "AuftragsUebersicht4123". The first table in list order wins.
-                    if (dt.TableName.EndsWith(apoIK.ToString()))
+                    // Matching by the full table name, so each IK finds only its own table.
+                    // The first table in list order wins.
+                    if (dt.TableName == "AuftragsUebersicht" + apoIK.ToString())
                         return dt;
                 }
             }
@@ -275,7 +275,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
             // The counter is incremented even when the row was hidden above, so counts can exceed
             // the visible rows.
-            if (auftrag.isBereitZurPruefung() || auftrag.isTeilweiseGeprueft() || auftrag.isMuster16IdsAktualisiert())
+            if (listOfDataTables.Contains(dt) && (auftrag.isBereitZurPruefung() || auftrag.isTeilweiseGeprueft() || auftrag.isMuster16IdsAktualisiert()))
                 apoCounter.addApothekenIK(auftrag.ApoIK);
         }
 
