@@ -119,9 +119,13 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
             StreamReader sr = new StreamReader(this.listOfFilenames[this.currentPosition]);
             // The GDI+ Bitmap created from a stream expects that stream to stay open while the
-            // bitmap is used. The stream is closed right after, so a later use of the image can
-            // fail.
-            Bitmap bmp = new Bitmap(sr.BaseStream);
+            // bitmap is used. A copy independent of the stream is made first, so the stream can
+            // be closed right after.
+            Bitmap bmp;
+            using (Bitmap tmp = new Bitmap(sr.BaseStream))
+            {
+                bmp = new Bitmap(tmp);
+            }
             sr.Close();
             sr.Dispose();
 
