@@ -260,6 +260,9 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
             // call, including one from another thread, overwrites it.
             lastRedPixelCounter = cntRedPixel;
 
+            result.UnlockBits(resultData);
+            result.Dispose();
+
             if (cntRedPixel < schwellwert)
             {
                 return true;
@@ -898,6 +901,8 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
                 else
                     cntWhitePixel++;
             }
+            result.UnlockBits(resultData);
+            result.Dispose();
             return cntBlackPixel;
         }
 
@@ -933,6 +938,8 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
                 else
                     cntOtherPixel++;
             }
+            result.UnlockBits(resultData);
+            result.Dispose();
             return cntBluePixel;
         }
 
@@ -975,6 +982,8 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
                 if (red < 150 && blue > 130 && green < 150)
                     cntBluePixel++;
             }
+            result.UnlockBits(resultData);
+            result.Dispose();
             return new PixelInfo(cntRedPixel, cntGreenPixel, cntBluePixel);
         }
 
