@@ -450,7 +450,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
         }
 
         /// <summary>
-        /// Overwrites only the insurance number. Unlike insert, a null versNr is not replaced by an
+        /// Overwrites only the insurance number. As in insert, a null versNr is replaced by an
         /// empty string here.
         /// </summary>
         public static void Update(long imageId, string versNr)
@@ -471,7 +471,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
                 cmd.Parameters["@imageId"].Value = imageId;
                 // The parameter is declared with 12 characters, the same size as in insert.
-                cmd.Parameters["@versichertenNr"].Value = versNr;
+                cmd.Parameters["@versichertenNr"].Value = versNr != null ? versNr : "";
 
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
