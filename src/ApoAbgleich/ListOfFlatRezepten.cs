@@ -194,9 +194,8 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
         }
         private bool replace(FlatRezept oldFlatRezept, FlatRezept newFlatRezept, bool isAddingIfNotThere)
         {
-            // With an empty list this returns false even when isAddingIfNotThere is set, so
-            // replaceOrAdd never adds to an empty list.
-            if (listOfFlatRezepten.Count == 0)
+            // With an empty list this returns false; replaceOrAdd still adds the new entry.
+            if (listOfFlatRezepten.Count == 0 && !isAddingIfNotThere)
             {
                 return false;
             }
@@ -221,6 +220,10 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
             else if (isAddingIfNotThere)
             {
                 listOfFlatRezepten.Add(newFlatRezept);
+                if (position == -1)
+                {
+                    position = 0;
+                }
             }
             return isFound;
         }
