@@ -993,10 +993,10 @@ namespace De.BradeFen.CommonLib.Objects
             "       , 200000+M.Zeitraum                                 AS Periode" + NL +
             "       , MB.MonatShortName + ' ' + Convert(varchar, FLOOR(M.Zeitraum / 100) + 2000)  AS PeriodeText" + NL +
             getSqlSpaltenSelectStatement(true) +
-            "       , sum(CASE WHEN (IsNull(M.Rezeptanzahl, 0) = 0 OR" + NL +
+            "       , avg(CASE WHEN (IsNull(M.Rezeptanzahl, 0) = 0 OR" + NL +
             "         IsNull(M.GesamtBrutto, 0) = 0) THEN NULL ELSE Round(CONVERT(real, M.GesamtBrutto) / CONVERT(real, M.Rezeptanzahl), 2) END)" + NL +
             "         AS Rezeptwert_Q" + NL +
-            "       , sum(CASE WHEN (IsNull(M.Packungen, 0) = 0 OR" + NL +
+            "       , avg(CASE WHEN (IsNull(M.Packungen, 0) = 0 OR" + NL +
             "         IsNull(M.RohgewinnNetto, 0) = 0) THEN NULL ELSE Round(CONVERT(real, M.RohgewinnNetto) / CONVERT(real, M.Packungen), 2) END)" + NL +
             "         AS ApoRohgewinnProPackung_Q" + NL +
             "  FROM" + NL +
@@ -1093,7 +1093,7 @@ namespace De.BradeFen.CommonLib.Objects
     private string getSqlSpaltenSelectStatement(bool isMonat)
     {
       // The month query computes the two _Q averages itself; for quarters and years they are read
-      // as stored and summed.
+      // as stored and averaged.
       return
         "       , sum(Rezeptanzahl)                       AS Rezeptanzahl" + NL +
         "       , sum(GesamtBrutto)                       AS GesamtBrutto" + NL +
@@ -1101,8 +1101,8 @@ namespace De.BradeFen.CommonLib.Objects
         "       , sum(Packungen)                          AS Packungen" + NL +
         "       , sum(RohgewinnNetto)                     AS RohgewinnNetto" + NL +
         "       , sum(Verordnungen)                       AS Verordnungen" + NL +
-        (!isMonat ? "       , sum(Rezeptwert_Q)                       AS Rezeptwert_Q" + NL +
-        "       , sum(ApoRohgewinnProPackung_Q)            AS ApoRohgewinnProPackung_Q" : "") + NL;
+        (!isMonat ? "       , avg(Rezeptwert_Q)                       AS Rezeptwert_Q" + NL +
+        "       , avg(ApoRohgewinnProPackung_Q)            AS ApoRohgewinnProPackung_Q" : "") + NL;
     }
     #endregion
 
