@@ -1963,10 +1963,11 @@ namespace De.BradeFen.CommonLib.Objects
                 command.Prepare();
                 return (Convert.ToInt32(command.ExecuteScalar()) > 0);
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 //Fehlerbehandlung 
-                return false;
+                Log.getInstance().error("Apotheke", "Fehler beim Ermitteln der Rezeptdaten für ApoIK: " + this.ApoIK, e);
+                throw;
             }
             finally
             {
@@ -1984,7 +1985,7 @@ namespace De.BradeFen.CommonLib.Objects
         {
             // Each record without prescription data is deleted through delete(), which can also
             // remove group data once the last month of an IK is gone. A record whose check fails
-            // counts as having none.
+            // stops the consolidation.
             Apotheke[] allApoData = getDistincteApotheken();
 
             foreach (Apotheke apoData in allApoData)
