@@ -118,13 +118,13 @@ namespace De.BradeFen.CommonLib.Objects
                 lineCounter++;
                 if (lineCounter == 1)   // Metazeile  -->#2007203#22307
                 {
-                    // Every row whose Identifier matches 'Region __' is caught by the first OR,
-                    // whatever its period. Only the Land, Stadt, own-region and own-Bundesland
-                    // rows are limited to the period range. The region code and Bundesland name
+                    // The 'Region __' rows and the Land, Stadt, own-region and own-Bundesland
+                    // rows are all limited to the period range. The region code and Bundesland name
                     // pass through alsSqlText, so a quote in them cannot end the literal.
-                    this.sqlWhereBedigungBetween = " WHERE  Identifier LIKE 'Region __' OR "
+                    this.sqlWhereBedigungBetween = " WHERE  "
                                                  + "(Zeitraum BETWEEN " + getZeitraumBereich(zeile) + "     AND " +
-                                                  "(   Identifier LIKE 'Land%' "
+                                                  "(   Identifier LIKE 'Region __' "
+                                                + "           OR Identifier LIKE 'Land%' "
                                                 + "           OR Identifier LIKE 'Stadt%' "
                                                 + "          OR Identifier = 'Region " + alsSqlText(apotheke.getRegionCode()) + "' "
                                                 + "         OR Identifier = '" + alsSqlText(apotheke.BundeslandName) + "' "
