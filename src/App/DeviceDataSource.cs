@@ -231,8 +231,7 @@ namespace De.BradeFen.CommonLib.Objects.App
         }
 
         /// <summary>
-        /// Checks only the first device whose name matches. Later devices with the same name are
-        /// never looked at.
+        /// Checks every device whose name matches until one has the pharmacy registered.
         /// </summary>
         public bool isApoIKWithDeviceNameRegistriert(int apoIK, string deviceName)
         {
@@ -240,9 +239,9 @@ namespace De.BradeFen.CommonLib.Objects.App
 
             foreach (Device device in allOfDevices)
             {
-                if(device.DeviceName.Equals(deviceName))
+                if(device.DeviceName.Equals(deviceName) && hasDeviceApoIKRegistriert(device, apoIK))
                 {
-                    return hasDeviceApoIKRegistriert(device, apoIK);
+                    return true;
                 }
             }
             return false;
