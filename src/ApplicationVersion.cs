@@ -161,7 +161,7 @@ namespace De.BradeFen.CommonLib.Objects
 				command = conn.CreateCommand();
 				conn.Open();
 
-				command.CommandText = "SELECT RechnerName FROM ApplicationVersion WHERE VersionNr = (SELECT max(VersionNr) FROM ApplicationVersion)";
+				command.CommandText = "SELECT RechnerName FROM ApplicationVersion WHERE Convert(INT, REPLACE(IsNull(VersionNr, 0), '.', '')) = (SELECT Max(Convert(INT, REPLACE(IsNull(VersionNr, 0), '.', ''))) FROM ApplicationVersion)";
 				command.Prepare();
 				reader = command.ExecuteReader();
 
