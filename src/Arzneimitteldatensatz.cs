@@ -1004,9 +1004,8 @@ namespace De.BradeFen.CommonLib.Objects
 
 
         /// <summary>
-        /// Compares every field, including the period and the load stamp. Only this object's text
-        /// is lower-cased, while the other side is compared as it stands, so text fields with
-        /// capital letters on the other side count as unequal. A null text field, or a null
+        /// Compares every field, including the period and the load stamp. Text fields are
+        /// compared without regard to case. A null text field, or a null
         /// argument, throws.
         /// </summary>
         public bool isEqualFull(Arzneimitteldatensatz arzneimitteldatensatz)
@@ -1014,12 +1013,12 @@ namespace De.BradeFen.CommonLib.Objects
             if (this.pzn != arzneimitteldatensatz.pzn ||
                 this.gueltig != arzneimitteldatensatz.gueltig ||
                 this.unGueltig != arzneimitteldatensatz.unGueltig ||
-                !this.kurzname.ToLower().Equals(arzneimitteldatensatz.kurzname) ||
-                !this.menge.ToLower().Equals(arzneimitteldatensatz.menge) ||
-                !this.einheit.ToLower().Equals(arzneimitteldatensatz.einheit) ||
-                !this.form.ToLower().Equals(arzneimitteldatensatz.form) ||
+                !this.kurzname.Equals(arzneimitteldatensatz.kurzname, StringComparison.CurrentCultureIgnoreCase) ||
+                !this.menge.Equals(arzneimitteldatensatz.menge, StringComparison.CurrentCultureIgnoreCase) ||
+                !this.einheit.Equals(arzneimitteldatensatz.einheit, StringComparison.CurrentCultureIgnoreCase) ||
+                !this.form.Equals(arzneimitteldatensatz.form, StringComparison.CurrentCultureIgnoreCase) ||
                 this.anbieterNummer != arzneimitteldatensatz.anbieterNummer ||
-                !this.atcCode.ToLower().Equals(arzneimitteldatensatz.atcCode) ||
+                !this.atcCode.Equals(arzneimitteldatensatz.atcCode, StringComparison.CurrentCultureIgnoreCase) ||
                 this.apothekenpflicht != arzneimitteldatensatz.apothekenpflicht ||
                 this.arzneimittel != arzneimitteldatensatz.arzneimittel ||
                 this.rezeptpflicht != arzneimitteldatensatz.rezeptpflicht ||
@@ -1075,12 +1074,12 @@ namespace De.BradeFen.CommonLib.Objects
         public bool isEqualWithoutDatumsbereich(Arzneimitteldatensatz arzneimitteldatensatz)
         {
             if (this.pzn != arzneimitteldatensatz.pzn ||
-                !this.kurzname.ToLower().Equals(arzneimitteldatensatz.kurzname) ||
-                !this.menge.ToLower().Equals(arzneimitteldatensatz.menge) ||
-                !this.einheit.ToLower().Equals(arzneimitteldatensatz.einheit) ||
-                !this.form.ToLower().Equals(arzneimitteldatensatz.form) ||
+                !this.kurzname.Equals(arzneimitteldatensatz.kurzname, StringComparison.CurrentCultureIgnoreCase) ||
+                !this.menge.Equals(arzneimitteldatensatz.menge, StringComparison.CurrentCultureIgnoreCase) ||
+                !this.einheit.Equals(arzneimitteldatensatz.einheit, StringComparison.CurrentCultureIgnoreCase) ||
+                !this.form.Equals(arzneimitteldatensatz.form, StringComparison.CurrentCultureIgnoreCase) ||
                 this.anbieterNummer != arzneimitteldatensatz.anbieterNummer ||
-                !this.atcCode.ToLower().Equals(arzneimitteldatensatz.atcCode) ||
+                !this.atcCode.Equals(arzneimitteldatensatz.atcCode, StringComparison.CurrentCultureIgnoreCase) ||
                 this.apothekenpflicht != arzneimitteldatensatz.apothekenpflicht ||
                 this.arzneimittel != arzneimitteldatensatz.arzneimittel ||
                 this.rezeptpflicht != arzneimitteldatensatz.rezeptpflicht ||
