@@ -273,10 +273,10 @@ namespace De.BradeFen.CommonLib.Objects
                     break;
 
                 case MODE_UPDATE:
-                    // The WHERE clause matches on @ArztNr, the same value that is written, so
-                    // ArztNr keeps its value. To move rows to another ArztNr, use
+                    // The WHERE clause matches on @ArztNr and @BetriebsNr, the same values that are
+                    // written, so both keep their values. To move rows to another ArztNr, use
                     // doChangeArztNrAllArztBetriebByArztNr.
-                    sql = "UPDATE Stamm..ArztBetrieb SET ArztNr = @ArztNr, BetriebsNr = @BetriebsNr WHERE ArztNr = @ArztNr"; //Primärschlüsselfelder cannot be changed
+                    sql = "UPDATE Stamm..ArztBetrieb SET ArztNr = @ArztNr, BetriebsNr = @BetriebsNr WHERE ArztNr = @ArztNr AND BetriebsNr = @BetriebsNr"; //Primärschlüsselfelder cannot be changed
                     break;
             }
 
