@@ -520,13 +520,13 @@ namespace De.BradeFen.CommonLib.Objects.Belegerfassung
                 parameter.SqlDbType = SqlDbType.DateTime;
                 command.Parameters.Add(parameter);
 
-                parameter = new SqlParameter("@Abgerechnet", Abgerechnet);
+                parameter = new SqlParameter("@Abgerechnet", Abgerechnet == DateTime.MinValue ? (object)DBNull.Value : Abgerechnet);
                 parameter.IsNullable = true;
                 parameter.Direction = ParameterDirection.Input;
                 parameter.SqlDbType = SqlDbType.DateTime;
                 command.Parameters.Add(parameter);
 
-                parameter = new SqlParameter("@Ausgezahlt", Ausgezahlt);
+                parameter = new SqlParameter("@Ausgezahlt", Ausgezahlt == DateTime.MinValue ? (object)DBNull.Value : Ausgezahlt);
                 parameter.IsNullable = true;
                 parameter.Direction = ParameterDirection.Input;
                 parameter.SqlDbType = SqlDbType.DateTime;
@@ -762,8 +762,8 @@ namespace De.BradeFen.CommonLib.Objects.Belegerfassung
                         reader.GetInt32(ix_Anzahl2),
                         reader.GetInt32(ix_Gesamtbetrag2),
                         reader.GetDateTime(ix_HinweisGelesen),
-                        reader.GetDateTime(ix_Abgerechnet),
-                        reader.GetDateTime(ix_Ausgezahlt),
+                        reader.IsDBNull(ix_Abgerechnet) ? DateTime.MinValue : reader.GetDateTime(ix_Abgerechnet),
+                        reader.IsDBNull(ix_Ausgezahlt) ? DateTime.MinValue : reader.GetDateTime(ix_Ausgezahlt),
                         reader.GetDateTime(ix_GesendetAm),
                         reader.GetInt32(ix_Status),
                         reader.GetString(ix_Workstation),
