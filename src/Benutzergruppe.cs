@@ -63,7 +63,7 @@ namespace De.BradeFen.CommonLib.Objects
       // moment can be given the same number.
       Benutzergruppe neueBenutzerGruppe = new Benutzergruppe(getNextFree_User_BenutzerGrNrFromDB(), benutzerGrpName, beschreibung, false, isAktiv);
       // The group exists in the database only after this call. Insert writes a failure to the
-      // console instead of throwing it, so the returned instance can exist without a matching row.
+      // console and passes it on, so no instance is returned without a matching row.
       neueBenutzerGruppe.Insert();
       return neueBenutzerGruppe;
     }
@@ -375,9 +375,10 @@ namespace De.BradeFen.CommonLib.Objects
       }
       catch (Exception ex)
       {
-        // A failed delete is only written to the console; the caller gets no exception. Any
+        // A failed delete is written to the console and passed on to the caller. Any
         // transaction that was not committed is rolled back when the connection is closed.
         Console.WriteLine(ex.Message);
+        throw;
       }
       finally
       {
@@ -427,9 +428,10 @@ namespace De.BradeFen.CommonLib.Objects
       }
       catch (Exception ex)
       {
-        // Errors, including a duplicate number or name, are only written to the console and are
-        // not rethrown.
+        // Errors, including a duplicate number or name, are written to the console and are
+        // rethrown.
         Console.WriteLine(ex.Message);
+        throw;
       }
       finally
       {
@@ -928,10 +930,10 @@ namespace De.BradeFen.CommonLib.Objects
         SqlTransaction trans = con.BeginTransaction();
         cmd.Transaction = trans;
 
-        // The new number is the highest number above 100000 plus one. Example: groups 1, 5 and
-        // 100003 give 100004 for the copy. System group numbers are never used for copies.
+        // The new number is the highest number above 100000 plus one, or 100001 if there is none.
+        // Example: groups 1, 5 and 100003 give 100004 for the copy. System group numbers are never used for copies.
         cmd.CommandText = "DECLARE @MAX_GRP_NR INT" + NL
-                        + "SELECT  @MAX_GRP_NR = max(BenutzerGrpNr) + 1 FROM BenutzerGrp WHERE BenutzerGrpNr > 100000" + NL
+                        + "SELECT  @MAX_GRP_NR = IsNull(max(BenutzerGrpNr) + 1, 100001) FROM BenutzerGrp WHERE BenutzerGrpNr > 100000" + NL
                         + "INSERT INTO BenutzerGrp SELECT @MAX_GRP_NR, @copyBenutzergruppenName, Beschreibung, 0, IsAktiv FROM BenutzerGrp WHERE BenutzerGrpNr = " + this.benutzerGrpNr.ToString() + NL
                         + "INSERT INTO BenutzerGrpZuord SELECT @MAX_GRP_NR, BenutzerNr FROM BenutzerGrpZuord WHERE BenutzerGrpNr = " + this.benutzerGrpNr.ToString() + NL
                         + "INSERT INTO RechteBenutzerGrp SELECT FuncNr, @MAX_GRP_NR, IsExec, IsRead, IsWrite, IsPrint, IsExport FROM RechteBenutzerGrp WHERE BenutzerGrpNr = " + this.benutzerGrpNr.ToString() + NL
