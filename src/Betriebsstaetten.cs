@@ -948,7 +948,8 @@ namespace De.BradeFen.CommonLib.Objects
 
             cmd = "UPDATE stamm..Betriebsstaetten " +
                   "SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon " +
-                  "WHERE BetriebsNr = @BetriebsNr";
+                  "WHERE BetriebsNr = @BetriebsNr " +
+                  "AND (BearbeitetAm IS NULL OR BearbeitetAm < DATEADD(minute, -1, @BearbeitetAm))";
 
             try
             {
