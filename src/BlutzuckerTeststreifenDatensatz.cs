@@ -1,6 +1,7 @@
 namespace De.BradeFen.CommonLib.Objects;
 
 using System;
+using System.Globalization;
 
 /// <summary>
 /// One semicolon-separated test strip line with at least 14 columns; fewer columns throw
@@ -94,9 +95,9 @@ public class BlutzuckerTeststreifenDatensatz
         }
         else
         {
-            // The point is swapped for a comma before parsing, so the value parses only under a
-            // culture that uses a comma as decimal separator.
-            this.Taxe = Convert.ToDouble(Tools.StrTran(splittedLine[7], ".", ","));
+            // A comma is swapped for a point before parsing, so the value parses the same under
+            // every culture.
+            this.Taxe = Convert.ToDouble(Tools.StrTran(splittedLine[7], ",", "."), CultureInfo.InvariantCulture);
         }
 
         this.VersichertenNr = splittedLine[8];
