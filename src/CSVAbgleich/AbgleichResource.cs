@@ -447,10 +447,9 @@ namespace De.BradeFen.CommonLib.Objects.CSVAbgleich {
         }
 
         private bool IsRelevantForAutoZuordnung(PositionCore.StatusCsv statusCsv) {
-            // Returns true for the automatic match statuses, meaning the item is already taken.
+            // Returns true for every status except unmatched, meaning the item is already taken.
             // Every isFound method rejects a pair when either side returns true here.
-            return statusCsv != PositionCore.StatusCsv.NichtZugeordnet && statusCsv != PositionCore.StatusCsv.Aufgehoben && statusCsv != PositionCore.StatusCsv.ManuellZugeordnet
-                && statusCsv != PositionCore.StatusCsv.ErledigtOhneZuordnung;
+            return statusCsv != PositionCore.StatusCsv.NichtZugeordnet;
         }
 
         private bool isFoundPznAbgabedatumAndM16Id(PositionCore pc, CSVRow cr) {
@@ -459,8 +458,8 @@ namespace De.BradeFen.CommonLib.Objects.CSVAbgleich {
             if (IsRelevantForAutoZuordnung(cr.Status))
                 return false;
 
-            // The guard passes only pairs where neither side already carries an automatic match
-            // status, so a position or row matched in an earlier pass is not matched again. A
+            // The guard passes only pairs where both sides are still unmatched, so a position or
+            // row matched in an earlier pass or assigned manually is not matched again. A
             // match also requires a non-zero form id, because 0 on both sides would otherwise pair
             // every row that has no form id.
             return (pc.Pzn == cr.Pzn && DateTime.Compare(pc.Abgabedatum, cr.Abgabedatum) == 0 && pc.Muster16Id == cr.Muster16Id && cr.Muster16Id != 0);
