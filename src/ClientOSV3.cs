@@ -260,15 +260,14 @@ namespace De.BradeFen.CommonLib.Objects
                 cmd.Parameters.Add("@TpmExceptionText", SqlDbType.VarChar, 1024);
                 cmd.Parameters.Add("@MachineName", SqlDbType.VarChar, 63);
 
-                // A null string here is not turned into DBNull, so the parameter is treated as
-                // unset and the command fails with a missing-parameter error.
+                // A null string is sent as DBNull; Hostname is the row key and must not be null.
                 cmd.Parameters["@Hostname"].Value = hostname;
                 cmd.Parameters["@SqlServerId"].Value = Convert.ToInt32(sqlServerId);
-                cmd.Parameters["@OSName"].Value = osName;
-                cmd.Parameters["@ApokompassVersion"].Value = apokompassVersion;
+                cmd.Parameters["@OSName"].Value = (object)osName ?? DBNull.Value;
+                cmd.Parameters["@ApokompassVersion"].Value = (object)apokompassVersion ?? DBNull.Value;
                 cmd.Parameters["@ResX"].Value = resX;
                 cmd.Parameters["@ResY"].Value = resY;
-                cmd.Parameters["@OsDisplayName"].Value = OsDisplayName;
+                cmd.Parameters["@OsDisplayName"].Value = (object)OsDisplayName ?? DBNull.Value;
                 cmd.Parameters["@OsMajorVersion"].Value = OsMajorVersion;
                 cmd.Parameters["@OsMinorVersion"].Value = OsMinorVersion;
                 cmd.Parameters["@OsBuildNumber"].Value = OsBuildNumber;
@@ -280,10 +279,10 @@ namespace De.BradeFen.CommonLib.Objects
                 cmd.Parameters["@TpmEnabled"].Value = TpmEnabled;
                 cmd.Parameters["@TpmActivated"].Value = TpmActivated;
                 cmd.Parameters["@TpmOwned"].Value = TpmOwned;
-                cmd.Parameters["@TpmSpecVersion"].Value = TpmSpecVersion;
-                cmd.Parameters["@TpmSpecVersionShort"].Value = TpmSpecVersionShort;
-                cmd.Parameters["@TpmExceptionText"].Value = TpmExceptionText;
-                cmd.Parameters["@MachineName"].Value = MachineName;
+                cmd.Parameters["@TpmSpecVersion"].Value = (object)TpmSpecVersion ?? DBNull.Value;
+                cmd.Parameters["@TpmSpecVersionShort"].Value = (object)TpmSpecVersionShort ?? DBNull.Value;
+                cmd.Parameters["@TpmExceptionText"].Value = (object)TpmExceptionText ?? DBNull.Value;
+                cmd.Parameters["@MachineName"].Value = (object)MachineName ?? DBNull.Value;
                 // Prepare needs an explicit size on every variable-length parameter, which is why
                 // each VarChar above declares one.
                 cmd.Prepare();
