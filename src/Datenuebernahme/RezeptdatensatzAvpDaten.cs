@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -38,6 +39,7 @@ namespace De.BradeFen.CommonLib.Objects.Datenuebernahme
             string[] headers = headerZeile.Split(TRENNZEICHEN);
 
             int i = 0;
+            spaltenMap = Enumerable.ToArray<int>(Enumerable.Repeat<int>(NA, (int)SpaltenIds.lastValue));
 
             foreach (string header in headers)
             {
@@ -270,8 +272,8 @@ namespace De.BradeFen.CommonLib.Objects.Datenuebernahme
                 "'" + escapeSqlText(this.Bezeichnung) + "', " +
                 "'" + escapeSqlText(this.VersichertenNummer) + "', " +
                 this.KassenIK + ", " +
-                "'" + this.Verordnungsdatum + "', " +
-                "'" + this.Abgabedatum + "', " +
+                "'" + this.Verordnungsdatum.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "', " +
+                "'" + this.Abgabedatum.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "', " +
                 "'" + escapeSqlText(this.ZuzahlungGesamtesRezept) + "')";
         }
     }
