@@ -282,6 +282,9 @@ namespace De.BradeFen.CommonLib
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex.Message);
+                String meldung = "Die GlobalKonfiguration konnte nicht aus der Datenbank gelesen werden. Es werden Standardwerte verwendet.";
+                Log.getInstance().error(this, meldung, ex);
+                MessageBox.Show(meldung, "Hinweis:", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return null;
             }
             finally
