@@ -467,8 +467,8 @@ namespace De.BradeFen.CommonLib
 
             /// <summary>
             /// Returns null on any failure, including a closed database or a NULL in any of the
-            /// three columns, because GetString throws on DBNull. The error only goes to the
-            /// console.
+            /// three columns, because GetString throws on DBNull. The error goes to the console
+            /// and the log, and save() then refuses to overwrite the stored values.
             /// </summary>
             private KonfigurationsParameter[] readKonfiguration()
             {
@@ -510,6 +510,7 @@ namespace De.BradeFen.CommonLib
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    Log.getInstance().error("Konfiguration", "Die Konfiguration konnte nicht aus der Datenbank gelesen werden.", e);
                     return null;
                 }
                 finally
@@ -538,7 +539,7 @@ namespace De.BradeFen.CommonLib
         public static void save()
         {
             // Needs a prior getInstance, since the rows are keyed by the static user's number.
-            if (Konfiguration.konfiguration == null || Konfiguration.benutzer == null)
+            if (Konfiguration.konfiguration == null || Konfiguration.benutzer == null || konfigurationsParameterArray == null)
             {
                 throw new NoInstanceOfKonfigurationAvailable("Die Konfiguration wurde noch nicht für einen Benutzer instanziiert - Die Methode save() kann nicht ausgeführt werden.");
             }
@@ -608,7 +609,7 @@ namespace De.BradeFen.CommonLib
         /// </summary>
         public static void saveFieldname(String feldName) 
         {
-            if (Konfiguration.konfiguration == null || Konfiguration.benutzer == null)
+            if (Konfiguration.konfiguration == null || Konfiguration.benutzer == null || konfigurationsParameterArray == null)
             {
                 throw new NoInstanceOfKonfigurationAvailable("Die Konfiguration wurde noch nicht für einen Benutzer instanziiert - Die Methode save() kann nicht ausgeführt werden.");
             }
