@@ -353,11 +353,19 @@ namespace De.BradeFen.CommonLib.Online
                 else
                 {//PIC wechselt bzw. Ende erreicht
                     // This branch is taken either for the last record or when the PIC changes.
-                    // Only the last record is folded into the current group before the flush. A
-                    // record whose PIC has changed belongs to the next group and is handled after
-                    // the reset.
+                    // A record whose PIC has changed belongs to the next group and is handled after
+                    // the reset. The last record is folded into the current group before the flush,
+                    // or, with a new PIC, first flushes that group and opens its own.
                     if (listOfParenteraliaVerwurfsDatensaetze.Count == runner)
                     {//bei letzter Zeile auch prüfen
+                        if (lastPIC != pvd.pic)
+                        {
+                            addRow2Rezepte(pvdLast, vertragsKonform, myFehlerText);
+                            pvdLast = pvd;
+                            lastPIC = pvd.pic;
+                            vertragsKonform = ' ';
+                            myFehlerText = "";
+                        }
                         if (pvd.isVerwurfNichtVertragsKonform())
                         {
                             vertragsKonform = 'N';
@@ -367,11 +375,10 @@ namespace De.BradeFen.CommonLib.Online
                             }
                         }
                     }
-                    // This writes the finished group. If the last record has a new PIC, it is
-                    // folded into the old group here and then starts a new group of its own below.
-                    // That group is never written, because the loop ends right after. For example,
-                    // with the PICs 5, 5, 7, the result is one row for PIC 5, and record 7's flag
-                    // and error text are merged into it.
+                    // This writes the finished group. If the last record has a new PIC, the old
+                    // group was already written above, and this writes the last record's own group.
+                    // For example, with the PICs 5, 5, 7, the result is one row for PIC 5 and one
+                    // row for PIC 7.
                     addRow2Rezepte(pvdLast, vertragsKonform, myFehlerText);//Eintag
                     pvdLast = pvd;
                     lastPIC = pvd.pic;
@@ -472,10 +479,19 @@ namespace De.BradeFen.CommonLib.Online
                 }
                 else
                 {//PIC wechselt bzw. Ende erreicht
-                    // Only the last record is merged into the running group before the flush. A
-                    // key change leaves the new record for the next group.
+                    // A key change leaves the new record for the next group. The last record is
+                    // merged into the running group before the flush, or, with a new key, first
+                    // flushes that group and opens its own.
                     if (listOfParenteraliaVerwurfsDatensaetze.Count == runner)
                     {//bei letzter Zeile auch prüfen
+                        if (!keyLast.Equals(pvd.transactionNr + "-" + pvd.nummer))
+                        {
+                            addRow2Chargen(pvdLast, vertragsKonform, myFehlerText);
+                            pvdLast = pvd;
+                            keyLast = pvd.transactionNr + "-" + pvd.nummer;
+                            vertragsKonform = ' ';
+                            myFehlerText = "";
+                        }
                         if (pvd.isVerwurfNichtVertragsKonform())
                         {
                             vertragsKonform = 'N';
@@ -485,8 +501,8 @@ namespace De.BradeFen.CommonLib.Online
                             }
                         }
                     }
-                    // If the last record starts a new key, its flag ends up in the previous group,
-                    // and no row of its own is written for it.
+                    // If the last record starts a new key, the previous group was written above,
+                    // and this writes the last record's own row.
                     addRow2Chargen(pvdLast, vertragsKonform, myFehlerText);//Eintag
                     pvdLast = pvd;
                     keyLast = pvd.transactionNr + "-" + pvd.nummer;
