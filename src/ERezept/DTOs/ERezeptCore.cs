@@ -556,8 +556,8 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
 
 
         /// <summary>
-        /// Finds ids that occur more than once in the combined view. For each id, all rows except
-        /// the newest are returned as entries to delete. Example: rows for id X with JJMM 2403,
+        /// Finds ids that occur more than once in the combined view. For each id, every month older
+        /// than the newest is returned once as an entry to delete. Example: rows for id X with JJMM 2403,
         /// 2402 and 2401 return (X,2402) and (X,2401), and 2403 is kept.
         /// </summary>
         public static List<ERezeptIdJJMM> GetListOfERezepteWithDubletten()
@@ -588,23 +588,26 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
                 // No real id is expected to equal "", so the first row read always starts a new
                 // key.
                 string lastERezeptId = "";
+                int lastJJMM = 0;
                 while (sqlDR.Read())
                 {
                     string eRezeptId = sqlDR.GetString(ordERezeptId);
                     int jjmm = sqlDR.GetInt32(ordJJMM);
 
                     // First row of an id is the newest month and is kept. Every later row with the
-                    // same id is treated as a duplicate.
+                    // same id in an older month is treated as a duplicate, listed once per month.
                     if (!eRezeptId.Equals(lastERezeptId))
                     {
                         //neuer Key
                         lastERezeptId = eRezeptId;
+                        lastJJMM = jjmm;
                     }
-                    else
+                    else if (jjmm != lastJJMM)
                     {
                         //dubletten in einem EREZEPTCore
                         ERezeptIdJJMM c = new ERezeptIdJJMM(eRezeptId, jjmm);
                         listOfERezepteWithDubletten.Add(c);
+                        lastJJMM = jjmm;
                     }
                 }
 
