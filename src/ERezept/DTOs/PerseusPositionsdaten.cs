@@ -121,14 +121,37 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs {
 
 
         /// <summary>
-        /// Deletes by ERezeptId first, so all positions of the prescription are removed, not just
-        /// this stelle. Saving several positions of one prescription one after another leaves only
-        /// the last. The delete and the insert use separate connections and no transaction, so a
-        /// failed insert leaves the prescription with no rows.
+        /// Deletes by ERezeptId and stelle first, so only this position is replaced and the other
+        /// positions of the prescription are kept. The delete and the insert use separate
+        /// connections and no transaction, so a failed insert leaves this position with no row.
         /// </summary>
         public void Save() {
-            Delete();
+            DeleteStelle();
             Insert();
+        }
+
+        private void DeleteStelle() {
+            SqlConnection con = null;
+            try {
+                con = DBWork.getConnectionForCatalogEREZEPT();
+                SqlCommand sqlCommand = con.CreateCommand();
+                con.Open();
+                sqlCommand.CommandText = "DELETE FROM PerseusPositionsdaten WHERE ERezeptId = @eRezeptId AND Stelle = @stelle";
+                sqlCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
+                sqlCommand.Parameters.Add("@stelle", SqlDbType.TinyInt);
+                sqlCommand.Parameters["@eRezeptId"].Value = this.eRezeptId;
+                sqlCommand.Parameters["@stelle"].Value = this.stelle;
+                sqlCommand.Prepare();
+                sqlCommand.ExecuteNonQuery();
+            } catch (Exception e) {
+                Log.getInstance().error(this, "Exception bei Methode: DeleteStelle()", e);
+                throw;
+            } finally {
+                if (con != null) {
+                    con.Close();
+                    con.Dispose();
+                }
+            }
         }
 
         /// <summary>
