@@ -55,10 +55,9 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.Entities
         public Bitmap BitmapOfImage()
         {
             if (byteArrayOfImage == null || byteArrayOfImage.Length == 0) { return null; }
-            using (System.IO.MemoryStream ms = new System.IO.MemoryStream(byteArrayOfImage))
-            {
-                return new Bitmap(ms);
-            }
+            // The stream stays open for the lifetime of the bitmap, as GDI+ requires.
+            System.IO.MemoryStream ms = new System.IO.MemoryStream(byteArrayOfImage);
+            return new Bitmap(ms);
         }
 
 
