@@ -51,7 +51,7 @@ namespace De.BradeFen.CommonLib.Objects.Faktura
                 if (dataTableForApo == null)
                 {
                     // The table name ends with the ApoIK. getDataTable finds cached tables by this
-                    // suffix, so the naming must stay in step with it.
+                    // exact name, so the naming must stay in step with it.
                     dataTableForApo = new DataTable("AuftragsUebersicht" + auftrag.ApoIK.ToString());
                     this.defineDataStructureAuftragsUebersicht(dataTableForApo);
 
@@ -74,8 +74,8 @@ namespace De.BradeFen.CommonLib.Objects.Faktura
                 // bereits kalkulierte Daten verwenden
                 foreach (DataTable singleTable in listOfDataTables)
                 {
-                    // Cached tables are matched by name suffix, not by an exact name comparison.
-                    if (singleTable.TableName.EndsWith(apoIK.ToString() ?? "")) return singleTable;
+                    // Cached tables are matched by an exact name comparison.
+                    if (singleTable.TableName == "AuftragsUebersicht" + apoIK.ToString()) return singleTable;
                 }
             }
             else
