@@ -100,6 +100,9 @@ namespace De.BradeFen.CommonLib.Objects.Faktura
             // image twice draws the id again onto an already lossy image.
             image.Front = Tools.GetJPGImageAsByteArray(frontBmpWithBelegId, JPG_QUALITY_EASYFAKTURA);
             image.Back = Tools.GetJPGImageAsByteArray(backBmpWithBelegId, JPG_QUALITY_EASYFAKTURA);
+
+            bmpFront.Dispose();
+            bmpBack.Dispose();
         }
 
 
