@@ -1309,9 +1309,10 @@ namespace De.BradeFen.CommonLib.Objects
             bool result = false;
             DateTime nowStamp = DBWork.getDateTimeNow();
 
-            sqlUpd = "SELECT * FROM PFLHIMI..HimiAntragKopf WHERE AntragNr =@AntragNr";
+            sqlUpd = "SELECT * FROM PFLHIMI..HimiAntragKopf WHERE AntragNr =@AntragNr AND LfdNr = @LfdNr";
 
-            sql = "UPDATE PFLHIMI..HimiAntragKopf SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon WHERE AntragNr = @AntragNr AND LfdNr = @LfdNr";
+            sql = "UPDATE PFLHIMI..HimiAntragKopf SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon WHERE AntragNr = @AntragNr AND LfdNr = @LfdNr " +
+                  "AND (BearbeitetAm IS NULL OR BearbeitetAm < DATEADD(minute, -1, @BearbeitetAm))";
 
             try
             {
