@@ -351,7 +351,7 @@ namespace De.BradeFen.CommonLib.Objects
 				cmd.Parameters.Add("@ArtikelNr", SqlDbType.NVarChar, 18);
                 cmd.Parameters["@AntragNr"].Value = antragNr;
 				cmd.Parameters["@LfdNr"].Value = lfdNr;
-				cmd.Parameters["@ArtikelNr"].Value = artikelNr;
+				cmd.Parameters["@ArtikelNr"].Value = (object)artikelNr ?? DBNull.Value;
 				cmd.Prepare();
                 // Returns true only if at least one row was removed. Deleting a position that does
                 // not exist returns false without an exception.
@@ -494,8 +494,8 @@ namespace De.BradeFen.CommonLib.Objects
 				{
 					cmd.Parameters["@AntragDatum"].Value = antragDatum;
 				}
-				cmd.Parameters["@ArtikelNr"].Value = artikelNr;
-				cmd.Parameters["@ArtikelNrExt"].Value = artikelNrExt;
+				cmd.Parameters["@ArtikelNr"].Value = (object)artikelNr ?? DBNull.Value;
+				cmd.Parameters["@ArtikelNrExt"].Value = (object)artikelNrExt ?? DBNull.Value;
 				cmd.Parameters["@AnzahlAntrag"].Value = anzahlAntrag;
 				cmd.Parameters["@EinheitAntrag"].Value = einheitAntrag;
 				cmd.Parameters["@AnzahlErteilt"].Value = anzahlErteilt;
@@ -504,7 +504,7 @@ namespace De.BradeFen.CommonLib.Objects
 				cmd.Parameters["@Einheit"].Value = einheit;
 				cmd.Parameters["@PreisNetto"].Value = preisNetto;
 				cmd.Parameters["@PreisBrutto"].Value = preisBrutto;
-				cmd.Parameters["@MengenEinheit"].Value = mengenEinheit;
+				cmd.Parameters["@MengenEinheit"].Value = (object)mengenEinheit ?? DBNull.Value;
 				cmd.Parameters["@IsPG51"].Value = isPG51;
 
 				// Zero affected rows is reported as false with a modal warning dialog rather than
