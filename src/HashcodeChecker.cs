@@ -34,7 +34,7 @@ namespace De.BradeFen.CommonLib.Objects
             if (!pznPruefziffer.hasPznGueltigPruefziffer(pzn1)) rueckgabeWert++;
 
             // 2. Regel: Taxierungen 1+2+3 sind identisch mit Gesamtsumme
-            if ((taxe1 + taxe2 + taxe3) == gesamtBrutto) rueckgabeWert++;
+            if ((taxe1 + taxe2 + taxe3) != gesamtBrutto) rueckgabeWert++;
 
             // Every rule adds one per break, so true only when no rule was broken.
             return rueckgabeWert == 0 ? true : false;
