@@ -18,11 +18,7 @@ namespace De.BradeFen.CommonLib.Objects.Herstellerrabatte.DTOs
         public string firmenname { get; set; }
         public string strasse { get; set; }
         public string hausNr { get; set; }
-        /// <summary>
-        /// This property and the two discount properties below have no modifier, so they are
-        /// private and can be reached only from inside this class, for example in ToString.
-        /// </summary>
-        string plz { get; set; }
+        public string plz { get; set; }
         public string ort { get; set; }
 
         /// <summary>
@@ -44,8 +40,8 @@ namespace De.BradeFen.CommonLib.Objects.Herstellerrabatte.DTOs
 
         public double packungen { get; set; }
         public double originalRabattInEuro { get; set; }
-        double generikaRabattInEuro { get; set; }
-        double preismoratoriumInEuro { get; set; }
+        public double generikaRabattInEuro { get; set; }
+        public double preismoratoriumInEuro { get; set; }
         public double impfstoffRabattInEuro { get; set; }
 
         public Herstellerrabatt()
