@@ -306,13 +306,14 @@ namespace De.BradeFen.CommonLib.Objects
             // switched temporarily to build the other tables and then set back to the value this
             // object was built with.
             byte origTypeOfKumulierung = typeOfKumulierung;
+            typeOfKumulierung = TYPE_APOTHEKEN_KUMULIERUNG;
+            if (typeOfKumulierung != origTypeOfKumulierung) createTable();
             typeOfKumulierung = TYPE_ARZT_KUMULIERUNG;
-            createTable();
+            if (typeOfKumulierung != origTypeOfKumulierung) createTable();
             typeOfKumulierung = TYPE_BETRIEBSSTAETTEN_KUMULIERUNG;
-            createTable();
-            typeOfKumulierung = origTypeOfKumulierung;
+            if (typeOfKumulierung != origTypeOfKumulierung) createTable();
             typeOfKumulierung = TYPE_KOSTENTRAEGER_KUMULIERUNG;
-            createTable();
+            if (typeOfKumulierung != origTypeOfKumulierung) createTable();
             typeOfKumulierung = origTypeOfKumulierung;
             // Views are built only after all tables exist, since they select from them.
             checkViews(true);
