@@ -237,9 +237,9 @@ namespace De.BradeFen.CommonLib.Objects
                     sql = "INSERT INTO Stamm..KundenGrpZuord (GrNr, KundenNr) Values (@GrNr, @KundenNr)";
                     break;
                 case MODE_UPDATE:
-                    // The WHERE clause filters on GrNr alone, so this update affects every
-                    // assignment row of the group. Each of those rows gets this object's KundenNr.
-                    sql = "UPDATE Stamm..KundenGrpZuord SET GrNr = @GrNr, KundenNr = @KundenNr WHERE GrNr = @GrNr";
+                    // The WHERE clause filters on GrNr and KundenNr, so this update affects only
+                    // the assignment row of this object.
+                    sql = "UPDATE Stamm..KundenGrpZuord SET GrNr = @GrNr, KundenNr = @KundenNr WHERE GrNr = @GrNr AND KundenNr = @KundenNr";
                     break;
             }
 
