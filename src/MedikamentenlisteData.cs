@@ -138,7 +138,6 @@ namespace De.BradeFen.CommonLib.Objects
                 "   #MEDILIST MLST" + NL +
                 "GROUP BY" + NL +
                 "   PZN" + NL +
-                " , Packungen" + NL +
                 " , Kurzname" + NL +
                 " , Form" + NL +
                 " , MengeEinheit";
@@ -203,7 +202,6 @@ namespace De.BradeFen.CommonLib.Objects
                 "GROUP BY" + NL +
                 "   MLST.ATCCode" + NL +
                 " , PZN" + NL +
-                " , Packungen" + NL +
                 " , Kurzname" + NL +
                 " , Form" + NL +
                 " , MengeEinheit" + NL +
