@@ -21,6 +21,10 @@ namespace De.BradeFen.CommonLib.Objects
         /// </summary>
         private static Dictionary<int, int> dic = new Dictionary<int, int>();
         /// <summary>
+        /// Maps function number to the count already written by Save.
+        /// </summary>
+        private static Dictionary<int, int> saved = new Dictionary<int, int>();
+        /// <summary>
         /// The year/month key is fixed once when the class is first used, so a session running past
         /// month end still books under the starting month.
         /// </summary>
@@ -62,14 +66,20 @@ namespace De.BradeFen.CommonLib.Objects
             return sb.ToString();
         }
         /// <summary>
-        /// Writes every in-memory count to the database; the dictionary is not cleared, so a second
-        /// Save adds the same counts again through Update.
+        /// Writes every in-memory count to the database; only the uses counted since the previous
+        /// Save are added through Update.
         /// </summary>
         public static void Save()
         {
                 foreach (KeyValuePair<int, int> pair in dic)
                 {
-                    Save(currentJJJJMM, pair.Key, pair.Value);
+                    int savedCount;
+                    saved.TryGetValue(pair.Key, out savedCount);
+                    if (pair.Value > savedCount)
+                    {
+                        Save(currentJJJJMM, pair.Key, pair.Value - savedCount);
+                    }
+                    saved[pair.Key] = pair.Value;
                 }
         }
 
@@ -215,8 +225,7 @@ namespace De.BradeFen.CommonLib.Objects
 
         }
         /// <summary>
-        /// True only for exactly one row; with duplicate rows it returns false and Save inserts yet
-        /// another one.
+        /// True when at least one row exists for the month and function.
         /// </summary>
         private static bool IsExisting(int jjjjmm, int funcNr)
         {
@@ -237,7 +246,7 @@ namespace De.BradeFen.CommonLib.Objects
                 comm.Prepare();
                 int cnt = Convert.ToInt32(comm.ExecuteScalar());
 
-                return (cnt == 1);
+                return (cnt >= 1);
             }
             catch (System.Exception e)
             {
