@@ -592,7 +592,7 @@ namespace De.BradeFen.CommonLib.Objects
                 // The LEFT JOIN yields one row per entry, and a single row with null entry columns
                 // for a search that has no entries. That search then comes back with an empty
                 // list.
-                command.CommandText = "SELECT * FROM NutzerDefRecherche r LEFT JOIN NutzerDefRecherchePZN p ON(r.Id = p.PZNId)";
+                command.CommandText = "SELECT * FROM NutzerDefRecherche r LEFT JOIN NutzerDefRecherchePZN p ON(r.Id = p.PZNId) ORDER BY r.Id";
                 System.Data.SqlClient.SqlDataAdapter adapter = new System.Data.SqlClient.SqlDataAdapter(command.CommandText, connection);
                 adapter.Fill(dataSet, TABLENAME);
                 // Zusammenstellung der Recherchen
@@ -609,9 +609,8 @@ namespace De.BradeFen.CommonLib.Objects
                     if (dataSet.Tables[TABLENAME].Rows.Count > 1)
                     {
                         // This loop visits the first row again. A new search is added only when
-                        // the name differs from the previous one, so all rows of one search are
-                        // expected to come as one run. For example, rows named A, A, B, A would
-                        // produce A, B and A again.
+                        // the name differs from the previous one; ORDER BY r.Id brings all rows
+                        // of one search together as one run.
                         foreach (System.Data.DataRow dataRow in dataSet.Tables[TABLENAME].Rows)
                         {
                             if (dataRow["RechercheName"].ToString() != recName)
