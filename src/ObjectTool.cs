@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using System.IO;
+using System.Xml;
 using System.Xml.Serialization;
 using System.Data;
 
@@ -323,14 +324,16 @@ namespace De.BradeFen.CommonLib.Objects
             {
                 XmlSerializer ser = new XmlSerializer(t);               
                 StringWriter stringWriter = new StringWriter();
-                ser.Serialize(stringWriter, item, name_space);
+                XmlWriter xmlWriter = XmlWriter.Create(stringWriter, new XmlWriterSettings { Indent = true, NewLineChars = "", NewLineHandling = NewLineHandling.Entitize });
+                ser.Serialize(xmlWriter, item, name_space);
+                xmlWriter.Flush();
 
-                // The serializer's output is an XML declaration plus the element; slicing from one
-                // line break before the first "<TypeName" drops the declaration. The line breaks
-                // are removed only after the offset is found, so the offset still counts the
-                // line break (Environment.NewLine) that follows the declaration.
-                int removeFrom = stringWriter.ToString().IndexOf("<" + item.GetType().Name) - Environment.NewLine.Length;
-                sb.AppendLine(stringWriter.ToString().Replace(Environment.NewLine, "").Substring(removeFrom));
+                // The serializer's output is an XML declaration plus the element, indented but
+                // without line breaks (NewLineChars is empty); slicing from the first "<TypeName"
+                // drops the declaration. A CR in the data is written as &#xD; and an LF as &#xA;,
+                // so each item stays on one line and keeps its line breaks.
+                string xml = stringWriter.ToString().Replace("\n", "&#xA;");
+                sb.AppendLine(xml.Substring(xml.IndexOf("<" + item.GetType().Name)));
             }
             return sb.ToString();
         }
