@@ -625,9 +625,9 @@ namespace De.BradeFen.CommonLib.Objects.Online.AnlageDerBerichtigungen
                     retaxBeleg.userNameErledigt = row["UserNameErledigt"].ToString() == null ? "" : row["UserNameErledigt"].ToString();
                     retaxBeleg.gutschriftStatus = row["GutschriftStatus"].ToString() == null ? "" : row["GutschriftStatus"].ToString();
                     // An empty cell (DBNull) becomes 0. Otherwise the euro value is turned into
-                    // whole cents by multiplying by 100 and casting to int, which drops any
-                    // fraction, so 12.34 becomes 1234.
-                    retaxBeleg.buchungsBetrag = row["BuchungsBetrag"].ToString() == null || row["BuchungsBetrag"].ToString().Length == 0 ? 0 : (int)(Convert.ToDouble(row["BuchungsBetrag"].ToString()) * 100);
+                    // whole cents by multiplying by 100 and rounding to the nearest int,
+                    // so 12.34 becomes 1234.
+                    retaxBeleg.buchungsBetrag = row["BuchungsBetrag"].ToString() == null || row["BuchungsBetrag"].ToString().Length == 0 ? 0 : (int)Math.Round(Convert.ToDouble(row["BuchungsBetrag"].ToString()) * 100);
                     string buchungAmJJJJ_MM = row["BuchungAmJJMM"].ToString() == null ? "" : row["BuchungAmJJMM"].ToString();
                     // Anything shorter than "JJJJ-MM" (seven characters), including an empty cell,
                     // is stored as 0, meaning no booking month.
