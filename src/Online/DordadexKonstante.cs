@@ -94,10 +94,6 @@ namespace De.BradeFen.CommonLib.Objects.Online
                 return;
             }
 
-            // The truncate runs on its own connection and commits before any insert, so a failure
-            // partway through the loop leaves the table empty or partly filled.
-            TruncateTableDordadexKonstante();
-
             Log.getInstance().info(typeof(DordadexKonstante).Name, "Speicher DordadexKonstanten ...");
 
             SqlConnection oConnection = null;
@@ -108,6 +104,12 @@ namespace De.BradeFen.CommonLib.Objects.Online
                 oConnection = DBWork.getConnectionForCatalogSTAMM();
                 commandSql = oConnection.CreateCommand();
                 oConnection.Open();
+
+                // The truncate runs in the same transaction as the inserts, so a failure partway
+                // through the loop rolls back and leaves the old rows in place.
+                commandSql.Transaction = oConnection.BeginTransaction();
+                commandSql.CommandText = @"TRUNCATE TABLE stamm..DordadexKonstante";
+                commandSql.ExecuteNonQuery();
 
                 commandSql.Parameters.Add("@Konstante", SqlDbType.VarChar, 80);
                 commandSql.Parameters.Add("@Wert", SqlDbType.BigInt);
@@ -141,6 +143,8 @@ namespace De.BradeFen.CommonLib.Objects.Online
                     commandSql.Prepare();
                     commandSql.ExecuteNonQuery();
                 }
+
+                commandSql.Transaction.Commit();
 
                 Log.getInstance().info(typeof(DordadexKonstante).Name, "Es wurden " + listOfDordadexKonstanten.Count.ToString()
                     + " Dordadex-Konstanten erfolgreich gespeichert.");
