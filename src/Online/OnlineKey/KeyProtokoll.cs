@@ -110,12 +110,12 @@ namespace De.BradeFen.CommonLib.Objects.Online.OnlineKey
                 cmd.Parameters["@ApoIK"].Value = apoIK;
                 // A null string as parameter value counts as a missing parameter and the INSERT
                 // fails. Use "" for empty fields, as GetListFor does.
-                cmd.Parameters["@Grund"].Value = grund;
-                cmd.Parameters["@Token"].Value = token;
-                cmd.Parameters["@ApoName"].Value = apoName;
-                cmd.Parameters["@WorkstationName"].Value = workstationName;
-                cmd.Parameters["@PCUser"].Value = pcUser;
-                cmd.Parameters["@ApokompassUser"].Value = this.apokompassUser;
+                cmd.Parameters["@Grund"].Value = grund ?? "";
+                cmd.Parameters["@Token"].Value = token ?? "";
+                cmd.Parameters["@ApoName"].Value = apoName ?? "";
+                cmd.Parameters["@WorkstationName"].Value = workstationName ?? "";
+                cmd.Parameters["@PCUser"].Value = pcUser ?? "";
+                cmd.Parameters["@ApokompassUser"].Value = this.apokompassUser ?? "";
                 cmd.Parameters["@IsBothKeys"].Value = isBothKeys;
                 cmd.Prepare();
                 cmd.ExecuteNonQuery();
