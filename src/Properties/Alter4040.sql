@@ -85,7 +85,7 @@ IF OBJECT_ID('EinspruchsTexte', 'U') IS NULL
 CREATE TABLE EinspruchsTexte (
     TextId          INT           NOT NULL
   , Beschreibung    VARCHAR(100)  NOT NULL
-  , EinspruchsText  VARCHAR(4000) NOT NULL
+  , EinspruchsText  VARCHAR(MAX)  NOT NULL
   , LastChange      DATETIME      NOT NULL
 )
 GO

@@ -128,9 +128,9 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax {
 				cmd.CommandText = "INSERT INTO stamm..EinspruchsTexte VALUES (@textId, @beschreibung, @einspruchsText, getDate())";
 				cmd.Parameters.Add("@textId", SqlDbType.Int);
 				cmd.Parameters.Add("@beschreibung", SqlDbType.VarChar, 100);
-				// Base64 text longer than 4000 characters will not fit the declared parameter
-				// size.
-				cmd.Parameters.Add("@einspruchsText", SqlDbType.VarChar, 4000);
+				// The parameter is declared without a size limit so long Base64 text is passed
+				// in full.
+				cmd.Parameters.Add("@einspruchsText", SqlDbType.VarChar, -1);
 				cmd.Parameters["@textId"].Value = textId;
 				cmd.Parameters["@beschreibung"].Value = beschreibung;
 				cmd.Parameters["@einspruchsText"].Value = anschreibenTextAsBase64;
@@ -164,7 +164,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax {
 
 				cmd.Parameters.Add("@textId", SqlDbType.Int);
 				cmd.Parameters.Add("@beschreibung", SqlDbType.VarChar, 100);
-				cmd.Parameters.Add("@einspruchsText", SqlDbType.VarChar, 4000);
+				cmd.Parameters.Add("@einspruchsText", SqlDbType.VarChar, -1);
 
 				cmd.Parameters["@textId"].Value = this.textId;
 				cmd.Parameters["@beschreibung"].Value = this.beschreibung;
