@@ -17,7 +17,7 @@ CREATE TABLE Retax (
   , KostentraegerName           VARCHAR(100)  NOT NULL
   , Kategorie                   VARCHAR(100)  NOT NULL
   , MemoText                    VARCHAR(1024) NOT NULL
-  , EinspruchText               VARCHAR(4000) NOT NULL
+  , EinspruchText               VARCHAR(MAX)  NOT NULL
   , RueckforderungsbetragKasse  INT           NOT NULL
   , AkzeptierterBetragApo       INT           NOT NULL
   , AngelegtAm                  BIGINT        NOT NULL

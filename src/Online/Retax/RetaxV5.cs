@@ -757,7 +757,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax
                 cmd.Parameters.Add("@vorgangsId", SqlDbType.Int);
                 cmd.Parameters.Add("@kategorie", SqlDbType.VarChar, 100);
                 cmd.Parameters.Add("@memoText", SqlDbType.VarChar, 1024);
-                cmd.Parameters.Add("@einspruchText", SqlDbType.VarChar, 4000);
+                cmd.Parameters.Add("@einspruchText", SqlDbType.VarChar, -1);
                 cmd.Parameters.Add("@rueckforderungsbetragKasse", SqlDbType.Int);
                 cmd.Parameters.Add("@akzeptierterBetragApo", SqlDbType.Int);
                 cmd.Parameters.Add("@isChecked", SqlDbType.Bit);
@@ -875,7 +875,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax
                 cmd.Parameters.Add("@kostentraegerName", SqlDbType.VarChar, 100);
                 cmd.Parameters.Add("@kategorie", SqlDbType.VarChar, 100);
                 cmd.Parameters.Add("@memoText", SqlDbType.VarChar, 1024);
-                cmd.Parameters.Add("@einspruchText", SqlDbType.VarChar, 4000);
+                cmd.Parameters.Add("@einspruchText", SqlDbType.VarChar, -1);
                 cmd.Parameters.Add("@rueckforderungsbetragKasse", SqlDbType.Int);
                 cmd.Parameters.Add("@akzeptierterBetragApo", SqlDbType.Int);
                 cmd.Parameters.Add("@angelegtAm", SqlDbType.BigInt);
@@ -1304,7 +1304,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax
         /// </summary>
         internal bool IsRetaxVomEqualsOrBefore(DateTime vergleichsDatum)
         {
-            return Tools.getDateTimeFromUnixFromSekunden(retaxVom).Date >= vergleichsDatum.Date;
+            return Tools.getDateTimeFromUnixFromSekunden(retaxVom).Date <= vergleichsDatum.Date;
         }
 
         public enum TypeOfRetax
