@@ -367,7 +367,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation.DTOs
         /// <returns></returns>
         internal bool IsRetaxVomEqualsOrBefore(DateTime vergleichsDatum)
         {
-            if (this.retaxVom.Date >= vergleichsDatum.Date)
+            if (this.retaxVom.Date <= vergleichsDatum.Date)
                 return true;
             else
                 return false;
