@@ -21,7 +21,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
 
         public RetaxBelegResource(List<RetaxBeleg> listOfRetaxBelege)
         {
-            this.listOfRetaxBelege = listOfRetaxBelege;
+            this.listOfRetaxBelege = listOfRetaxBelege ?? new List<RetaxBeleg>();
 
             dataTable = new DataTable("RetaxBelege");
 
@@ -127,9 +127,8 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
             // straight after the removal.
             foreach (DataRow dr in dataTable.Rows)
             {
-                // The ID column holds Int64 but is compared through Convert.ToInt32, so an ID
-                // above Int32.MaxValue throws an OverflowException here.
-                if (System.Convert.ToInt32(dr["ID"].ToString()) == idOfRetaxBelegToRemove)
+                // The ID column holds Int64 and is compared through Convert.ToInt64.
+                if (System.Convert.ToInt64(dr["ID"].ToString()) == idOfRetaxBelegToRemove)
                 {
                     dataTable.Rows.Remove(dr);
                     break;
