@@ -382,9 +382,9 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
             try
             {
                 // The id padded to ten digits, e.g. 42 becomes "0000000042", plus the document
-                // name makes the file name; two documents of one case sharing a name map to the
-                // same file.
-                fileName = DIR + /* WICHTIG: must be unique --- */ "Sammel-Retax-Id-" + sammelRetaxId.ToString("0000000000") + " - " + docName + ".pdf";
+                // id and name makes the file name; each document maps to its own
+                // file.
+                fileName = DIR + /* WICHTIG: must be unique --- */ "Sammel-Retax-Id-" + sammelRetaxId.ToString("0000000000") + " - Doc-" + id.ToString() + " - " + docName + ".pdf";
                 writeToFile(fileName);
             }
             catch (Exception exc)
