@@ -102,15 +102,23 @@ namespace De.BradeFen.CommonLib.Objects
         /// </summary>
         public OnlineRecherche(string[] csvRezeptdatensaetze, string[] csvPositionsdatensaetze, string[] csvArzneimitteldatensaetze)
         {
-            getTmpDBConnection();
-            this.onlineArzneimitteldaten = new OnlineArzneimitteldaten(csvArzneimitteldatensaetze, this.con, false);
-            this.onlineRezeptdaten = new OnlineRezeptdaten(csvRezeptdatensaetze, this.con);
-            this.onlinePositionsdaten = new OnlinePositionsdaten(csvPositionsdatensaetze,
-                                                                 this.con,
-                                                                 this.onlineArzneimitteldaten,
-                                                                 this.onlineRezeptdaten);
-            createView();
-            executeQuery();
+            try
+            {
+                getTmpDBConnection();
+                this.onlineArzneimitteldaten = new OnlineArzneimitteldaten(csvArzneimitteldatensaetze, this.con, false);
+                this.onlineRezeptdaten = new OnlineRezeptdaten(csvRezeptdatensaetze, this.con);
+                this.onlinePositionsdaten = new OnlinePositionsdaten(csvPositionsdatensaetze,
+                                                                     this.con,
+                                                                     this.onlineArzneimitteldaten,
+                                                                     this.onlineRezeptdaten);
+                createView();
+                executeQuery();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         /// <summary>
