@@ -19,7 +19,7 @@ namespace De.BradeFen.CommonLib.Objects
 
         /// <summary>
         /// The list is static, so it is shared by all instances and keeps growing across them.
-        /// Dispose sets it to null, after which a new instance fails on Add.
+        /// Dispose replaces it with an empty list.
         /// </summary>
         private static List<ParenteraliaWirkstoffDatensatz> liste = new List<ParenteraliaWirkstoffDatensatz>();
         private readonly string tabellenName = "";
@@ -125,13 +125,14 @@ namespace De.BradeFen.CommonLib.Objects
                 {
                     con.Close();
                     con.Dispose();
+                    con = null;
                 }
             }
             catch (System.Exception ex)
             {
                 System.Console.WriteLine(ex.ToString());
             }
-            liste = null;
+            liste = new List<ParenteraliaWirkstoffDatensatz>();
         }
         #endregion Dispose
     }
