@@ -17,6 +17,9 @@ namespace De.BradeFen.CommonLib.Objects
         public const uint DUPLEX = 0x00000003;
         public const uint FILE_FLAG_OVERLAPPED = 0x40000000;
         public const int BUFFER_SIZE = 4096;
+        private const int ERROR_PIPE_CONNECTED = 535;
+        private const uint GENERIC_READ_WRITE = 0xC0000000;
+        private const uint OPEN_EXISTING = 3;
 
         private String pipeName;
         private Thread listenThread;
@@ -40,6 +43,16 @@ namespace De.BradeFen.CommonLib.Objects
         public static extern int ConnectNamedPipe(
             SafeFileHandle hNamedPipe,
             IntPtr lpOverlapped);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern SafeFileHandle CreateFile(
+            String lpFileName,
+            uint dwDesiredAccess,
+            uint dwShareMode,
+            IntPtr lpSecurityAttributes,
+            uint dwCreationDisposition,
+            uint dwFlagsAndAttributes,
+            IntPtr hTemplateFile);
 
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern int DisconnectNamedPipe(
@@ -66,6 +79,7 @@ namespace De.BradeFen.CommonLib.Objects
 
         public void Start()
         {
+            shouldStop = false;
             listenThread = new Thread(ListenForClients);
             listenThread.Start();
             // Set only after the thread has started, so Running can briefly read false while the
@@ -78,6 +92,12 @@ namespace De.BradeFen.CommonLib.Objects
             shouldStop = true;
             // shouldStop is set first so that the loops exit at their next check. The disconnect
             // applies to the handle created last by the listen loop.
+            // Connecting once wakes a listener that is waiting for a client.
+            using (SafeFileHandle wake = CreateFile(pipeName, GENERIC_READ_WRITE, 0, IntPtr.Zero, OPEN_EXISTING, 0, IntPtr.Zero)) { }
+            lock (clients)
+                foreach (Client c in clients)
+                    if (c.stream != null)
+                        c.stream.Close();
             DisconnectNamedPipe(clientHandle);
             running = false;
         }
@@ -106,7 +126,7 @@ namespace De.BradeFen.CommonLib.Objects
 
                 int success = ConnectNamedPipe(clientHandle, IntPtr.Zero);
 
-                if (success == 0)
+                if (success == 0 && Marshal.GetLastWin32Error() != ERROR_PIPE_CONNECTED)
                     return;
 
                 Client c = new Client();
@@ -174,6 +194,8 @@ namespace De.BradeFen.CommonLib.Objects
                     // Writes happen while the lock is held, so the client list cannot change
                     // during a broadcast. A failing write is thrown to the caller and skips the
                     // remaining clients.
+                    if (c.stream == null)
+                        continue;
                     c.stream.Write(bytes, 0, bytes.Length);
                     c.stream.Flush();
                 }
