@@ -341,7 +341,7 @@ namespace De.BradeFen.CommonLib.Objects
             {
                 DataTable Result = new DataTable();
 
-                using (StreamReader objReader = new StreamReader(new FileStream(path, FileMode.Open), Encoding.Default))
+                using (StreamReader objReader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.Default))
                 {
                     string[] tmpRowData;
 
