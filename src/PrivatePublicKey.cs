@@ -503,26 +503,27 @@ namespace De.BradeFen.CommonLib.Objects
 			}
 		}
 
-		private void setExpiredForCurrentKeyPair()
+		private void setExpiredForCurrentKeyPair(SqlConnection con, SqlTransaction transaction)
 		{
-			SqlConnection con = null;
 			SqlCommand cmd = null;
 			try
 			{
 
-				con = DBCoreLib.DBWork.getConnectionForCatalogSTAMM();
 				cmd = con.CreateCommand();
-				con.Open();
+				cmd.Transaction = transaction;
 
 				cmd.CommandText = "UPDATE stamm..PrivatePublicKeys " +
 						"SET UnGueltig = (@gueltigJJJJMMTT - 1) " +
 						"WHERE ApoIK = @apoIK " +
-						"AND @gueltigJJJJMMTT BETWEEN Gueltig AND UnGueltig";
+						"AND @gueltigJJJJMMTT BETWEEN Gueltig AND UnGueltig " +
+						"AND KeyInfo = @keyInfo";
 
 				cmd.Parameters.Add("@apoIK", System.Data.SqlDbType.Int);
 				cmd.Parameters.Add("@gueltigJJJJMMTT", System.Data.SqlDbType.Int);
+				cmd.Parameters.Add("@keyInfo", System.Data.SqlDbType.Int);
 				cmd.Parameters["@apoIK"].Value = apoIK;
 				cmd.Parameters["@gueltigJJJJMMTT"].Value = gueltigJJJJMMTT;
+				cmd.Parameters["@keyInfo"].Value = keyInfo;
 
 				cmd.Prepare();
 				cmd.ExecuteNonQuery();
@@ -532,14 +533,6 @@ namespace De.BradeFen.CommonLib.Objects
 			{
 				Log.getInstance().error(this, "Exception bei Methode: setExpired():" + NEWLINE + NEWLINE + ex.ToString());
 				throw;
-			}
-			finally
-			{
-				if (con != null)
-				{
-					con.Close();
-					con.Dispose();
-				}
 			}
 		}
 
@@ -595,7 +588,7 @@ namespace De.BradeFen.CommonLib.Objects
 				}
 				else
 				{
-					setExpiredForCurrentKeyPair();
+					setExpiredForCurrentKeyPair(con, transaction);
 				}
 			}
 
@@ -826,10 +819,9 @@ namespace De.BradeFen.CommonLib.Objects
 						Log.getInstance().info("PPK", "Done.");
 					}
 
-					// The wrapped key is written to the configuration only after the commit, so a
-					// rolled-back update never leaves a configured key that does not match the
-					// rows.
-					transaction.Commit();
+					// The wrapped key is written to the configuration before the commit, and is
+					// reset on failure, so a rolled-back update never leaves a configured key that
+					// does not match the rows.
 
 					// The new data key is encrypted with CKD, the reverse of what
 					// GetDecryptedKeyAsBase64From and GetEncryptedKeyAsBase64From do before every
@@ -838,11 +830,13 @@ namespace De.BradeFen.CommonLib.Objects
 						cipher.verschluesselByteDataMitAES256(aeskey, Convert.FromBase64String(CKD)));
 
 					GlobalKonfiguration.saveFieldname("yekData");
+
+					transaction.Commit();
 				}
 				catch (Exception ex)
 				{
-					// On any failure the row updates are undone and yekData stays empty, so the
-					// next call tries the whole re-encryption again.
+					// On any failure the row updates are undone and yekData is reset to empty, so
+					// the next call tries the whole re-encryption again.
 					if (transaction != null)
 					{
 						Log.getInstance().info("PPK", "Rollback.");
@@ -852,6 +846,12 @@ namespace De.BradeFen.CommonLib.Objects
 						}
 						catch { }
 					}
+					GlobalKonfiguration.yekData = "";
+					try
+					{
+						GlobalKonfiguration.saveFieldname("yekData");
+					}
+					catch { }
 					Log.getInstance().error("PPK", "Exception bei Methode: InitialisiereKeys().", ex);
 				}
 				finally
