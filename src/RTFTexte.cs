@@ -126,7 +126,7 @@ namespace De.BradeFen.CommonLib.Objects
                 conn.Open();
                 SqlCommand cmd = new SqlCommand(sqlCmd, conn);
 
-                System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
+                System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
                 byte[] buffer = encoding.GetBytes(this.rTFText);
 
                 cmd.Parameters.Add(new SqlParameter("@Bezeichnung", SqlDbType.NVarChar, 50));
@@ -249,7 +249,7 @@ namespace De.BradeFen.CommonLib.Objects
                     //Für die RTFText-Bildspalte ist der PushStream Modus nötig.
                     byte[] rtfTextByteArray = new byte[(System.Convert.ToInt32(reader.GetBytes(rTFTextAttributPosition, 0, null, 0, Int32.MaxValue)))];
                     long readCount = reader.GetBytes(rTFTextAttributPosition, 0, rtfTextByteArray, 0, rtfTextByteArray.Length);
-                    string textString = new System.Text.ASCIIEncoding().GetString(rtfTextByteArray, 0, System.Convert.ToInt32(readCount));
+                    string textString = new System.Text.UTF8Encoding().GetString(rtfTextByteArray, 0, System.Convert.ToInt32(readCount));
                     rTFTexte = new RTFTexte(Tools.getStringField(reader, "Bezeichnung"),
                     textString
                     );
@@ -342,7 +342,7 @@ namespace De.BradeFen.CommonLib.Objects
                     //Für die RTFText-Bildspalte ist der PushStream Modus nötig.
                     byte[] rtfTextByteArray = new byte[(System.Convert.ToInt32(reader.GetBytes(rTFTextAttributPosition, 0, null, 0, int.MaxValue)))];
                     long readCount = reader.GetBytes(rTFTextAttributPosition, 0, rtfTextByteArray, 0, rtfTextByteArray.Length);
-                    string textString = new System.Text.ASCIIEncoding().GetString(rtfTextByteArray, 0, System.Convert.ToInt32(readCount));
+                    string textString = new System.Text.UTF8Encoding().GetString(rtfTextByteArray, 0, System.Convert.ToInt32(readCount));
                     ArrayList elementAL = new ArrayList();
                     elementAL.Add(bezeichnung);
                     elementAL.Add(textString);
