@@ -640,8 +640,8 @@ namespace De.BradeFen.CommonLib.Objects
                 string picAndJjmm = string.Format("{0}-{1}", zusatzdaten.Pic, zusatzdaten.Jjmm);
 
                 // Extra details are inserted only for prescriptions that fillQuittungen_Pos has
-                // already written. If that method has not run, nothing is inserted here.
-                if(listOfPicAndJjmmInPositionsdaten.Contains(picAndJjmm))
+                // already written on this thread. If that method has not run, nothing is inserted here.
+                if(listOfPicAndJjmmInPositionsdaten != null && listOfPicAndJjmmInPositionsdaten.Contains(picAndJjmm))
                 {
                     try
                     {
@@ -752,6 +752,7 @@ namespace De.BradeFen.CommonLib.Objects
             SqlDataReader     rd          = null;
 
             cmdRead.CommandTimeout = 240;
+            listOfPicAndJjmmInPositionsdaten = new List<string>();
             try
             {
 
@@ -1092,11 +1093,12 @@ namespace De.BradeFen.CommonLib.Objects
         #region private
 
         /// <summary>
-        /// This list is static, so it is shared by all calls in the process and keeps its entries
-        /// between reports. The format is "PIC-JJMM", and it must match the one built in
-        /// InsertZusatzdatenForOnline.
+        /// This list is kept per thread and is replaced at the start of each fillQuittungen_Pos run,
+        /// so it holds only the entries of the current report. The format is "PIC-JJMM", and it
+        /// must match the one built in InsertZusatzdatenForOnline.
         /// </summary>
-        private static List<string> listOfPicAndJjmmInPositionsdaten = new List<string>();
+        [ThreadStatic]
+        private static List<string> listOfPicAndJjmmInPositionsdaten;
 
         #endregion
     }
