@@ -1182,8 +1182,8 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 		}
 
 		/// <summary>
-		/// Runs the same DELETE as delete(), so the row is removed rather than given lastAction
-		/// "D".
+		/// Gives the row lastAction "D" instead of removing it, so it stays retrievable with
+		/// isWithDeleted.
 		/// </summary>
 		public static void SetDeleted(long akteId)
 		{
@@ -1194,7 +1194,7 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 				sqlconnZ = DBWork.getConnectionForCatalogSTAMM();
 				sqlcommandZ = sqlconnZ.CreateCommand();
 				sqlconnZ.Open();
-				sqlcommandZ.CommandText = "DELETE FROM stamm..Akten WHERE AkteId = @akteId";
+				sqlcommandZ.CommandText = "UPDATE stamm..Akten SET LastAction = 'D' WHERE AkteId = @akteId";
 				sqlcommandZ.Parameters.Add("@akteId", SqlDbType.BigInt);
 				sqlcommandZ.Parameters["@akteId"].Value = akteId;
 				sqlcommandZ.Prepare();
