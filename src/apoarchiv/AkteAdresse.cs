@@ -162,9 +162,8 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
                 cmd.Parameters.Add("@Sex", System.Data.SqlDbType.TinyInt);
                 cmd.Parameters.Add("@SHA224Hash", SqlDbType.VarChar, 56);
                 cmd.Parameters["@AkteId"].Value = akteId;
-                // eGK is not replaced with an empty string as the other text fields are, so a null
-                // eGK is passed as a null parameter value.
-                cmd.Parameters["@eGK"].Value = eGK;
+                // eGK is replaced with an empty string when null, as the other text fields are.
+                cmd.Parameters["@eGK"].Value = eGK == null ? "" : eGK;
                 cmd.Parameters["@Vorname"].Value = vorname == null ? "" : vorname;
                 cmd.Parameters["@Nachname"].Value = nachname == null ? "" : nachname;
                 cmd.Parameters["@Strasse"].Value = strasse == null ? "" : strasse;
@@ -236,7 +235,7 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
                 cmd.Parameters.Add("@Sex", System.Data.SqlDbType.TinyInt);
                 cmd.Parameters.Add("@SHA224Hash", SqlDbType.VarChar, 56);
                 cmd.Parameters["@AkteId"].Value = akteId;
-                cmd.Parameters["@eGK"].Value = eGK;
+                cmd.Parameters["@eGK"].Value = eGK == null ? "" : eGK;
                 cmd.Parameters["@Vorname"].Value = vorname == null ? "" : vorname;
                 cmd.Parameters["@Nachname"].Value = nachname == null ? "" : nachname;
                 cmd.Parameters["@Strasse"].Value = strasse == null ? "" : strasse;
