@@ -86,9 +86,15 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 			// - Konvertierung FarbBitmap -> Tiff SW Bitmap dauert ca 200 ms
 			// - Konvertierung FarbBitmap -> ByteArray SW Bitmap dauert ca 100 ms
 			// - Konvertierung FarbBitmap -> ByteArray GreyScale Bitmap dauert ca 500 ms
-			Bitmap farbeAlsBitmap = FilterBitmap.Format32bppArgbCopy(Tools.getBitmapFromBytes( imageFarbeBytes ));	
-			this.imageSWBytes =	FilterBitmap.getBytesAsTiffCCITT4( farbeAlsBitmap  ); 
-			this.imageGreyScale = FilterBitmap.GetByteDataAsJPGFromBitmap( FilterBitmap.GetGrayscale( farbeAlsBitmap 	) );
+			using (Bitmap quellBitmap = Tools.getBitmapFromBytes( imageFarbeBytes ))
+			using (Bitmap farbeAlsBitmap = FilterBitmap.Format32bppArgbCopy( quellBitmap ))
+			{
+				this.imageSWBytes =	FilterBitmap.getBytesAsTiffCCITT4( farbeAlsBitmap  ); 
+				using (Bitmap greyBitmap = FilterBitmap.GetGrayscale( farbeAlsBitmap 	))
+				{
+					this.imageGreyScale = FilterBitmap.GetByteDataAsJPGFromBitmap( greyBitmap );
+				}
+			}
 		}
 
 		
