@@ -217,7 +217,7 @@ namespace De.BradeFen.CommonLib.Objects {
 "       , Convert(numeric(14,4), NULL) AS B_KR_Verordnungen_ABS" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_KL_Verordnungen_ABS" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_RE_Verordnungen_ABS" + NL +
-"       , sum(Rezeptwert_Q)                       AS Rezeptwert_Q" + NL +
+"       , avg(Rezeptwert_Q)                       AS Rezeptwert_Q" + NL +
 "       , CASE WHEN (IsNull(sum(Rezeptwert_Q), 0) = 0                     OR IsNull(sum(V_Rezeptwert_Q), 0) = 0)                     THEN NULL ELSE Round( (sum(Convert(real, Rezeptwert_Q))  * 100                    / sum(Convert(real, V_Rezeptwert_Q)) )-100, 2)                    END AS P_Rezeptwert_Q" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_BU_Rezeptwert_Q" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_KS_Rezeptwert_Q" + NL +
@@ -229,7 +229,7 @@ namespace De.BradeFen.CommonLib.Objects {
 "       , Convert(numeric(14,4), NULL) AS B_KR_Rezeptwert_Q_ABS" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_KL_Rezeptwert_Q_ABS" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_RE_Rezeptwert_Q_ABS" + NL +
-"       , sum(ApoRohgewinnProPackung_Q)            AS ApoRohgewinnProPackung_Q" + NL +
+"       , avg(ApoRohgewinnProPackung_Q)            AS ApoRohgewinnProPackung_Q" + NL +
 "       , CASE WHEN (IsNull(sum(ApoRohgewinnProPackung_Q), 0) = 0          OR IsNull(sum(V_ApoRohgewinnProPackung_Q), 0) = 0)          THEN NULL ELSE Round( (sum(Convert(real, ApoRohgewinnProPackung_Q)) * 100          / sum(Convert(real, V_ApoRohgewinnProPackung_Q)) )-100, 2)         END AS P_ApoRohgewinnProPackung_Q" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_BU_ApoRohgewinnProPackung_Q" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_KS_ApoRohgewinnProPackung_Q" + NL +
