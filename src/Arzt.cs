@@ -1054,7 +1054,8 @@ namespace De.BradeFen.CommonLib.Objects {
 			SqlDataReader sdr = null;
 			bool done = false;
 			sql2 = "SELECT * FROM stamm..Arzt WHERE ArztNr =@arztNr";
-			sql1 = "UPDATE stamm..Arzt SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon WHERE ArztNr = @arztNr";
+			sql1 = "UPDATE stamm..Arzt SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon WHERE ArztNr = @arztNr " +
+				"AND (BearbeitetAm IS NULL OR BearbeitetAm < DATEADD(minute, -1, @BearbeitetAm))";
 
 			try {
 				sqlConn = DBWork.getConnectionForCatalogSTAMM();
