@@ -1361,7 +1361,8 @@ namespace De.BradeFen.CommonLib.Objects
             DateTime tempLockTime = DBWork.getDateTimeNow();            
 
             dbSelectCmd = "SELECT * FROM stamm..Kunden WHERE KundenNr =@kundenNr";
-            dbCmd = "UPDATE stamm..Kunden SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon WHERE KundenNr = @kundenNr";
+            dbCmd = "UPDATE stamm..Kunden SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon WHERE KundenNr = @kundenNr " +
+                    "AND (BearbeitetAm IS NULL OR BearbeitetAm < DATEADD(minute, -1, @BearbeitetAm))";
 
             try
             {
