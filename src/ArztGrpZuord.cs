@@ -240,10 +240,9 @@ namespace De.BradeFen.CommonLib.Objects {
           sqlString = "INSERT INTO Stamm..ArztGrpZuord (GrNr, ArztNr) Values (@GrNr, @ArztNr)";
           break;
         case MODE_UPDATE:
-          // The WHERE clause uses GrNr only, so all rows of this group are rewritten to this
-          // object's ArztNr. Where a group holds several physicians, they all end up with the same
-          // number.
-          sqlString = "UPDATE Stamm..ArztGrpZuord SET GrNr = @GrNr, ArztNr = @ArztNr WHERE GrNr = @GrNr";
+          // The WHERE clause filters on GrNr and ArztNr, so this update affects only the
+          // assignment row of this object.
+          sqlString = "UPDATE Stamm..ArztGrpZuord SET GrNr = @GrNr, ArztNr = @ArztNr WHERE GrNr = @GrNr AND ArztNr = @ArztNr";
           break;
       }
       try {
@@ -258,7 +257,7 @@ namespace De.BradeFen.CommonLib.Objects {
         sqlCmd.Parameters["@ArztNr"].Value = this.arztNr;
 
         // Zero affected rows shows a warning box and returns false; this is the normal outcome
-        // when an update finds no row with this GrNr.
+        // when an update finds no row with this GrNr and ArztNr.
         if (sqlCmd.ExecuteNonQuery() > 0) {
           success = true;
         } else {
