@@ -183,13 +183,13 @@ namespace De.BradeFen.CommonLib.Objects
                         (@GrNr, @BetriebsNr)";
                 break;
             case MODE_UPDATE:
-                // The WHERE clause uses only GrNr, so every assignment row of that group receives
-                // this BetriebsNr. GrNr itself is not changed.
+                // The WHERE clause filters on GrNr and BetriebsNr, so this update affects only
+                // the assignment row of this object.
                 query =
                     @"UPDATE Stamm..BetriebsstaettenGrpZuord SET
                         GrNr = @GrNr,
                         BetriebsNr = @BetriebsNr
-                        WHERE GrNr = @GrNr";
+                        WHERE GrNr = @GrNr AND BetriebsNr = @BetriebsNr";
                 break;
         }
 
