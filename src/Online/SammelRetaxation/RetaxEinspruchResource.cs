@@ -34,7 +34,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
 
         public RetaxEinspruchResource(List<RetaxEinspruch> listOfRetaxEinsprueche)
         {
-            this.listOfRetaxEinsprueche = listOfRetaxEinsprueche;
+            this.listOfRetaxEinsprueche = listOfRetaxEinsprueche ?? new List<RetaxEinspruch>();
 
             if (listOfRetaxEinsprueche != null)
             {
