@@ -305,8 +305,8 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax
             try
             {
                 // Path concatenation assumes PDF_TEMP_DIR ends with a separator. The name follows
-                // the pattern "<18-digit beleg> - <docName>.pdf".
-                pdfPath = TEMP_PDF_DIR + this.belegNummer.ToString("000000000000000000") + " - " + this.docName + ".pdf";
+                // the pattern "<18-digit beleg> - Doc-<id> - <docName>.pdf", so each document has its own file.
+                pdfPath = TEMP_PDF_DIR + this.belegNummer.ToString("000000000000000000") + " - Doc-" + this.id.ToString() + " - " + this.docName + ".pdf";
                 this.writeToFile(pdfPath);
             }
             catch (Exception except)
