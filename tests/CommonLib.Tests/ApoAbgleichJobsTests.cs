@@ -127,6 +127,16 @@ namespace CommonLib.Tests
         }
 
         [Fact]
+        public void ListOfFlatRezepten_replaceOrAdd_adds_to_an_empty_list()
+        {
+            var liste = new ListOfFlatRezepten(ListOfFlatRezepten.TYPE_ARZNEI_ROT);
+
+            Assert.False(liste.replaceOrAdd(Rezept(1, 0, 0), Rezept(1, 3, 0)));
+            Assert.Equal(1, liste.Count);
+            Assert.Equal(3, liste.current().plausiKategorieId);
+        }
+
+        [Fact]
         public void ListOfFlatRezepten_ignores_duplicates_and_keeps_position_in_range()
         {
             var liste = new ListOfFlatRezepten(ListOfFlatRezepten.TYPE_ARZNEI_ROT);

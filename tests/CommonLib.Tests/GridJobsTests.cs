@@ -116,6 +116,16 @@ namespace CommonLib.Tests
         }
 
         [Fact]
+        public void App_device_name_is_registered_when_a_later_device_of_that_name_has_the_pharmacy()
+        {
+            AppTokenDevicePlain fremd = new AppTokenDevicePlain("t1", 301234562, "Apo B", "D1", "Handy", false, "PC1", "anna", "15.03.2024 10:00:00", "15.03.2024 10:00:00");
+            AppTokenDevicePlain eigen = new AppTokenDevicePlain("t2", 301234561, "Apo A", "D2", "Handy", false, "PC2", "bert", "16.03.2024 10:00:00", "16.03.2024 10:00:00");
+            DeviceDataSource quelle = new DeviceDataSource(new List<AppTokenDevicePlain> { fremd, eigen });
+
+            Assert.True(quelle.isApoIKWithDeviceNameRegistriert(301234561, "Handy"));
+        }
+
+        [Fact]
         public void App_device_grid_reads_the_stored_dates()
         {
             AppTokenDevicePlain geloescht = new AppTokenDevicePlain("t1", 301234561, "Apo", "D1", "Handy", true, "PC1", "anna", "15.03.2024 10:00:00", "16.03.2024 08:30:00");

@@ -154,6 +154,36 @@ namespace CommonLib.Tests
         }
 
         [Fact]
+        public void ParenteraliaVerwurf_last_record_with_new_PIC_and_batch_gets_its_own_row()
+        {
+            string ok = "<ParenteraliaVerwurfsDatensatz><transactionNr>1</transactionNr><pic>{0}</pic><nummer>{1}</nummer></ParenteraliaVerwurfsDatensatz>";
+            string nvk = "<ParenteraliaVerwurfsDatensatz><transactionNr>1</transactionNr><pic>{0}</pic><nummer>{1}</nummer>"
+                + "<verwurfVertragsKonform>N</verwurfVertragsKonform><fehlerText>Charge fehlt</fehlerText></ParenteraliaVerwurfsDatensatz>";
+            var hersteller = (Dictionary<int, Hersteller>)typeof(Hersteller)
+                .GetField("dicOfHersteller", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            bool neu = !hersteller.ContainsKey(0);
+            if (neu)
+                hersteller.Add(0, new Hersteller(0, "Hersteller", "", "", ""));
+            try
+            {
+                var daten = new De.BradeFen.CommonLib.Online.ParenteraliaVerwurfsdaten(
+                    Payload(string.Format(ok, 5, 1), string.Format(ok, 5, 1), string.Format(nvk, 7, 2)), IK, "Apotheke", 202403, 1, true, true);
+
+                DataTable rezepte = daten.getDataTableRezepte();
+                Assert.Equal(new[] { 5, 7 }, rezepte.Rows.Cast<DataRow>().Select(r => (int)r["PIC"]));
+                Assert.Equal(' ', rezepte.Rows[0]["VerwurfVertragsKonform"]);
+                Assert.Equal("Charge fehlt", rezepte.Rows[1]["FehlerText"]);
+                Assert.Equal(new[] { 1, 2 }, daten.getDataTableChargen().Rows.Cast<DataRow>().Select(r => (int)r["Nummer"]));
+            }
+            finally
+            {
+                // the manufacturer cache is process-wide
+                if (neu)
+                    hersteller.Remove(0);
+            }
+        }
+
+        [Fact]
         public void AKPStatus_allows_reversal_only_in_current_month_of_sub_client()
         {
             string xml = "<Abrechnungsmonat><jjmm>2403</jjmm><zustand><zustandId>101</zustandId></zustand>"
@@ -251,6 +281,7 @@ namespace CommonLib.Tests
             {
                 new SimpleArzneiData(4711, 20240301, "X", 1),
                 new SimpleArzneiData(4712, 20240302, "Y", 2),
+                new SimpleArzneiData(4713, 20240303, "Z1\r\nZ2", 3),
             });
 
             // the serializer indents; only its line breaks are taken out
@@ -258,9 +289,10 @@ namespace CommonLib.Tests
                 + "  <herstellerNr>1</herstellerNr></SimpleArzneiData>";
             string[] zeilen = Encoding.Default.GetString(De.BradeFen.CryptoLib.Tools.UnZIP(Convert.FromBase64String(entity2XML.getBase64ZipXML())))
                 .Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-            Assert.Equal(3, zeilen.Length);
+            Assert.Equal(4, zeilen.Length);
             Assert.Equal(erwartet, zeilen[0]);
             Assert.StartsWith("<SimpleArzneiData>  <pzn>4712</pzn>", zeilen[1]);
+            Assert.Contains("<artikelName>Z1&#xD;&#xA;Z2</artikelName>", zeilen[2]);
         }
 
         [Fact]

@@ -102,6 +102,43 @@ namespace CommonLib.Tests
             Assert.Empty(new SammelEinspruchsText(2, "leer", null, 0, DateTime.Now).EinspruchsTextAsRtfByteDataUnzipped());
         }
 
+        [Fact]
+        public void Date_filter_keeps_cases_up_to_the_comparison_date()
+        {
+            SammelRetax sammelRetax = new SammelRetax { id = 1, apoIK = 301234561, retaxVom = new DateTime(2024, 3, 10, 15, 0, 0), setOfRetaxBelege = new List<RetaxBeleg>(), setOfRetaxEinsprueche = new List<RetaxEinspruch>() };
+            OhneSqlServer.Ausfuehren(() =>
+            {
+                SammelRetaxResource resource = new SammelRetaxResource(new List<SammelRetax> { sammelRetax });
+                Assert.Single(resource.DataTableForApoIkAndFilterIndex(0, SammelRetaxResource.FILTER_INDEX_KEIN_FILTER_ALLE, new DateTime(2024, 3, 10)).Rows);
+                Assert.Empty(resource.DataTableForApoIkAndFilterIndex(0, SammelRetaxResource.FILTER_INDEX_KEIN_FILTER_ALLE, new DateTime(2024, 3, 1)).Rows);
+            });
+
+            RetaxV5 retax = new RetaxV5(301234561, 202403, 12345678, 11, 42, 101575519, "AOK", 7);
+            retax.retaxVom = Tools.getUnixTimestampFromDateTimeInSekunden(new DateTime(2024, 3, 10, 15, 0, 0));
+            Assert.True(retax.IsRetaxVomEqualsOrBefore(new DateTime(2024, 3, 20)));
+            Assert.False(retax.IsRetaxVomEqualsOrBefore(new DateTime(2024, 3, 1)));
+        }
+
+        [Fact]
+        public void Deduction_resource_removes_by_long_id_and_accepts_no_list()
+        {
+            var leer = new RetaxBelegResource(null);
+            Assert.Null(leer.GetRetaxBelegByID(5));
+            Assert.Empty(leer.RemoveRetaxBelegByID(5).Rows);
+
+            OhneSqlServer.Ausfuehren(() =>
+            {
+                var resource = new RetaxBelegResource(new List<RetaxBeleg>
+                {
+                    new RetaxBeleg { id = 3000000000L, apoIK = 301234561 },
+                    new RetaxBeleg { id = 5, apoIK = 301234561 },
+                });
+                DataTable dt = resource.RemoveRetaxBelegByID(5);
+                Assert.Equal(new[] { 3000000000L }, dt.Rows.Cast<DataRow>().Select(r => (long)r["ID"]));
+                Assert.Null(resource.GetRetaxBelegByID(5));
+            });
+        }
+
         /// <summary>Without SQL Server no pharmacy has an online key: the overview still lists the cases.</summary>
         [Fact]
         public void Collective_retax_overview_keeps_only_the_newest_version_of_a_case()

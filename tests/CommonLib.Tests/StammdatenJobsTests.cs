@@ -28,6 +28,14 @@ namespace CommonLib.Tests
             Assert.Equal("00-7", Apo(301234561, "X", "Y", false, 0, false, "3", 7).getRegionCode());
         }
 
+        /// <summary>The consolidation deletes a pharmacy that has no prescription data, so an unreadable catalog must not count as none.</summary>
+        [Fact]
+        public void Apotheke_prescription_check_fails_instead_of_answering_none_without_database()
+        {
+            Apotheke apo = Apo(301234561, "Stadt-Apotheke", "Hannover", false, 0, false);
+            OhneSqlServer.Ausfuehren(() => Assert.ThrowsAny<Exception>(() => apo.hasRezeptdaten()));
+        }
+
         private static readonly string[] InfoZeilen =
         {
             "JJJJMM: 202403", "ApoIK: 301234561", "InterneNr: 12", "SubMandant: NDT", "isHauptApotheke: true",

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Reflection;
 using System.Threading;
 using De.BradeFen.CommonLib.Exceptions;
 using De.BradeFen.CommonLib.Objects;
@@ -69,17 +70,32 @@ namespace CommonLib.Tests
         }
 
         [Fact]
-        public void Blutzucker_line_turns_point_into_comma_and_back()
+        public void Benchmark_import_deletes_region_rows_only_of_the_imported_periods()
+        {
+            Apotheke apotheke = new Apotheke(301234561, 202403, "berlin", "1", "Inhaber", "Apotheke", "Str. 1", "30159", "Ort", "D",
+                1, true, 0, false, true, false, false, false, false, "");
+            ApothekenBenchmark benchmark = new ApothekenBenchmark("#1401 AND 1412\n1402;Region 30;1;10001;5722024.00;1556251.00;35025;129946.00;1557673.00;98171", 1403, 301234561, apotheke);
+
+            // saveToDB runs "DELETE FROM bench..ApoMonat " + this condition before the inserts
+            string where = (string)typeof(ApothekenBenchmark).GetField("sqlWhereBedigungBetween", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(benchmark);
+            Assert.StartsWith(" WHERE  (Zeitraum BETWEEN 1401 AND 1412", where);
+        }
+
+        [Fact]
+        public void Blutzucker_line_reads_the_price_under_comma_and_point_cultures()
         {
             CultureInfo kultur = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try
             {
-                BlutzuckerTeststreifenDatensatz satz = new BlutzuckerTeststreifenDatensatz(
-                    "202403;123;1;5;301234561;1234567;2;12.50;A123456789;104212505;104212505;ST1;20240301;V");
-                Assert.Equal(2403, satz.JJMM);
-                Assert.Equal(12.5, satz.Taxe);
-                Assert.Contains("2, 12.5, 'A123456789', ", satz.getSQLInsertStatement("#T"));
+                foreach (string name in new[] { "de-DE", "en-US" })
+                {
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+                    BlutzuckerTeststreifenDatensatz satz = new BlutzuckerTeststreifenDatensatz(
+                        "202403;123;1;5;301234561;1234567;2;12.50;A123456789;104212505;104212505;ST1;20240301;V");
+                    Assert.Equal(2403, satz.JJMM);
+                    Assert.Equal(12.5, satz.Taxe);
+                    Assert.Contains("2, 12.5, 'A123456789', ", satz.getSQLInsertStatement("#T"));
+                }
             }
             finally
             {
