@@ -14,14 +14,14 @@ namespace De.BradeFen.CommonLib.Objects
 
         public void addApothekenIK(int apothekenIK) {
             if (dic.ContainsKey(apothekenIK)) {
-                Anzahl czp = null; 
+                Anzahl anzahl = null; 
                 
-                dic.TryGetValue(apothekenIK, out czp); 
-                czp.addAnzahl(1);  
+                dic.TryGetValue(apothekenIK, out anzahl); 
+                anzahl.addAnzahl(1);  
             }
             else {
-                Anzahl czp = new Anzahl(1); 
-                dic.Add(apothekenIK, czp); 
+                Anzahl anzahl = new Anzahl(1); 
+                dic.Add(apothekenIK, anzahl); 
             }
         }
 
