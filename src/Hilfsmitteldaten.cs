@@ -212,9 +212,9 @@ namespace De.BradeFen.CommonLib.Objects
 
             if (hilfsmitteldatensatzObj == null)
             {
-                List<Hilfsmitteldatensatz> salt = getFromDB(himiNr.ToString("D10"));
+                List<Hilfsmitteldatensatz> datensaetze = getFromDB(himiNr.ToString("D10"));
 
-                switch (salt.Count)
+                switch (datensaetze.Count)
                 {
                     case 0:
                         // wenn es zu der Hilfsmittelnummer keine Einträgt in der DB gibt
@@ -222,14 +222,14 @@ namespace De.BradeFen.CommonLib.Objects
                         break;
                     case 1:
                         // Eintrag gefunden
-                        hilfsmitteldatensatzObj = salt[0];
+                        hilfsmitteldatensatzObj = datensaetze[0];
                         dicOfHilfsmitteldatensaetze.Add(himiNr.ToString("D10"), hilfsmitteldatensatzObj);
                         break;
                     default:
                         // mehr als ein Eintrag -> mache sowas wie 'mehr als eine Hilfsmittelnummer für Eintrage xxxx in DB'
                         StringBuilder stB = new StringBuilder();
 
-                        foreach (var item in salt)
+                        foreach (var item in datensaetze)
                         {
                             stB.Append(item.ArtkelName + "\r\n");
                         }
