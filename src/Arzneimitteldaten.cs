@@ -86,17 +86,17 @@ namespace De.BradeFen.CommonLib.Objects
         {
             foreach (string s in csvStringsData)
             {
-                string noyes = s.Trim();
+                string zeile = s.Trim();
 
                 // Headerzeile,
                 // ignoriere auch Leerzeilen nach Trim();
-                if (noyes.StartsWith("#") || noyes.Equals(""))
+                if (zeile.StartsWith("#") || zeile.Equals(""))
                 {
                     continue;
                 }
 
                 anzahlArzneiDatensaetze++;
-                Arzneimitteldatensatz arzneimitteldatensatz = new Arzneimitteldatensatz(noyes, jjjjmm, jjjjmmdd);
+                Arzneimitteldatensatz arzneimitteldatensatz = new Arzneimitteldatensatz(zeile, jjjjmm, jjjjmmdd);
 
                 // nun abspeichern! 
                 arzneimitteldatenAL.Add(arzneimitteldatensatz);
