@@ -281,7 +281,7 @@ namespace De.BradeFen.CommonLib.Objects
             }
 
             // muss ein Hilfsmittel sein:
-            if (pzn > 99999999L)
+            if (pzn > Arzneimitteldatensatz.MAX_ARZNEIMITTEL_PZN)
             {
                 return Arzneimitteldatensatz.getArzneimitteldatensatzForHilfsmittelNr(pzn);
             }
@@ -315,7 +315,7 @@ namespace De.BradeFen.CommonLib.Objects
             {
                 return results.ToArray();
             }
-            else if (pzn > 99999999L)
+            else if (pzn > Arzneimitteldatensatz.MAX_ARZNEIMITTEL_PZN)
             {
                 // muss ein Hilfsmittel sein:
                 return new Arzneimitteldatensatz[] { Arzneimitteldatensatz.getArzneimitteldatensatzForHilfsmittelNr(pzn) };
