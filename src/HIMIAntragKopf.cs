@@ -1302,14 +1302,14 @@ namespace De.BradeFen.CommonLib.Objects
             Log.getInstance().info("HIMIAntragKopf", "Versuche Datensatz zu sperren: Antrag-Nr.: " + antragNr + " und LdfNr.: " + lfdNr);
 
             String sql = "";
-            String sqlUpd = "";
+            String sqlSelect = "";
             SqlConnection con = null;
             SqlDateTime nullDate;
             SqlDataReader sdr = null;
             bool result = false;
             DateTime nowStamp = DBWork.getDateTimeNow();
 
-            sqlUpd = "SELECT * FROM PFLHIMI..HimiAntragKopf WHERE AntragNr =@AntragNr AND LfdNr = @LfdNr";
+            sqlSelect = "SELECT * FROM PFLHIMI..HimiAntragKopf WHERE AntragNr =@AntragNr AND LfdNr = @LfdNr";
 
             sql = "UPDATE PFLHIMI..HimiAntragKopf SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon WHERE AntragNr = @AntragNr AND LfdNr = @LfdNr " +
                   "AND (BearbeitetAm IS NULL OR BearbeitetAm < DATEADD(minute, -1, @BearbeitetAm))";
@@ -1320,7 +1320,7 @@ namespace De.BradeFen.CommonLib.Objects
                 SqlCommand cmd = con.CreateCommand();
                 con.Open();
 
-                cmd.CommandText = sqlUpd;
+                cmd.CommandText = sqlSelect;
 
                 cmd.Parameters.Add("@AntragNr", SqlDbType.Int);
                 cmd.Parameters.Add("@LfdNr", SqlDbType.Int);
