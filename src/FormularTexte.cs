@@ -959,12 +959,12 @@ namespace De.BradeFen.CommonLib.Objects
                 if (GlobalKonfiguration.IsOnlineOnly)
                 {
                     ArrayList arrObjApos = new ArrayList();
-                    string[] aporxies = PrivatePublicOnlineKey.GetOnlineApothekenAsStringArray(false);
-                    if (aporxies.Length > 0)
+                    string[] onlineApoNamen = PrivatePublicOnlineKey.GetOnlineApothekenAsStringArray(false);
+                    if (onlineApoNamen.Length > 0)
                     {
-                        for (int i = 0; i < aporxies.Length; i++)
+                        for (int i = 0; i < onlineApoNamen.Length; i++)
                         {
-                            Apotheke apo = new Apotheke(0, 0, "", "", "", aporxies[i], "", "", "", "", 0, false, 0, false, false, false, false, false, false, "");
+                            Apotheke apo = new Apotheke(0, 0, "", "", "", onlineApoNamen[i], "", "", "", "", 0, false, 0, false, false, false, false, false, false, "");
                             arrObjApos.Add(apo);
                         }
                         apotheken = (Apotheke[])arrObjApos.ToArray(typeof(Apotheke));
