@@ -76,12 +76,12 @@ namespace De.BradeFen.CommonLib.Objects
             //Jede einzelne Zeile in eine Klasse schreiben
             //Das kann man bestimmt besser machen aber in der jetzigen
             //Problemstellung ist der Code einfach am besten lesbar.
-            foreach (DataRow pObservationRow in ds.Tables["ApoPlanerdaten"].Rows)
+            foreach (DataRow row in ds.Tables["ApoPlanerdaten"].Rows)
             {
                 // Column lookup in a DataRow ignores case, so "APoIK" finds the ApoIK column.
-                retVal.Add(new ApoPlanerdatenForList((int)pObservationRow["APoIK"],
-                                                        (int)pObservationRow["JJJJMM"],
-                                                                (bool)pObservationRow["IsOnlineData"]));
+                retVal.Add(new ApoPlanerdatenForList((int)row["APoIK"],
+                                                        (int)row["JJJJMM"],
+                                                                (bool)row["IsOnlineData"]));
             }
 
             return retVal;
