@@ -356,13 +356,13 @@ namespace De.BradeFen.CommonLib.Objects
 
             // The key is read under HKLM SOFTWARE. A 32-bit process on 64-bit Windows is
             // redirected to the WOW6432Node view.
-            RegistryKey retval = Registry.LocalMachine.OpenSubKey("SOFTWARE\\ApoPlaner\\RZCDImport");
+            RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\ApoPlaner\\RZCDImport");
 
-            if (retval != null)
+            if (registryKey != null)
             {
                 try
                 {
-                    return new DirectoryInfo(retval.GetValue("Directory").ToString());
+                    return new DirectoryInfo(registryKey.GetValue("Directory").ToString());
                 }
                 catch (Exception e)
                 {
@@ -391,14 +391,14 @@ namespace De.BradeFen.CommonLib.Objects
 
             String defPath = apoplanerRZTrans1;
 
-            RegistryKey retval = Registry.LocalMachine.OpenSubKey("SOFTWARE\\ApoPlaner\\RZCDImport");
+            RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\ApoPlaner\\RZCDImport");
 
 
-            if (retval != null)
+            if (registryKey != null)
             {
                 try
                 {
-                    return new DirectoryInfo(retval.GetValue("Directory").ToString());
+                    return new DirectoryInfo(registryKey.GetValue("Directory").ToString());
                 }
                 catch (Exception e)
                 {
