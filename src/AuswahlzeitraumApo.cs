@@ -149,8 +149,7 @@ namespace De.BradeFen.CommonLib.Objects {
                 distApoAsIk.Add(apo.ApoIK);
 			}
 
-            int[] ApoAsIk = (int[])distApoAsIk.ToArray(typeof(int));
-            return ApoAsIk;
+            return (int[])distApoAsIk.ToArray(typeof(int));
 		}
 
 
@@ -172,8 +171,7 @@ namespace De.BradeFen.CommonLib.Objects {
 				}
 			}
 
-            Apotheke[] distinctApo = (Apotheke[])distApo.ToArray(typeof(Apotheke));
-            return distinctApo;
+            return (Apotheke[])distApo.ToArray(typeof(Apotheke));
 		}
 
 	}
