@@ -883,8 +883,7 @@ namespace De.BradeFen.CommonLib.Objects
         cmd.CommandText = "SELECT IsNull((MAX(BenutzerGrpNr) + 1), 1) AS BenutzerGrpNr FROM  BenutzerGrp"; 
         
         cmd.Prepare();
-        int max = Convert.ToInt32(cmd.ExecuteScalar());
-        return max;
+        return Convert.ToInt32(cmd.ExecuteScalar());
       }
       finally
       {
