@@ -859,9 +859,9 @@ namespace De.BradeFen.CommonLib.Objects
 
             foreach(string aBenchCol in benchColumnsAL)
             {
-              double benchVal;
-              double lastYearBenchVal;
               double thisVal;
+              double lastYearBenchVal;
+              double benchVal;
 
               // An empty own value is set to 0 first, so the following type check sees a boxed
               // value instead of DBNull. This is also why TempBench rows get 0 in their own
@@ -874,65 +874,65 @@ namespace De.BradeFen.CommonLib.Objects
               if (dataRow[aBenchCol].GetType() == Type.GetType("System.Int32"))
               {
                 if (dataRow[aBenchCol] == DBNull.Value)
-                  benchVal = 0;
+                  thisVal = 0;
                 else
-                  benchVal = (int)dataRow[aBenchCol];
+                  thisVal = (int)dataRow[aBenchCol];
                 
                 if (lastJahrDataRows.Length == 0 || lastJahrDataRows[0][aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"] == DBNull.Value)
                   lastYearBenchVal = 0;
                 else
                   lastYearBenchVal = (int)lastJahrDataRows[0][aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"];
 
-                thisVal = Tools.getIntField(reader, aBenchCol);
-                dataRow[aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"] = thisVal;
+                benchVal = Tools.getIntField(reader, aBenchCol);
+                dataRow[aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"] = benchVal;
               }
               else if (reader.GetFieldType(reader.GetOrdinal(aBenchCol)) == Type.GetType("System.Double"))
               {
                 if (dataRow[aBenchCol] == DBNull.Value)
-                  benchVal = 0;
+                  thisVal = 0;
                 else
-                  benchVal = (double)dataRow[aBenchCol];
+                  thisVal = (double)dataRow[aBenchCol];
 
                 if (lastJahrDataRows.Length == 0 || lastJahrDataRows[0][aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"] == DBNull.Value)
                   lastYearBenchVal = 0;
                 else
                   lastYearBenchVal = (double)lastJahrDataRows[0][aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"];
 
-                thisVal = Tools.getDoubleField(reader, aBenchCol);
-                dataRow[aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"] = thisVal;
+                benchVal = Tools.getDoubleField(reader, aBenchCol);
+                dataRow[aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"] = benchVal;
               }
               else // decimal und evtl. auch nicht gefundene, vielleicht muessten wir dann hier noch mehr Abfangen
               {
                 if (dataRow[aBenchCol] == DBNull.Value)
-                  benchVal = 0;
+                  thisVal = 0;
                 else
-                  benchVal = (double)dataRow[aBenchCol];
+                  thisVal = (double)dataRow[aBenchCol];
 
                 if (lastJahrDataRows.Length == 0 || lastJahrDataRows[0][aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"] == DBNull.Value)
                   lastYearBenchVal = 0;
                 else
                   lastYearBenchVal = (double)lastJahrDataRows[0][aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"];
 
-                thisVal = (double)Tools.getDecimalField(reader, aBenchCol);
-                dataRow[aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"] = thisVal;
+                benchVal = (double)Tools.getDecimalField(reader, aBenchCol);
+                dataRow[aThisBenchmarkTypesPrefix + aBenchCol + "_ABS"] = benchVal;
               }
 
 
-              if (benchVal > 0 && thisVal > 0)
+              if (thisVal > 0 && benchVal > 0)
               {
                 // Own value compared with the benchmark value in percent. Example: own 120,
                 // benchmark 100 gives 120 * 100 / 100 - 100 = 20.00. The comparison is skipped if
                 // either value is not positive.
-                dataRow[aThisBenchmarkTypesPrefix + aBenchCol] = Tools.round(benchVal * 100.00 / thisVal - 100, 2);
+                dataRow[aThisBenchmarkTypesPrefix + aBenchCol] = Tools.round(thisVal * 100.00 / benchVal - 100, 2);
               }
               // Prior-year changes of the benchmark itself only exist for the state and region
               // benchmarks; the table has _P columns only for B_BU_ and B_RE_.
               if (aThisBenchmarkTypesPrefix == "B_BU_" ||
                  aThisBenchmarkTypesPrefix == "B_RE_")
               {
-                if (thisVal > 0 && lastYearBenchVal > 0)
+                if (benchVal > 0 && lastYearBenchVal > 0)
                 {
-                  dataRow[aThisBenchmarkTypesPrefix + aBenchCol + "_P"] = Tools.round(thisVal * 100.00 / lastYearBenchVal - 100, 2);
+                  dataRow[aThisBenchmarkTypesPrefix + aBenchCol + "_P"] = Tools.round(benchVal * 100.00 / lastYearBenchVal - 100, 2);
                 }
 
               }
