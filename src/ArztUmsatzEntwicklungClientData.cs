@@ -144,7 +144,7 @@ namespace De.BradeFen.CommonLib.Objects {
 
         private string getSqlSpaltenSelectStatement() {
             //Spalten
-            String sqlSelect =
+            return
 "       , sum(Rezeptanzahl)                       AS Rezeptanzahl" + NL +
 "       , CASE WHEN (IsNull(sum(Rezeptanzahl), 0) = 0            OR IsNull(sum(V_Rezeptanzahl), 0) = 0)            THEN NULL ELSE Round( (sum(Convert(real, Rezeptanzahl)) * 100 /            sum(Convert(real, V_Rezeptanzahl)) )-100, 2)           END AS P_Rezeptanzahl" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_BU_Rezeptanzahl" + NL +
@@ -241,8 +241,6 @@ namespace De.BradeFen.CommonLib.Objects {
 "       , Convert(numeric(14,4), NULL) AS B_KR_ApoRohgewinnProPackung_Q_ABS" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_KL_ApoRohgewinnProPackung_Q_ABS" + NL +
 "       , Convert(numeric(14,4), NULL) AS B_RE_ApoRohgewinnProPackung_Q_ABS" + NL;
-
-            return sqlSelect;
         }
 
         private string getSQLStatement(Byte typeOfKennzahl, Byte typeOfZeitraum, int vonPeriode, int bisPeriode) {
