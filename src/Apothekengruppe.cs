@@ -143,12 +143,11 @@ namespace De.BradeFen.CommonLib.Objects
                 // ApothekengruppeNotFoundException instead of null.
                 if (dataReader.Read()) // muesste immer der Fall sein
                 {
-                    Apothekengruppe apothekengruppe = new Apothekengruppe(dataReader.GetInt32(col_apoGrNr),
+                    return new Apothekengruppe(dataReader.GetInt32(col_apoGrNr),
                                                                           dataReader.GetString(col_apoGruppenname),
                                                                           dataReader.GetString(col_bemerkung),
                                                                           dataReader.GetBoolean(col_isAktiv),
                                                                           dataReader.GetInt32(col_apoIK));
-                    return apothekengruppe;
                 }
                 else
                 { // sollte eigentlich nie vorkommen
