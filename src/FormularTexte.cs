@@ -678,7 +678,7 @@ namespace De.BradeFen.CommonLib.Objects
             }
 
             // FormularTexte Objekt erstellen
-            FormularTexte ft = new FormularTexte(
+            return new FormularTexte(
                 Tools.getIntField(sdr, "TextNr"),
                 Tools.getStringField(sdr, "Bezeichnung"),
                 kopftext,
@@ -709,8 +709,6 @@ namespace De.BradeFen.CommonLib.Objects
                 Tools.getInt16Field(sdr, "PageRightMargin"),
                 Tools.getInt16Field(sdr, "PageBottomMargin"),
                 Tools.getStringField(sdr, "PrinterName"));
-
-            return ft;
         }
 
         /// <summary>
