@@ -1779,7 +1779,7 @@ namespace De.BradeFen.CommonLib.Objects
                     Log.getInstance().debug("HIMIAntragKopf", "Datenbankanpassung Pflege-HIMI Antragskopf bzgl. Anlage-3 ...");
                     DBWork.executeSQLScript(de.bradefen.commonlib.Properties.Resources.Alter19050, "PFLHIMI");
                     Log.getInstance().debug("HIMIAntragKopf", "Setze Flag Alter erfolgreich in DB");
-                    AlterDB.setAppVersionStatusIntoDB(@"25.07.0.0", 1);
+                    AlterDB.setAppVersionStatusIntoDB(@"25.07.0.0", AlterDB.STATUS_ERFOLGREICH);
                     Log.getInstance().debug("HIMIAntragKopf", "Alter erfolgreich abgeschlossen!");
                 }
             }
@@ -1798,7 +1798,7 @@ namespace De.BradeFen.CommonLib.Objects
                     Log.getInstance().debug("HIMIAntragKopf", "Datenbankanpassung Pflege-HIMI Antragskopf ...");
                     DBWork.executeSQLScript(de.bradefen.commonlib.Properties.Resources.Alter20020, "PFLHIMI");
                     Log.getInstance().debug("HIMIAntragKopf", "Setze Flag Alter erfolgreich in DB");
-                    AlterDB.setAppVersionStatusIntoDB(@"20.0.2.0", 1);
+                    AlterDB.setAppVersionStatusIntoDB(@"20.0.2.0", AlterDB.STATUS_ERFOLGREICH);
                     Log.getInstance().debug("HIMIAntragKopf", "Alter erfolgreich abgeschlossen!");
                 }
             }
@@ -1817,7 +1817,7 @@ namespace De.BradeFen.CommonLib.Objects
                     Log.getInstance().debug("HIMIAntragKopf", "Anlegen der Tabelle 'HIMIGenehmigungAntrag ...");
                     DBWork.executeSQLScript(de.bradefen.commonlib.Properties.Resources.PflHIMI_GenehmigungAntrag_Create, "PFLHIMI");
                     Log.getInstance().debug("HIMIAntragKopf", "Setze Flag Alter erfolgreich in DB");
-                    AlterDB.setAppVersionStatusIntoDB(@"20.0.9.1-PFH", 1);
+                    AlterDB.setAppVersionStatusIntoDB(@"20.0.9.1-PFH", AlterDB.STATUS_ERFOLGREICH);
                     Log.getInstance().debug("HIMIAntragKopf", "Alter erfolgreich abgeschlossen!");
                 }
             }
