@@ -609,27 +609,27 @@ namespace De.BradeFen.CommonLib.Objects
         public void doUpdateUnGueltigkeitsdatumJJJJMMTT(int newUnGueltigJJJJMMTT)
         {
             SqlConnection arzneiCon = null;
-            SqlCommand readCmd = null;
+            SqlCommand writeCmd = null;
 
             try
             {
                 arzneiCon = DBWork.getConnectionForCatalogARZNEI();
-                readCmd = arzneiCon.CreateCommand();
+                writeCmd = arzneiCon.CreateCommand();
 
                 arzneiCon.Open();
-                readCmd.CommandText = "UPDATE Arzneidaten SET UnGueltig = @newUnGueltigJJJJMMTT WHERE PZN = @pzn AND Gueltig = @gueltig AND UnGueltig = @unGueltig";
+                writeCmd.CommandText = "UPDATE Arzneidaten SET UnGueltig = @newUnGueltigJJJJMMTT WHERE PZN = @pzn AND Gueltig = @gueltig AND UnGueltig = @unGueltig";
 
-                readCmd.Parameters.Add("@newUnGueltigJJJJMMTT", SqlDbType.Int);
-                readCmd.Parameters.Add("@pzn", SqlDbType.BigInt);
-                readCmd.Parameters.Add("@gueltig", SqlDbType.Int);
-                readCmd.Parameters.Add("@unGueltig", SqlDbType.Int);
-                readCmd.Parameters["@newUnGueltigJJJJMMTT"].Value = newUnGueltigJJJJMMTT;
-                readCmd.Parameters["@pzn"].Value = pzn;
-                readCmd.Parameters["@gueltig"].Value = gueltig;
-                readCmd.Parameters["@unGueltig"].Value = unGueltig;
-                readCmd.Prepare();
+                writeCmd.Parameters.Add("@newUnGueltigJJJJMMTT", SqlDbType.Int);
+                writeCmd.Parameters.Add("@pzn", SqlDbType.BigInt);
+                writeCmd.Parameters.Add("@gueltig", SqlDbType.Int);
+                writeCmd.Parameters.Add("@unGueltig", SqlDbType.Int);
+                writeCmd.Parameters["@newUnGueltigJJJJMMTT"].Value = newUnGueltigJJJJMMTT;
+                writeCmd.Parameters["@pzn"].Value = pzn;
+                writeCmd.Parameters["@gueltig"].Value = gueltig;
+                writeCmd.Parameters["@unGueltig"].Value = unGueltig;
+                writeCmd.Prepare();
 
-                readCmd.ExecuteNonQuery();
+                writeCmd.ExecuteNonQuery();
             }
             catch (Exception exc)
             {
@@ -656,25 +656,25 @@ namespace De.BradeFen.CommonLib.Objects
         public void delete()
         {
             SqlConnection arzneiCon = null;
-            SqlCommand readCmd = null;
+            SqlCommand writeCmd = null;
 
             try
             {
                 arzneiCon = DBWork.getConnectionForCatalogARZNEI();
-                readCmd = arzneiCon.CreateCommand();
+                writeCmd = arzneiCon.CreateCommand();
 
                 arzneiCon.Open();
-                readCmd.CommandText = "DELETE FROM Arzneidaten WHERE PZN = @pzn AND Gueltig = @gueltig AND UnGueltig = @unGueltig";
+                writeCmd.CommandText = "DELETE FROM Arzneidaten WHERE PZN = @pzn AND Gueltig = @gueltig AND UnGueltig = @unGueltig";
 
-                readCmd.Parameters.Add("@pzn", SqlDbType.BigInt);
-                readCmd.Parameters.Add("@gueltig", SqlDbType.Int);
-                readCmd.Parameters.Add("@unGueltig", SqlDbType.Int);
-                readCmd.Parameters["@pzn"].Value = pzn;
-                readCmd.Parameters["@gueltig"].Value = gueltig;
-                readCmd.Parameters["@unGueltig"].Value = unGueltig;
-                readCmd.Prepare();
+                writeCmd.Parameters.Add("@pzn", SqlDbType.BigInt);
+                writeCmd.Parameters.Add("@gueltig", SqlDbType.Int);
+                writeCmd.Parameters.Add("@unGueltig", SqlDbType.Int);
+                writeCmd.Parameters["@pzn"].Value = pzn;
+                writeCmd.Parameters["@gueltig"].Value = gueltig;
+                writeCmd.Parameters["@unGueltig"].Value = unGueltig;
+                writeCmd.Prepare();
 
-                readCmd.ExecuteNonQuery();
+                writeCmd.ExecuteNonQuery();
             }
             catch (Exception exc)
             {
@@ -700,18 +700,18 @@ namespace De.BradeFen.CommonLib.Objects
         public void insert()
         {
             SqlConnection arzneiCon = null;
-            SqlCommand readCmd = null;
+            SqlCommand writeCmd = null;
 
             try
             {
                 arzneiCon = DBWork.getConnectionForCatalogARZNEI();
-                readCmd = arzneiCon.CreateCommand();
+                writeCmd = arzneiCon.CreateCommand();
 
                 arzneiCon.Open();
-                readCmd.CommandText = getSQLInsertStatement();
-                readCmd.Prepare();
+                writeCmd.CommandText = getSQLInsertStatement();
+                writeCmd.Prepare();
 
-                readCmd.ExecuteNonQuery();
+                writeCmd.ExecuteNonQuery();
             }
             catch (Exception exc)
             {
