@@ -1047,21 +1047,21 @@ namespace De.BradeFen.CommonLib.Objects {
 		/// <returns></returns>
 		public static bool isLockRecordFirst(string arztNr, DateTime bearbeitetAm, int bearbeitetVon,
 				ref DateTime bearbeitetAmVorLock, ref int bearbeitetVonVorLock) {
-			string sql1 = "";
-			string sql2 = "";
+			string sqlUpdate = "";
+			string sqlSelect = "";
 			SqlConnection sqlConn = null;
 			SqlDateTime sqlDateTimeIsNull = new SqlDateTime();
 			SqlDataReader sdr = null;
 			bool done = false;
-			sql2 = "SELECT * FROM stamm..Arzt WHERE ArztNr =@arztNr";
-			sql1 = "UPDATE stamm..Arzt SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon WHERE ArztNr = @arztNr " +
+			sqlSelect = "SELECT * FROM stamm..Arzt WHERE ArztNr =@arztNr";
+			sqlUpdate = "UPDATE stamm..Arzt SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon WHERE ArztNr = @arztNr " +
 				"AND (BearbeitetAm IS NULL OR BearbeitetAm < DATEADD(minute, -1, @BearbeitetAm))";
 
 			try {
 				sqlConn = DBWork.getConnectionForCatalogSTAMM();
 				SqlCommand sqlComm = sqlConn.CreateCommand();
 				sqlConn.Open();
-				sqlComm.CommandText = sql2;
+				sqlComm.CommandText = sqlSelect;
 				sqlComm.Parameters.Add(new SqlParameter("@ArztNr", SqlDbType.NVarChar, 9));
 				sqlComm.Parameters["@ArztNr"].Value = arztNr;
 				sdr = sqlComm.ExecuteReader();
@@ -1095,7 +1095,7 @@ namespace De.BradeFen.CommonLib.Objects {
 
 				// Aktualisierung
 				bearbeitetAm = bearbeitetAm.AddMinutes(1);
-				sqlComm = new SqlCommand(sql1, sqlConn);
+				sqlComm = new SqlCommand(sqlUpdate, sqlConn);
 				sqlComm.Parameters.Add(new SqlParameter("@BearbeitetAm", SqlDbType.DateTime));
 				sqlComm.Parameters.Add(new SqlParameter("@BearbeitetVon", SqlDbType.Int));
 				sqlComm.Parameters.Add(new SqlParameter("@ArztNr", SqlDbType.NVarChar, 9));
