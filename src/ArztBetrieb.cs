@@ -473,8 +473,8 @@ namespace De.BradeFen.CommonLib.Objects
                 ArrayList arztBetriebList = new ArrayList();
                 while (myReader.Read())
                 {
-                    ArztBetrieb abtrObject = new ArztBetrieb(Tools.getStringField(myReader, "ArztNr"), Tools.getStringField(myReader, "BetriebsNr"), Tools.getStringField(myReader, "Bezeichnung"));
-                    arztBetriebList.Add(abtrObject);
+                    ArztBetrieb arztBetriebObject = new ArztBetrieb(Tools.getStringField(myReader, "ArztNr"), Tools.getStringField(myReader, "BetriebsNr"), Tools.getStringField(myReader, "Bezeichnung"));
+                    arztBetriebList.Add(arztBetriebObject);
                 }
                 // Return ArrayList als ArztBetrieb - array
                 return (ArztBetrieb[])arztBetriebList.ToArray(typeof(ArztBetrieb));
@@ -550,12 +550,12 @@ namespace De.BradeFen.CommonLib.Objects
                 string BetriebsNr = Tools.getStringField(myReader, "BetriebsNr");
                 string Bezeichnung = Tools.getStringField(myReader, "Bezeichnung");
 
-                ArrayList abtrObject = new ArrayList();
-                abtrObject.Add(ArztNr);
-                abtrObject.Add(BetriebsNr);
-                abtrObject.Add(Bezeichnung);
+                ArrayList arztBetriebZeile = new ArrayList();
+                arztBetriebZeile.Add(ArztNr);
+                arztBetriebZeile.Add(BetriebsNr);
+                arztBetriebZeile.Add(Bezeichnung);
 
-                arztBetriebList.Add(abtrObject);
+                arztBetriebList.Add(arztBetriebZeile);
                 }
                 // Return ArrayList mit den Zuordnungen
                 return arztBetriebList;
@@ -624,8 +624,8 @@ namespace De.BradeFen.CommonLib.Objects
                 ArrayList arztBetriebList = new ArrayList();
                 while (myReader.Read())
                 {
-                    ArztBetrieb arbtObject = new ArztBetrieb(Tools.getStringField(myReader, "ArztNr"), Tools.getStringField(myReader, "BetriebsNr"), Tools.getStringField(myReader, "Bezeichnung"));
-                    arztBetriebList.Add(arbtObject);
+                    ArztBetrieb arztBetriebObject = new ArztBetrieb(Tools.getStringField(myReader, "ArztNr"), Tools.getStringField(myReader, "BetriebsNr"), Tools.getStringField(myReader, "Bezeichnung"));
+                    arztBetriebList.Add(arztBetriebObject);
 
                 }
                 // Return ArrayList als ArztBetrieb - array
