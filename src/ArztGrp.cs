@@ -373,11 +373,11 @@ namespace De.BradeFen.CommonLib.Objects
                     // it. Bemerkung is not included.
                     string gruppenName = Tools.getStringField(myReader, "GruppenName");
 
-                    ArrayList arztangObject = new ArrayList();
-                    arztangObject.Add(grNr);
-                    arztangObject.Add(gruppenName);
+                    ArrayList arztGrpZeile = new ArrayList();
+                    arztGrpZeile.Add(grNr);
+                    arztGrpZeile.Add(gruppenName);
 
-                    arztGrpList.Add(arztangObject);
+                    arztGrpList.Add(arztGrpZeile);
                 }
                 // Return ArrayList mit den Arztgruppen
                 return arztGrpList;
