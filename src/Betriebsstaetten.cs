@@ -122,14 +122,10 @@ namespace De.BradeFen.CommonLib.Objects
         /// </summary>
         public string getStempel()
         {
-            string stempel;
-
-            stempel = (Bezeichnung.Trim() + NL +
+            return (Bezeichnung.Trim() + NL +
                        Strasse + NL +
                        (Plz + " " + Ort).Trim() + NL +
                        (Telefon.Length > 0 ? "Tel. " + Telefon : "")).Trim();
-
-            return stempel;
         }
 
         public static AutoCompleteStringCollection getAutoCompleteBezeichnung() 
