@@ -539,15 +539,15 @@ namespace De.BradeFen.CommonLib.Objects
 				sqlcmd.Prepare();
 				dr = sqlcmd.ExecuteReader();
 
-				ArrayList BetriebsstaettenNameAL = new ArrayList();
+				ArrayList betriebsstaettenAL = new ArrayList();
 
 				while (dr.Read())
                 {
                     Betriebsstaetten betriebsstaetten = getBetriebsstaettenFromSdr(dr);
-                    BetriebsstaettenNameAL.Add(betriebsstaetten);
+                    betriebsstaettenAL.Add(betriebsstaetten);
                 }
 
-                return (Betriebsstaetten[])BetriebsstaettenNameAL.ToArray(typeof(Betriebsstaetten));
+                return (Betriebsstaetten[])betriebsstaettenAL.ToArray(typeof(Betriebsstaetten));
             }
 			catch (Exception e)
 			{
