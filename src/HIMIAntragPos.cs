@@ -153,8 +153,6 @@ namespace De.BradeFen.CommonLib.Objects
       /// <param name="artikelNr">Artikelnr</param>
       public static bool isArtikelExists(int antragNr, int lfdNr, string artikelNr)
       {
-         bool returnVal = false;
-
          SqlConnection conn = null;
          SqlDataReader dataReader = null;
 
@@ -177,9 +175,7 @@ namespace De.BradeFen.CommonLib.Objects
 
             // HasRows is true as soon as one matching row exists, so duplicate rows for the same
             // article also give true. The rows themselves are never read.
-            returnVal = dataReader.HasRows;
-
-            return returnVal;
+            return dataReader.HasRows;
          }
          catch (Exception e)
          {
