@@ -195,7 +195,7 @@ namespace De.BradeFen.CommonLib.Objects
         /// </summary>
         public Boolean DoInsertArtikel()
         {
-            return doInsertUpdateArtikel((byte)MODE_INSERT);
+            return doInsertUpdateArtikel(MODE_INSERT);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace De.BradeFen.CommonLib.Objects
         /// </summary>
         public Boolean DoUpdateArtikel()
         {
-            return doInsertUpdateArtikel((byte)MODE_UPDATE);
+            return doInsertUpdateArtikel(MODE_UPDATE);
         }
 
 
