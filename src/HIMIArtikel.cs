@@ -555,7 +555,7 @@ namespace De.BradeFen.CommonLib.Objects
                 while (reader.Read())
                 {
 
-                    HIMIArtikel grp = new HIMIArtikel(Tools.getStringField(reader, "ArtikelNr"),
+                    HIMIArtikel artikel = new HIMIArtikel(Tools.getStringField(reader, "ArtikelNr"),
                                                    Tools.getStringField(reader, "KurzBez"),
                                                    Tools.getStringField(reader, "LangText"),
                                                    Tools.getDateTimeField(reader, "VorAktDatum"),
@@ -570,7 +570,7 @@ namespace De.BradeFen.CommonLib.Objects
                                                    Tools.getStringField(reader, "ApoMengeneinheit"),
                                                    Tools.getBooleanField(reader, "IsPG51")
                                                    );
-                    list.Add(grp);
+                    list.Add(artikel);
 
                 }
 
