@@ -13,9 +13,9 @@ namespace De.BradeFen.CommonLib.Objects
         /// </summary>
         private readonly String apoIK;
 
-        public ApothekenKumulierung(String identifier, Int32 jjjjmm) : base(identifier, jjjjmm, 0) { apoIK = identifier; }
-        public ApothekenKumulierung(String identifier, Int32 jjjj, Byte quartal) : base(identifier, jjjj, quartal, 0) { apoIK = identifier; }
-        public ApothekenKumulierung(String identifier, String jahrJJJJ) : base(identifier, jahrJJJJ, 0) { apoIK = identifier; }
+        public ApothekenKumulierung(String identifier, Int32 jjjjmm) : base(identifier, jjjjmm, TYPE_APOTHEKEN_KUMULIERUNG) { apoIK = identifier; }
+        public ApothekenKumulierung(String identifier, Int32 jjjj, Byte quartal) : base(identifier, jjjj, quartal, TYPE_APOTHEKEN_KUMULIERUNG) { apoIK = identifier; }
+        public ApothekenKumulierung(String identifier, String jahrJJJJ) : base(identifier, jahrJJJJ, TYPE_APOTHEKEN_KUMULIERUNG) { apoIK = identifier; }
 
 
         public String ApoIK
