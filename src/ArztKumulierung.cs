@@ -24,7 +24,7 @@ namespace De.BradeFen.CommonLib.Objects
     /// </summary>
     /// <param name="identifier">Identifier in der Form APOIK-ARZTNR+BETRIEBSNR</param>
     /// <param name="jjjjmm">Datum der Kumulierung</param>
-    public ArztKumulierung(string identifier, int jjjjmm) : base(identifier, jjjjmm, 1) {
+    public ArztKumulierung(string identifier, int jjjjmm) : base(identifier, jjjjmm, TYPE_ARZT_KUMULIERUNG) {
       // The identifier is split at the first '-' and the first '+'. For example, "123-456+789"
       // gives apoIK "123", arztNr "456" and betriebsNr "789". A missing '-' or '+', or a '+'
       // placed before the '-', makes Substring throw.
@@ -39,7 +39,7 @@ namespace De.BradeFen.CommonLib.Objects
     /// <param name="identifier">Identifier in der Form APOIK-ARZTNR+BETRIEBSNR</param>
     /// <param name="jjjj">Jahr der Kumulierung</param>
     /// <param name="quartal">Quartal der Kumulierung</param>
-    public ArztKumulierung(string identifier, int jjjj, byte quartal) : base(identifier, jjjj, quartal, 1) {
+    public ArztKumulierung(string identifier, int jjjj, byte quartal) : base(identifier, jjjj, quartal, TYPE_ARZT_KUMULIERUNG) {
       // Same split as the monthly constructor; the three constructors must stay identical so every
       // period type yields the same key parts.
       this.apoIK      = identifier.Substring(0, identifier.IndexOf('-'));
@@ -52,7 +52,7 @@ namespace De.BradeFen.CommonLib.Objects
     /// </summary>
     /// <param name="identifier">Identifier in der Form APOIK-ARZTNR+BETRIEBSNR</param>
     /// <param name="jahrJJJJ">Jahr, für das die Kumulierungsdatensätze abgefragt werden sollen</param>
-    public ArztKumulierung(string identifier, string jahrJJJJ) : base(identifier, jahrJJJJ, 1) {
+    public ArztKumulierung(string identifier, string jahrJJJJ) : base(identifier, jahrJJJJ, TYPE_ARZT_KUMULIERUNG) {
       // Same split again; a '-' or '+' inside the pharmacy or physician part would shift the
       // boundaries, because only the first occurrence of each is used.
       this.apoIK      = identifier.Substring(0, identifier.IndexOf('-'));
