@@ -24,7 +24,7 @@ namespace De.BradeFen.CommonLib.Objects
 		/// <param name="jjjjmm"></param>
 		public BetriebsstaettenKumulierung(String identifier, int jjjjmm)
 			:
-			base(identifier, jjjjmm, (byte)2)
+			base(identifier, jjjjmm, TYPE_BETRIEBSSTAETTEN_KUMULIERUNG)
 		{
 			// The identifier is split at the first '-'. For example "1234-5" gives ApoIK "1234"
 			// and BetriebsstaettenNr "5", and "1234-5-6" keeps "5-6" as the number. Without a '-',
@@ -42,7 +42,7 @@ namespace De.BradeFen.CommonLib.Objects
 		/// <param name="quartal"></param>
 		public BetriebsstaettenKumulierung(String identifier, int jjjj, byte quartal)
 			:
-			base(identifier, jjjj, quartal, (byte)2)
+			base(identifier, jjjj, quartal, TYPE_BETRIEBSSTAETTEN_KUMULIERUNG)
 		{
 			// Same split as in the month constructor. Only the period passed to the base differs.
 			this.apoIK = identifier.Substring(0, identifier.IndexOf('-'));
@@ -51,7 +51,7 @@ namespace De.BradeFen.CommonLib.Objects
 
 		public BetriebsstaettenKumulierung(String identifier, String jahrJJJJ)
 			:
-			base(identifier, jahrJJJJ, (byte)2)
+			base(identifier, jahrJJJJ, TYPE_BETRIEBSSTAETTEN_KUMULIERUNG)
 		{
 			// Same split, here for a whole year given as a string.
 			this.apoIK = identifier.Substring(0, identifier.IndexOf('-'));
