@@ -8,17 +8,17 @@ namespace De.BradeFen.CommonLib.Objects
     public class ArztKumulierungen : Kumulierungen
     {
         public ArztKumulierungen(int jjjjmm)
-            : base(jjjjmm, 0)
+            : base(jjjjmm, TYPE_AERZTE_KUMULIERUNG)
         {
         }
 
         public ArztKumulierungen(int jjjj, int quartal) 
-            : base(jjjj, quartal, 0)
+            : base(jjjj, quartal, TYPE_AERZTE_KUMULIERUNG)
 		{
         }
 
         public ArztKumulierungen(string jahrJJJJ)
-            : base(jahrJJJJ, 0)
+            : base(jahrJJJJ, TYPE_AERZTE_KUMULIERUNG)
         {
         }
     }
