@@ -13,7 +13,7 @@ namespace De.BradeFen.CommonLib.Objects
 		/////////////////////////////////////////////////////////////////////
 		// Standard-Konstruktoren
 		/////////////////////////////////////////////////////////////////////
-		public BetriebsstaettenKumulierungen(int jjjjmm) : base(jjjjmm, (byte)1)
+		public BetriebsstaettenKumulierungen(int jjjjmm) : base(jjjjmm, TYPE_BETRIEBSSTAETTEN_KUMULIERUNG)
 		{
 		}
 
@@ -22,11 +22,11 @@ namespace De.BradeFen.CommonLib.Objects
 		/// other numeric constructor does. All three constructors pass the same fixed byte to the
 		/// base class.
 		/// </summary>
-		public BetriebsstaettenKumulierungen(int jjjj, int quartal) : base(jjjj, quartal, (byte)1)
+		public BetriebsstaettenKumulierungen(int jjjj, int quartal) : base(jjjj, quartal, TYPE_BETRIEBSSTAETTEN_KUMULIERUNG)
 		{
 		}
 
-		public BetriebsstaettenKumulierungen(String jahrJJJJ) : base(jahrJJJJ, (byte)1)
+		public BetriebsstaettenKumulierungen(String jahrJJJJ) : base(jahrJJJJ, TYPE_BETRIEBSSTAETTEN_KUMULIERUNG)
 		{
 		}
 	}
