@@ -263,14 +263,14 @@ namespace De.BradeFen.CommonLib.Objects
         /// </summary>
         private Boolean doInsertUpdateApothekenExtraDaten(byte insertUpdate)
         {
-            string sqlInsert = "";
+            string sql = "";
             SqlConnection mySqlConn = null;
             bool retVal = false;
 
             switch (insertUpdate)
             {
                 case MODE_INSERT:
-                    sqlInsert = "INSERT INTO Stamm..ApothekenExtraDaten" +
+                    sql = "INSERT INTO Stamm..ApothekenExtraDaten" +
                               " (ApoIK, DatTyp, " +
                                 "Telefon, Fax, EMAil, WebPage, Bankname, BIC, IBAN, StNr, UStIdNr, CreditorID, Strasse, PLZ, Ort, Reserve1, Reserve2, Reserve3)" +
                               " Values" +
@@ -280,7 +280,7 @@ namespace De.BradeFen.CommonLib.Objects
                 case MODE_UPDATE:
                     // The key columns are set to their own values because the same parameters also
                     // form the WHERE clause, so an update cannot move a row to another key.
-                    sqlInsert = "UPDATE stamm..ApothekenExtraDaten SET ApoIK = @ApoIK, DatTyp = @DatTyp, Telefon = @Telefon, Fax = @Fax, EMail = @EMail, WebPage = @WebPage, Bankname = @Bankname, BIC = @BIC, IBAN = @IBAN, StNr = @StNr, UStIdNr = @UStIdNr, CreditorID = @CreditorID, Strasse = @Strasse, PLZ = @PLZ, Ort = @Ort, Reserve1 = @Reserve1, Reserve2 = @Reserve2, Reserve3 = @Reserve3 WHERE ApoIK = @ApoIK AND DatTyp = @DatTyp";
+                    sql = "UPDATE stamm..ApothekenExtraDaten SET ApoIK = @ApoIK, DatTyp = @DatTyp, Telefon = @Telefon, Fax = @Fax, EMail = @EMail, WebPage = @WebPage, Bankname = @Bankname, BIC = @BIC, IBAN = @IBAN, StNr = @StNr, UStIdNr = @UStIdNr, CreditorID = @CreditorID, Strasse = @Strasse, PLZ = @PLZ, Ort = @Ort, Reserve1 = @Reserve1, Reserve2 = @Reserve2, Reserve3 = @Reserve3 WHERE ApoIK = @ApoIK AND DatTyp = @DatTyp";
                     break;
             }
 
@@ -288,7 +288,7 @@ namespace De.BradeFen.CommonLib.Objects
             {
                 mySqlConn = DBWork.getConnectionForCatalogSTAMM();
                 mySqlConn.Open();
-                SqlCommand mySqlCmd = new SqlCommand(sqlInsert, mySqlConn);
+                SqlCommand mySqlCmd = new SqlCommand(sql, mySqlConn);
                 // Parameter types and lengths are defined once in getSqlCommandParameter; values
                 // must be set after this call because the indexer lookups below need the
                 // parameters to exist.
