@@ -63,13 +63,13 @@ namespace De.BradeFen.CommonLib.Objects
         try
         {
             conn = DBWork.getConnectionForCatalogSTAMM();
-            SqlCommand selectCommand = conn.CreateCommand();
+            SqlCommand deleteCommand = conn.CreateCommand();
             conn.Open();
-            selectCommand.CommandText = @"DELETE Stamm..BetriebsstaettenGrp WHERE GrNr = @GrNr";
-            selectCommand.Parameters.Add("@GrNr", SqlDbType.Int);
-            selectCommand.Parameters["@GrNr"].Value = grNr;
-            selectCommand.Prepare();
-            deleted = (selectCommand.ExecuteNonQuery() > 0);
+            deleteCommand.CommandText = @"DELETE Stamm..BetriebsstaettenGrp WHERE GrNr = @GrNr";
+            deleteCommand.Parameters.Add("@GrNr", SqlDbType.Int);
+            deleteCommand.Parameters["@GrNr"].Value = grNr;
+            deleteCommand.Prepare();
+            deleted = (deleteCommand.ExecuteNonQuery() > 0);
         }
         catch (Exception ex)
         {
