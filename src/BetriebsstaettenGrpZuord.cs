@@ -64,13 +64,13 @@ namespace De.BradeFen.CommonLib.Objects
         try
         {
             conn = DBWork.getConnectionForCatalogSTAMM();
-            SqlCommand selectCommand = conn.CreateCommand();
+            SqlCommand deleteCommand = conn.CreateCommand();
             conn.Open();
-            selectCommand.CommandText = @"DELETE Stamm..BetriebsstaettenGrpZuord WHERE GrNr = @GrNr";
-            selectCommand.Parameters.Add("@GrNr", SqlDbType.Int);
-            selectCommand.Parameters["@GrNr"].Value = grNr;
-            selectCommand.Prepare();
-            deleted = (selectCommand.ExecuteNonQuery() > 0);
+            deleteCommand.CommandText = @"DELETE Stamm..BetriebsstaettenGrpZuord WHERE GrNr = @GrNr";
+            deleteCommand.Parameters.Add("@GrNr", SqlDbType.Int);
+            deleteCommand.Parameters["@GrNr"].Value = grNr;
+            deleteCommand.Prepare();
+            deleted = (deleteCommand.ExecuteNonQuery() > 0);
         }
         catch (Exception ex)
         {
@@ -98,13 +98,13 @@ namespace De.BradeFen.CommonLib.Objects
         try
         {
             conn = DBWork.getConnectionForCatalogSTAMM();
-            SqlCommand selectCommand = conn.CreateCommand();
+            SqlCommand deleteCommand = conn.CreateCommand();
             conn.Open();
-            selectCommand.CommandText = @"DELETE Stamm..BetriebsstaettenGrpZuord WHERE BetriebsNr = @BetriebsNr";
-            selectCommand.Parameters.Add("@BetriebsNr", SqlDbType.NVarChar, 9);
-            selectCommand.Parameters["@BetriebsNr"].Value = betriebsNr;
-            selectCommand.Prepare();
-            deleted = (selectCommand.ExecuteNonQuery() > 0);
+            deleteCommand.CommandText = @"DELETE Stamm..BetriebsstaettenGrpZuord WHERE BetriebsNr = @BetriebsNr";
+            deleteCommand.Parameters.Add("@BetriebsNr", SqlDbType.NVarChar, 9);
+            deleteCommand.Parameters["@BetriebsNr"].Value = betriebsNr;
+            deleteCommand.Prepare();
+            deleted = (deleteCommand.ExecuteNonQuery() > 0);
         }
         catch (Exception ex)
         {
@@ -132,15 +132,15 @@ namespace De.BradeFen.CommonLib.Objects
         try
         {
             conn = DBWork.getConnectionForCatalogSTAMM();
-            SqlCommand selectCommand = conn.CreateCommand();
+            SqlCommand deleteCommand = conn.CreateCommand();
             conn.Open();
-            selectCommand.CommandText = @"DELETE Stamm..BetriebsstaettenGrpZuord WHERE GrNr = @GrNr AND BetriebsNr = @BetriebsNr";
-            selectCommand.Parameters.Add("@GrNr", SqlDbType.Int);
-            selectCommand.Parameters.Add("@BetriebsNr", SqlDbType.NVarChar, 9);
-            selectCommand.Parameters["@GrNr"].Value = grNr;
-            selectCommand.Parameters["@BetriebsNr"].Value = betriebsNr;
-            selectCommand.Prepare();
-            deleted = (selectCommand.ExecuteNonQuery() > 0);
+            deleteCommand.CommandText = @"DELETE Stamm..BetriebsstaettenGrpZuord WHERE GrNr = @GrNr AND BetriebsNr = @BetriebsNr";
+            deleteCommand.Parameters.Add("@GrNr", SqlDbType.Int);
+            deleteCommand.Parameters.Add("@BetriebsNr", SqlDbType.NVarChar, 9);
+            deleteCommand.Parameters["@GrNr"].Value = grNr;
+            deleteCommand.Parameters["@BetriebsNr"].Value = betriebsNr;
+            deleteCommand.Prepare();
+            deleted = (deleteCommand.ExecuteNonQuery() > 0);
         }
         catch (Exception ex)
         {
