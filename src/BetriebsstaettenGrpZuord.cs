@@ -301,11 +301,11 @@ namespace De.BradeFen.CommonLib.Objects
             ArrayList alOut = new ArrayList();
             while (r.Read())
             {
-                BetriebsstaettenGrpZuord bGrp = new BetriebsstaettenGrpZuord(
+                BetriebsstaettenGrpZuord bGrpZuord = new BetriebsstaettenGrpZuord(
                     Tools.getIntField(r, "GrNr"),
                     Tools.getStringField(r, "BetriebsNr"),
                     "");
-                alOut.Add(bGrp);
+                alOut.Add(bGrpZuord);
             }
             return (BetriebsstaettenGrpZuord[])alOut.ToArray(typeof(BetriebsstaettenGrpZuord));
         }
