@@ -940,8 +940,8 @@ namespace De.BradeFen.CommonLib.Objects
             string zusatztextQuittungen = "";
             byte[] kopflogo = null;
             byte[] fusslogo = null;
-            int fusstextTop = 0;
             int fusstextHeight = 0;
+            int fusstextWidth = 0;
             ArrayList arrFTexte = new ArrayList();
             string apoAdresse = "";
             int hauptIKFuerStandardTextToRemove = 0;
@@ -1040,8 +1040,8 @@ namespace De.BradeFen.CommonLib.Objects
                         // These values are assigned only in this branch and never reset. Templates
                         // built later, including the single ones below, inherit 20 and 183 once
                         // any main pharmacy has been processed.
-                        fusstextTop = 20;
-                        fusstextHeight = 183;
+                        fusstextHeight = 20;
+                        fusstextWidth = 183;
                     }
                     else
                     {
@@ -1059,8 +1059,8 @@ namespace De.BradeFen.CommonLib.Objects
                         rtffusstext, // rtffusstext
                         0, // fusstextTop
                         0, // fusstextLeft
-                        fusstextTop, // fusstextHeight (wird in der List und/oder HTML gar nicht genutzt.)
-                        fusstextHeight, // fusstextWidth (wird in der List und/oder HTML gar nicht genutzt.)
+                        fusstextHeight, // fusstextHeight (wird in der List und/oder HTML gar nicht genutzt.)
+                        fusstextWidth, // fusstextWidth (wird in der List und/oder HTML gar nicht genutzt.)
                         brieffenstertext, // brieffenstertext
                         zusatztextQuittungen, // rtfzusatz
                         kopflogo, // kopflogo
@@ -1111,8 +1111,8 @@ namespace De.BradeFen.CommonLib.Objects
                         rtffusstext, // rtffusstext
                         0, // fusstextTop
                         0, // fusstextLeft
-                        fusstextTop, // fusstextHeight (wird in der List und/oder HTML gar nicht genutzt.)
-                        fusstextHeight, // fusstextWidth (wird in der List und/oder HTML gar nicht genutzt.)
+                        fusstextHeight, // fusstextHeight (wird in der List und/oder HTML gar nicht genutzt.)
+                        fusstextWidth, // fusstextWidth (wird in der List und/oder HTML gar nicht genutzt.)
                         brieffenstertext, // brieffenstertext
                         zusatztextQuittungen, // rtfzusatz
                         kopflogo, // kopflogo
