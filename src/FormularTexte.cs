@@ -1022,7 +1022,7 @@ namespace De.BradeFen.CommonLib.Objects
                         {
                             // Formular-Text für RTF im ListePreis-Footer (Alle Apos) zusammenführen: apoName, (apoName, ...),
                             // im "Kassette"-Stadium zwar nutzlos, aber beim Überprüfen der HTML kann man feststellen, ob alle 
-                            // Einsendeapos im ListePreis-HTML enthalten sind (vgl. Problem BZ 5155):
+                            // Einsendeapos im ListePreis-HTML enthalten sind:
                             rtffusstext = rtffusstext + filialApo.ApoName + ", ";
                         }
                     }
