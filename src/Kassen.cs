@@ -598,7 +598,7 @@ namespace De.BradeFen.CommonLib.Objects
         public static int FillTableKassen(int istStandYYYYMMDD, String pathFilename, bool isForce)
         {
             CreateTable();
-            int jjmm = 0;
+            int dateiStandYYYYMMDD = 0;
             /**
              * Erzeuge neue Datensätze, aus einem MS-Zip Archiv
              */
@@ -626,8 +626,8 @@ namespace De.BradeFen.CommonLib.Objects
                    lineCounter++;
                    if (lineCounter == 1) // Kopfsatz
                    {
-                        jjmm = Convert.ToInt32(line.Trim().Replace("#","").Substring(0,8));
-                        if (  jjmm > istStandYYYYMMDD || isForce )
+                        dateiStandYYYYMMDD = Convert.ToInt32(line.Trim().Replace("#","").Substring(0,8));
+                        if (  dateiStandYYYYMMDD > istStandYYYYMMDD || isForce )
                             continue;   // Alles ok, weiter beim nächsten Datensatz
                         else
                         {
@@ -653,7 +653,7 @@ namespace De.BradeFen.CommonLib.Objects
                     DBWork.executeSQLScript(sbInsert.ToString(), getCatalogName());
                     Log.getInstance().info(TABLENAME, "Füllen der Tabelle " + getCatalogTabellenName() + " erfolgreich abgeschlossen.");
                     
-                    return jjmm;
+                    return dateiStandYYYYMMDD;
                 }
                 else
                 {
