@@ -383,7 +383,7 @@ namespace De.BradeFen.CommonLib.Objects
             System.Data.SqlClient.SqlCommand cmd = null;
             System.Data.SqlClient.SqlDataReader rdr = null;
 
-            int iApoIK;
+            int anzahl;
             bool iRval = false;
 
             try
@@ -405,10 +405,10 @@ namespace De.BradeFen.CommonLib.Objects
                 cmd.Prepare();
                 rdr = cmd.ExecuteReader();
 
-                int anzahl = rdr.GetOrdinal("Anzahl");
+                int iAnzahl = rdr.GetOrdinal("Anzahl");
 
                 rdr.Read();
-                iApoIK = rdr.GetInt32(anzahl);
+                anzahl = rdr.GetInt32(iAnzahl);
                 rdr.Close();
                 tran.Commit();
             }
@@ -431,8 +431,7 @@ namespace De.BradeFen.CommonLib.Objects
                 }
             }
 
-            // Despite its name, iApoIK holds the row count.
-            if (iApoIK > 0)
+            if (anzahl > 0)
             {
                 iRval = true;
             }
