@@ -26,11 +26,11 @@ namespace De.BradeFen.CommonLib.Objects
       private readonly int     jjqq;               // jjqq   = Quartal der jahrgeneuen Kumulierung (z.B. :2001)
       private readonly string  identifier;
 
-      Kennzahlen               sprStBKennzahlen                        = new Kennzahlen((byte)0);
-      Kennzahlen               packungsStatistikRelevanteKennzahlen    = new Kennzahlen((byte)1);
-      Kennzahlen               rezeptpflichtigeArzneimittelKennzahlen     = new Kennzahlen((byte)2);
-      Kennzahlen               nichtRezeptpflichtigeArzneimittelKennzahlen = new Kennzahlen((byte)3);
-      Kennzahlen               nichtArzneimittelKennzahlen                 = new Kennzahlen((byte)4);
+      Kennzahlen               sprStBKennzahlen                        = new Kennzahlen(Kennzahlen.TYPE_SPRECHSTUNDEN_BEDARFS_KENNZAHLEN);
+      Kennzahlen               packungsStatistikRelevanteKennzahlen    = new Kennzahlen(Kennzahlen.TYPE_PACKUNGSTATISTIK_RELEVANTE_KENNZAHLEN);
+      Kennzahlen               rezeptpflichtigeArzneimittelKennzahlen     = new Kennzahlen(Kennzahlen.TYPE_REZEPTPFLICHTIGE_ARZNEIMITTEL_KENNZAHLEN);
+      Kennzahlen               nichtRezeptpflichtigeArzneimittelKennzahlen = new Kennzahlen(Kennzahlen.TYPE_NICHT_REZEPTPFLICHTIGE_ARZNEIMITTEL_KENNZAHLEN);
+      Kennzahlen               nichtArzneimittelKennzahlen                 = new Kennzahlen(Kennzahlen.TYPE_NICHT_ARZNEIMITTEL_KENNZAHLEN);
       Dictionary<string,Kennzahlen> kennzahlenDIC = new Dictionary<string,Kennzahlen>();
       Log  log = Log.getInstance();
 
