@@ -8,10 +8,10 @@ namespace De.BradeFen.CommonLib.Objects
    //=======================================================================
    public abstract class Kumulierung
    {
-      public const byte TYPE_APOTHEKEN_KUMULIERUNG        = (byte)0;
-      public const byte TYPE_ARZT_KUMULIERUNG             = (byte)1;
-      public const byte TYPE_BETRIEBSSTAETTEN_KUMULIERUNG = (byte)2;
-      public const byte TYPE_KOSTENTRAEGER_KUMULIERUNG    = (byte)3;
+      public const byte TYPE_APOTHEKEN_KUMULIERUNG        = 0;
+      public const byte TYPE_ARZT_KUMULIERUNG             = 1;
+      public const byte TYPE_BETRIEBSSTAETTEN_KUMULIERUNG = 2;
+      public const byte TYPE_KOSTENTRAEGER_KUMULIERUNG    = 3;
 
       private byte             typeOfKumulierung;
       private const string     NEWLINE          = "\n";
