@@ -6,6 +6,6 @@ namespace De.BradeFen.CommonLib.Objects
     /// </summary>
     public static class KUMULIERUNGSARTEN
     {
-        public const byte KOSTENTRAEGER = 3;
+        public const byte KOSTENTRAEGER = Kumulierung.TYPE_KOSTENTRAEGER_KUMULIERUNG;
     }
 }
