@@ -1522,8 +1522,8 @@ namespace De.BradeFen.CommonLib.Objects
         {
             ArrayList al = new ArrayList();
 
-            al.Add(new string[] { ((int)STANDARDNR).ToString(), "Standard Nr.", "0" });
-            al.Add(new string[] { ((int)PSEUDONR).ToString(), "Pseudo Nr.", "1" });
+            al.Add(new string[] { STANDARDNR.ToString(), "Standard Nr.", "0" });
+            al.Add(new string[] { PSEUDONR.ToString(), "Pseudo Nr.", "1" });
 
             foreach (string[] sa in al)
             {
