@@ -1516,7 +1516,7 @@ namespace De.BradeFen.CommonLib.Objects
 
         /// <summary>
         /// Creates or overwrites the two standard customers together with their insurance numbers.
-        /// The third array element is used as the insurance-number string, not as a street.
+        /// The third array element is the insurance-number string.
         /// </summary>
         public static void addStandardKunden()
         {
@@ -1529,7 +1529,7 @@ namespace De.BradeFen.CommonLib.Objects
             {
                 int kundenNr = Convert.ToInt32(sa[0]);
                 string nachname = sa[1];
-                string strasse = sa[2];
+                string versNr = sa[2];
 
                 /* Kunde anlegen (falls nicht vorhanden) */
                 Kunden kunden = new Kunden(kundenNr, 0, "", "", nachname, "", "", "", "", "", "", SqlDateTime.MinValue.Value, "", "", "", "",
@@ -1545,8 +1545,8 @@ namespace De.BradeFen.CommonLib.Objects
                 // The insurance number is valid from the start date up to the largest SQL
                 // datetime, that is, without an end.
                 DateTime bisDat = (DateTime)SqlDateTime.MaxValue;
-                VersichertenNr versichertenNr = new VersichertenNr(kundenNr, strasse, 0, vonDat, bisDat, true);
-                if (!VersichertenNr.isVersNrKundenNrExists(strasse, kundenNr))
+                VersichertenNr versichertenNr = new VersichertenNr(kundenNr, versNr, 0, vonDat, bisDat, true);
+                if (!VersichertenNr.isVersNrKundenNrExists(versNr, kundenNr))
                     versichertenNr.doInsertVersichertenNr();
                 else
                     versichertenNr.doUpdateVersichertenNr();
