@@ -1719,26 +1719,26 @@ namespace De.BradeFen.CommonLib.Objects
         /// </summary>
         public static int getFreeKundenNr()
         {
-            int iVersNr = 1;
+            int iKundenNr = 1;
 
             try
             {
-                iVersNr = getNewKundenNr();
+                iKundenNr = getNewKundenNr();
                 // A result of 0 means the highest number was -1, for example when only the
                 // standard customers exist. The search then starts at 100000.
-                if (iVersNr == 0)
-                    iVersNr = 100000;
+                if (iKundenNr == 0)
+                    iKundenNr = 100000;
 
                 // Each step is one database round trip, and there is no reservation. Two clients
                 // can therefore get the same number, which only the later insert can detect.
-                while (iVersNr <= 999999999 && isKundenNrExists(iVersNr))
+                while (iKundenNr <= 999999999 && isKundenNrExists(iKundenNr))
                 {
-                    iVersNr++;
+                    iKundenNr++;
                 }
-                if (iVersNr > 999999999)
-                    iVersNr = 0;
+                if (iKundenNr > 999999999)
+                    iKundenNr = 0;
 
-                return iVersNr;
+                return iKundenNr;
             }
             catch (Exception exp)
             {
@@ -1755,7 +1755,7 @@ namespace De.BradeFen.CommonLib.Objects
         {
             SqlConnection con = null;
             SqlCommand cmd = null;
-            int iVersNr = 1;
+            int iKundenNr = 1;
             SqlDataReader rdr = null;
 
             try
@@ -1772,10 +1772,10 @@ namespace De.BradeFen.CommonLib.Objects
                 if (rdr.HasRows)
                 {
                     rdr.Read();
-                    iVersNr = Tools.getIntField(rdr, "KundenNr") + 1;
+                    iKundenNr = Tools.getIntField(rdr, "KundenNr") + 1;
                 }
 
-                return iVersNr;
+                return iKundenNr;
             }
             catch (Exception exp)
             {
