@@ -472,18 +472,18 @@ namespace De.BradeFen.CommonLib.Objects
                 Arzneimitteldaten.InitialisiereArzneimitteldatenbank();
 
                 // Only the medical aid rows with LfdNr 0 are copied into the drug data.
-                var line = Hilfsmitteldaten.getAllFromDBWhereLfdNrGleichNull();
+                var hilfsmittelListe = Hilfsmitteldaten.getAllFromDBWhereLfdNrGleichNull();
 
                 int counter = 0;
 
-                foreach (Hilfsmitteldatensatz mDS in line)
+                foreach (Hilfsmitteldatensatz himiDatensatz in hilfsmittelListe)
                 {
 
                     counter++;
 
                     Arzneimitteldatensatz mediDatensatz = new Arzneimitteldatensatz
                                                           (
-                                                              Convert.ToInt64( mDS.HimiNr ), mDS.ArtkelName 
+                                                              Convert.ToInt64( himiDatensatz.HimiNr ), himiDatensatz.ArtkelName 
                                                           );
 
                     // Dann schon vorhandene Datensätze loeschen, nachfolgend neu anlegen 
@@ -498,7 +498,7 @@ namespace De.BradeFen.CommonLib.Objects
                     // Jedes x-te Datensatz kurze Protokoll-Infos anzeigen:
                     if( counter % 100 == 0) {
                         Log.getInstance().info( this, "Habe bereits " + counter.ToString() + " Hilfsmitteldatensätze von "
-                            + line.Count.ToString() + " verarbeitet." );
+                            + hilfsmittelListe.Count.ToString() + " verarbeitet." );
                     }
                 }
                 Log.getInstance().info( this, "ERFOLGREICH die Hilfsmitteldaten zu den Arzneimitteldaten hinzufügt!" );
