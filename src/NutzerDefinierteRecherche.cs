@@ -777,7 +777,7 @@ namespace De.BradeFen.CommonLib.Objects
             private long _Pzn;
             private String _Description;
             private int _Id;
-            private bool access;
+            private bool readOnly;
             #endregion
             #region Constructors
             public NutzerDefinierteRecherchePzn(long pzn, String Description, int id)
@@ -798,7 +798,7 @@ namespace De.BradeFen.CommonLib.Objects
             {
                 get
                 {
-                    return access;
+                    return readOnly;
                 }
             }
             public bool Auswahl
@@ -850,10 +850,10 @@ namespace De.BradeFen.CommonLib.Objects
                             String description = dataRow["Description"].ToString();
                             // The ReadOnly column must hold a non-null bit; a DBNull value makes
                             // this cast throw, and the whole load fails.
-                            bool access = (bool)dataRow["ReadOnly"];
+                            bool readOnly = (bool)dataRow["ReadOnly"];
                             NutzerDefinierteRecherchePzn pzns = new NutzerDefinierteRecherchePzn(pzn, description, id);
                             pzns.Id = id;
-                            pzns.access = access;
+                            pzns.readOnly = readOnly;
                             newPznList.Add(pzns);
                         }
                     }
