@@ -334,8 +334,7 @@ namespace De.BradeFen.CommonLib.Objects
                     {
                         int ordId = dataReader.GetOrdinal("Id");
                         dataReader.Read();
-                        int Id = dataReader.GetInt32(ordId);
-                        this.PZNId = Id;
+                        this.PZNId = dataReader.GetInt32(ordId);
                         dataReader.Close();
                         // updatePznList opens its own connections. clearDependency and each
                         // saveRecherchePznInDB commit on their own, independently of the
