@@ -124,7 +124,7 @@ namespace De.BradeFen.CommonLib.Objects
             else if (printObject is Bitmap)
             {
                 appTitleProperty = title;
-                printContent = (Bitmap)printObject;
+                printContent = printObject;
             }
             else
             {
@@ -230,7 +230,7 @@ namespace De.BradeFen.CommonLib.Objects
                 // Anything that is not a text box is cast to Bitmap, so other objects passed to
                 // Drucken throw here. Images are drawn at a fixed 600 by 400 at the top-left
                 // margin, on a single page.
-                e.Graphics.DrawImage((Image)(Bitmap)printContent, e.MarginBounds.Left, e.MarginBounds.Top, IMAGE_WIDTH, IMAGE_LENGHT);
+                e.Graphics.DrawImage((Bitmap)printContent, e.MarginBounds.Left, e.MarginBounds.Top, IMAGE_WIDTH, IMAGE_LENGHT);
             }
             // Pages are counted per job; OnBeginPrint resets count so the next job reloads its
             // text.
