@@ -194,10 +194,9 @@ namespace De.BradeFen.CommonLib.Objects
         public string getSQLDeleteStatement(string tableName)
         {
             // A row is identified by JJMM together with PIC.
-            string sqlStatement = "DELETE FROM " + tableName +
+            return "DELETE FROM " + tableName +
                                   " WHERE JJMM = " + this.jjmm + 
                                   " AND PIC = " + this.pic;
-            return sqlStatement;
         }
 
         private static string toSqlText(string value)
