@@ -251,7 +251,7 @@ namespace De.BradeFen.CommonLib.Objects
                 // BetrStBez starts as an empty 30-character column. The helper below fills it with
                 // office names after the fill. Abgabedatum is converted so the grid gets a date
                 // value.
-                sqlDataAdapter = new SqlDataAdapter("SELECT Convert(SmallDateTime, r.Abgabedatum) AS AbgabedatumDate, r.*, Convert(Varchar(30), '') AS BetrStBez FROM " + this.getViewName() + " r " + "\nORDER BY JJMM ASC, ApoIK ASC, VersichertenNr DESC", this.con);
+                sqlDataAdapter = new SqlDataAdapter("SELECT Convert(SmallDateTime, r.Abgabedatum) AS AbgabedatumDate, r.*, Convert(Varchar(30), '') AS BetrStBez FROM " + this.getViewName() + " r " + RECHERCHE_ORDER_BY_STATEMENT, this.con);
                 sqlDataAdapter.Fill(dataSetRecherche, TABLENAME_REZEPTRECHERCHE);
 
                 new RechercheHelper().FillBetriebsstaettenBezeichnung(this.dataSetRecherche, TABLENAME_REZEPTRECHERCHE);
