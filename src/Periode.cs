@@ -134,24 +134,24 @@ namespace De.BradeFen.CommonLib.Objects {
             // Tries day 31, then 30, 29 and 28 until Tools accepts the date, e.g. 201302 gives
             // 20130228. Returns -1 if none of them is accepted, for example for a text period.
             try {
-                int con = JJJJMM * 100 + 31;
-                Tools.getDateTimeFromYYYYMMDD(con);
-                return con;
+                int yyyymmdd = JJJJMM * 100 + 31;
+                Tools.getDateTimeFromYYYYMMDD(yyyymmdd);
+                return yyyymmdd;
             } catch {
                 try {
-                    int con = JJJJMM * 100 + 30;
-                    Tools.getDateTimeFromYYYYMMDD(con);
-                    return con;
+                    int yyyymmdd = JJJJMM * 100 + 30;
+                    Tools.getDateTimeFromYYYYMMDD(yyyymmdd);
+                    return yyyymmdd;
                 } catch {
                     try {
-                        int con = JJJJMM * 100 + 29;
-                        Tools.getDateTimeFromYYYYMMDD(con);
-                        return con;
+                        int yyyymmdd = JJJJMM * 100 + 29;
+                        Tools.getDateTimeFromYYYYMMDD(yyyymmdd);
+                        return yyyymmdd;
                     } catch {
                         try {
-                            int con = JJJJMM * 100 + 28;
-                            Tools.getDateTimeFromYYYYMMDD(con);
-                            return con;
+                            int yyyymmdd = JJJJMM * 100 + 28;
+                            Tools.getDateTimeFromYYYYMMDD(yyyymmdd);
+                            return yyyymmdd;
                         } catch {
                             return -1;
                         }
