@@ -268,10 +268,10 @@ namespace De.BradeFen.CommonLib.Objects
                 int icounter = 0;
                 int inserted = 0;
                 int batch = 0;
-                int nn = 0;
+                int insertedInBatch = 0;
 
                 // Insert statements are concatenated into one command text and sent every 1000
-                // records. nn is the row count the server reports for the whole batch.
+                // records. insertedInBatch is the row count the server reports for the whole batch.
                 foreach (Positionsdatensatz positionsdatensatz in getPositionsdatensaetzeArrayList())
                 {
                     icounter++;
@@ -282,11 +282,11 @@ namespace De.BradeFen.CommonLib.Objects
                     {
                         cmd.Prepare();
                         Log.getInstance().info(this, "Versuche " + batch + " Positionsdatensätze einzufügen ...");
-                        nn = cmd.ExecuteNonQuery();
-                        inserted += nn;
-                        Log.getInstance().info(this, nn + " Positionsdatensätze eingefügt");
+                        insertedInBatch = cmd.ExecuteNonQuery();
+                        inserted += insertedInBatch;
+                        Log.getInstance().info(this, insertedInBatch + " Positionsdatensätze eingefügt");
                         batch = 0;
-                        nn = 0;
+                        insertedInBatch = 0;
                         cmd.CommandText = "";
                     }
                 }
@@ -296,9 +296,9 @@ namespace De.BradeFen.CommonLib.Objects
                 {
                     cmd.Prepare();
                     Log.getInstance().info(this, "Versuche " + batch + " Positionsdatensätze einzufügen ...");
-                    nn = cmd.ExecuteNonQuery();
-                    inserted += nn;
-                    Log.getInstance().info(this, "Anzahl Positionsdatensätze eingefügt: " + nn);
+                    insertedInBatch = cmd.ExecuteNonQuery();
+                    inserted += insertedInBatch;
+                    Log.getInstance().info(this, "Anzahl Positionsdatensätze eingefügt: " + insertedInBatch);
                     batch = 0;
                 }
                 Log.getInstance().info(this, "Insgesamt " + inserted + " von " + icounter + " Positionsdatensätze eingefügt.");
