@@ -36,16 +36,16 @@ namespace De.BradeFen.CommonLib.Objects
             this.jjjjmm = jjjjmm;
 
             // String-Array mit allen Positionsdaten-Datensätzen
-            string[] streams = System.Text.Encoding.UTF8.GetString(csvByteData).Split(new char[] { '\n' }, int.MaxValue);
+            string[] zeilen = System.Text.Encoding.UTF8.GetString(csvByteData).Split(new char[] { '\n' }, int.MaxValue);
 
             // Records are split on '\n'. Trim also removes a trailing '\r', so CRLF files parse
             // the same. Blank lines and lines starting with '#' are skipped. For each record,
             // Abgabedatum comes from the prescription looked up by PIC, and only
             // IsPackungsStatistikRelevant is taken from the drug record found by PZN and that
             // date.
-            for (int i = 0; i < streams.Length; i++)
+            for (int i = 0; i < zeilen.Length; i++)
             {
-                string record = streams[i].Trim();
+                string record = zeilen[i].Trim();
             
                 if (record.Trim().Length == 0) continue;
                 if (record.StartsWith("#")) continue;

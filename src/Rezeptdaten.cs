@@ -38,11 +38,11 @@ namespace De.BradeFen.CommonLib.Objects
 
             // Same reading as Positionsdaten: split on '\n', Trim drops a trailing '\r', blank
             // lines and lines starting with '#' are skipped, every other line must parse.
-            string[] streams = System.Text.Encoding.UTF8.GetString(csvByteData).Split(new char[] { '\n' }, int.MaxValue);
+            string[] zeilen = System.Text.Encoding.UTF8.GetString(csvByteData).Split(new char[] { '\n' }, int.MaxValue);
 
-            foreach (string stream in streams)
+            foreach (string zeile in zeilen)
             {
-                string record = stream.Trim();
+                string record = zeile.Trim();
 
                 if (record.Length == 0) continue;
                 if (record.StartsWith("#")) continue;
