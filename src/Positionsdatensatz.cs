@@ -535,7 +535,7 @@ namespace De.BradeFen.CommonLib.Objects
             // No column list is given, so the 32 values must stay in the exact column order of the
             // table "Positionsdaten". Adding, removing or reordering a field here requires the
             // same change in the table. All values are numeric or 0/1 flags, so none are quoted.
-            string insertStatement = "INSERT INTO Positionsdaten VALUES ( "
+            return "INSERT INTO Positionsdaten VALUES ( "
                 + jjmm.ToString() + ", "
                 + apoIK.ToString() + ", "
                 + pic.ToString() + ", "
@@ -569,8 +569,6 @@ namespace De.BradeFen.CommonLib.Objects
                 + zusatzdatenPosition.ToString() + ", "
                 + this.faktor.ToString()
                 + ")";
-
-            return insertStatement;
         }
     }
 }
