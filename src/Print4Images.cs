@@ -98,7 +98,7 @@ namespace De.BradeFen.CommonLib.Objects
             // job is a single page, and any other image count draws nothing on it.
             if (this.listOfImages.Count == 1)
             {
-                TiffImage t = (TiffImage)this.listOfImages[0];
+                TiffImage t = this.listOfImages[0];
                 Point p = new Point(0, 10);
                 Rectangle r = new Rectangle(p, s);
                 e.Graphics.DrawImage(t.getBitmap(), r);
@@ -114,7 +114,7 @@ namespace De.BradeFen.CommonLib.Objects
             }
             if (this.listOfImages.Count == 2)
             {
-                TiffImage t = (TiffImage)this.listOfImages[0];
+                TiffImage t = this.listOfImages[0];
                 Point p = new Point(0, 10);
                 Rectangle r = new Rectangle(p, s);
                 e.Graphics.DrawImage(t.getBitmap(), r);
@@ -124,7 +124,7 @@ namespace De.BradeFen.CommonLib.Objects
                     Pen pen = new Pen(System.Drawing.Color.Black, 50);
                     e.Graphics.DrawRectangle(pen, 65, 85, 120, 30);
                 }
-                t = (TiffImage)this.listOfImages[1];
+                t = this.listOfImages[1];
                 // The second image goes into the right column, with its caption and cover block
                 // shifted right by the same column offset.
                 Point p1 = new Point(575, 10);
@@ -139,7 +139,7 @@ namespace De.BradeFen.CommonLib.Objects
             }
             if (this.listOfImages.Count == 3)
             {
-                TiffImage t = (TiffImage)this.listOfImages[0];
+                TiffImage t = this.listOfImages[0];
                 Point p = new Point(0, 10);
                 Rectangle r = new Rectangle(p, s);
                 e.Graphics.DrawImage(t.getBitmap(), r);
@@ -149,7 +149,7 @@ namespace De.BradeFen.CommonLib.Objects
                     Pen pen = new Pen(System.Drawing.Color.Black, 50);
                     e.Graphics.DrawRectangle(pen, 65, 85, 120, 30);
                 }
-                t = (TiffImage)this.listOfImages[1];
+                t = this.listOfImages[1];
                 Point p2 = new Point(575, 10);
                 Rectangle r2 = new Rectangle(p2, s);
                 e.Graphics.DrawImage(this.listOfImages[1].getBitmap(), r2);
@@ -159,7 +159,7 @@ namespace De.BradeFen.CommonLib.Objects
                     Pen pen2 = new Pen(System.Drawing.Color.Black, 50);
                     e.Graphics.DrawRectangle(pen2, 635, 85, 120, 30);
                 }
-                t = (TiffImage)this.listOfImages[2];
+                t = this.listOfImages[2];
                 // The third image starts the second row at y 400, with its caption at y 420.
                 Point p3 = new Point(0, 400);
                 Rectangle r3 = new Rectangle(p3, s);
@@ -173,7 +173,7 @@ namespace De.BradeFen.CommonLib.Objects
             }
             if (this.listOfImages.Count == 4)
             {
-                TiffImage t = (TiffImage)this.listOfImages[0];
+                TiffImage t = this.listOfImages[0];
                 Point p = new Point(0, 10);
                 Rectangle r = new Rectangle(p, s);
                 e.Graphics.DrawImage(t.getBitmap(), r);
@@ -183,7 +183,7 @@ namespace De.BradeFen.CommonLib.Objects
                     Pen pen = new Pen(System.Drawing.Color.Black, 50);
                     e.Graphics.DrawRectangle(pen, 65, 85, 120, 30);
                 }
-                t = (TiffImage)this.listOfImages[1];
+                t = this.listOfImages[1];
                 Point p2 = new Point(575, 10);
                 Rectangle r2 = new Rectangle(p2, s);
                 e.Graphics.DrawImage(this.listOfImages[1].getBitmap(), r2);
@@ -193,7 +193,7 @@ namespace De.BradeFen.CommonLib.Objects
                     Pen pen2 = new Pen(System.Drawing.Color.Black, 50);
                     e.Graphics.DrawRectangle(pen2, 635, 85, 120, 30);
                 }
-                t = (TiffImage)this.listOfImages[2];
+                t = this.listOfImages[2];
                 Point p3 = new Point(0, 400);
                 Rectangle r3 = new Rectangle(p3, s);
                 e.Graphics.DrawImage(this.listOfImages[2].getBitmap(), r3);
@@ -203,7 +203,7 @@ namespace De.BradeFen.CommonLib.Objects
                     Pen pen3 = new Pen(System.Drawing.Color.Black, 50);
                     e.Graphics.DrawRectangle(pen3, 65, 470, 120, 30);
                 }
-                t = (TiffImage)this.listOfImages[3];
+                t = this.listOfImages[3];
                 // The fourth image fills the bottom right cell, completing the 2 x 2 grid.
                 Point p4 = new Point(575, 400);
                 Rectangle r4 = new Rectangle(p4, s);
