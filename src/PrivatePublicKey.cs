@@ -892,13 +892,13 @@ namespace De.BradeFen.CommonLib.Objects
 			// The data key is recovered on every call by decrypting the wrapped key in
 			// GlobalKonfiguration.yekData with CKD. Stored keys can only be read after
 			// InitialisiereKeys has set yekData; otherwise this step fails.
-			byte[] E0 = cipher.entschluesselByteDataMitAES256(
+			byte[] datenKey = cipher.entschluesselByteDataMitAES256(
 				Convert.FromBase64String(GlobalKonfiguration.yekData),
 				Convert.FromBase64String(CKD));
 
 			// The result is the decrypted key bytes as Base64, the same form the constructors keep
 			// in memory.
-			return Convert.ToBase64String(cipher.entschluesselByteDataMitAES256(Convert.FromBase64String(cryptedBase64Key), E0));
+			return Convert.ToBase64String(cipher.entschluesselByteDataMitAES256(Convert.FromBase64String(cryptedBase64Key), datenKey));
 		}
 
 		internal static string GetEncryptedKeyAsBase64From(string decryptedBase64Key)
@@ -906,13 +906,13 @@ namespace De.BradeFen.CommonLib.Objects
 			Cipher cipher = new Cipher();
 			// The key is derived the same way as for decryption, so a value written here can only
 			// be read back while yekData and CKD stay unchanged.
-			byte[] E0 = cipher.entschluesselByteDataMitAES256(
+			byte[] datenKey = cipher.entschluesselByteDataMitAES256(
 				Convert.FromBase64String(GlobalKonfiguration.yekData),
 				Convert.FromBase64String(CKD));
 
 			// The input must be valid Base64. The stored column then holds Base64 of the AES
 			// ciphertext, which is longer than the plain key.
-			return Convert.ToBase64String(cipher.verschluesselByteDataMitAES256(Convert.FromBase64String(decryptedBase64Key), E0));
+			return Convert.ToBase64String(cipher.verschluesselByteDataMitAES256(Convert.FromBase64String(decryptedBase64Key), datenKey));
 		}
 
 		public static bool Is4KRSAKeysAvaiable()
