@@ -663,7 +663,7 @@ namespace De.BradeFen.CommonLib.Objects
 		/// </summary>
 		public static bool removeCategoryFromDB(int kategorieNr)
 		{
-			bool rcfd = false;
+			bool removed = false;
 			int iKatNrAllgemeines = -1;
 			string strKategorieAllgemeines = "Allgemeines";
 
@@ -737,11 +737,11 @@ namespace De.BradeFen.CommonLib.Objects
 								DeleteRezeptMemoKategorie(kategorieNr);
 							}
 
-							rcfd = true;
+							removed = true;
 						}
 						else
 						{
-							rcfd = false;
+							removed = false;
 						}
 				}
 			}
@@ -759,7 +759,7 @@ namespace De.BradeFen.CommonLib.Objects
 				if (reader != null) reader.Dispose();
 			}
 
-			return rcfd;
+			return removed;
 		}
 
 		private static void DeleteRezeptMemoKategorie(int KatNr)
