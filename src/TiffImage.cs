@@ -157,20 +157,20 @@ namespace De.BradeFen.CommonLib.Objects
             try
             {
                 conn = DBWork.getConnectionForCatalogIMG(yyyy);
-                SqlCommand cmdInsert = conn.CreateCommand();
+                SqlCommand cmdDelete = conn.CreateCommand();
                 // Whole-month deletes can run long, so the timeout is raised from the default to
                 // 300 seconds.
-                cmdInsert.CommandTimeout = 300; // 5 Minuten
+                cmdDelete.CommandTimeout = 300; // 5 Minuten
                 conn.Open();
-                cmdInsert.CommandText = "DELETE FROM TiffImages WHERE JJMM = @jjmm AND ApoIK = @apoIK";
-                cmdInsert.Parameters.Add("@jjmm", SqlDbType.SmallInt);
-                cmdInsert.Parameters.Add("@apoIK", SqlDbType.Int);
+                cmdDelete.CommandText = "DELETE FROM TiffImages WHERE JJMM = @jjmm AND ApoIK = @apoIK";
+                cmdDelete.Parameters.Add("@jjmm", SqlDbType.SmallInt);
+                cmdDelete.Parameters.Add("@apoIK", SqlDbType.Int);
                 // Stored month is JJMM, e.g. 202403 - 200000 = 2403, which fits the SmallInt
                 // column.
-                cmdInsert.Parameters["@jjmm"].Value = jjjjmm - 200000;
-                cmdInsert.Parameters["@apoIK"].Value = apoIK;
-                cmdInsert.Prepare();
-                cmdInsert.ExecuteNonQuery();
+                cmdDelete.Parameters["@jjmm"].Value = jjjjmm - 200000;
+                cmdDelete.Parameters["@apoIK"].Value = apoIK;
+                cmdDelete.Prepare();
+                cmdDelete.ExecuteNonQuery();
             }
             catch (Exception exc)
             {
@@ -202,14 +202,14 @@ namespace De.BradeFen.CommonLib.Objects
             try
             {
                 conn = DBWork.getConnectionForCatalogIMG(jjjj);
-                SqlCommand cmdInsert = conn.CreateCommand();
-                cmdInsert.CommandTimeout = 300; // 5 Minuten
+                SqlCommand cmdDelete = conn.CreateCommand();
+                cmdDelete.CommandTimeout = 300; // 5 Minuten
                 conn.Open();
-                cmdInsert.CommandText = "DELETE FROM TiffImages WHERE ApoIK = @apoIK";
-                cmdInsert.Parameters.Add("@apoIK", SqlDbType.Int);
-                cmdInsert.Parameters["@apoIK"].Value = apoIK;
-                cmdInsert.Prepare();
-                cmdInsert.ExecuteNonQuery();
+                cmdDelete.CommandText = "DELETE FROM TiffImages WHERE ApoIK = @apoIK";
+                cmdDelete.Parameters.Add("@apoIK", SqlDbType.Int);
+                cmdDelete.Parameters["@apoIK"].Value = apoIK;
+                cmdDelete.Prepare();
+                cmdDelete.ExecuteNonQuery();
             }
             catch (Exception exc)
             {
@@ -324,19 +324,19 @@ namespace De.BradeFen.CommonLib.Objects
             }
 
             SqlConnection conn = null;
-            SqlCommand cmdInsert = null;
+            SqlCommand cmdDelete = null;
             try
             {
                 conn = DBWork.getConnectionForCatalogIMG(yyyy);
-                cmdInsert = conn.CreateCommand();
+                cmdDelete = conn.CreateCommand();
                 conn.Open();
-                cmdInsert.CommandText = "DELETE FROM TiffImages WHERE JJMM = @jjmm AND Pic = @pic";
-                cmdInsert.Parameters.Add("@jjmm", SqlDbType.SmallInt);
-                cmdInsert.Parameters.Add("@pic", SqlDbType.BigInt);
-                cmdInsert.Parameters["@jjmm"].Value = jjmm;
-                cmdInsert.Parameters["@pic"].Value = pic;
-                cmdInsert.Prepare();
-                cmdInsert.ExecuteNonQuery();
+                cmdDelete.CommandText = "DELETE FROM TiffImages WHERE JJMM = @jjmm AND Pic = @pic";
+                cmdDelete.Parameters.Add("@jjmm", SqlDbType.SmallInt);
+                cmdDelete.Parameters.Add("@pic", SqlDbType.BigInt);
+                cmdDelete.Parameters["@jjmm"].Value = jjmm;
+                cmdDelete.Parameters["@pic"].Value = pic;
+                cmdDelete.Prepare();
+                cmdDelete.ExecuteNonQuery();
             }
             catch (Exception exc)
             {
