@@ -594,7 +594,7 @@ namespace De.BradeFen.CommonLib.Objects
         /// </summary>
         public void saveToFileSystemForDemodaten()
         {
-            string verz = "D:\\Demodaten\\" + ApoIK + "\\" + JJJJMM + "\\Images\\" + Filename;
+            string dateiPfad = "D:\\Demodaten\\" + ApoIK + "\\" + JJJJMM + "\\Images\\" + Filename;
             if(!System.IO.Directory.Exists("D:\\Demodaten\\"))
             {
                 System.IO.Directory.CreateDirectory("D:\\Demodaten\\");
@@ -612,7 +612,7 @@ namespace De.BradeFen.CommonLib.Objects
                 System.IO.Directory.CreateDirectory("D:\\Demodaten\\" + ApoIK + "\\" + JJJJMM + "\\Images\\");
             }
 
-            System.IO.File.WriteAllBytes(verz, byteData);
+            System.IO.File.WriteAllBytes(dateiPfad, byteData);
         }
         #endregion
         #region überschriebene Methoden
