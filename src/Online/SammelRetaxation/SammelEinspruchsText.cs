@@ -267,7 +267,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
                     // for example 512 bytes for a stored size of 512.
                     dataReader.GetBytes(iEinspruchsText, 0L, byteArrayAnschreiben, 0, lengthOfData);
 
-                    SammelEinspruchsText mette = new SammelEinspruchsText(
+                    SammelEinspruchsText einspruchsText = new SammelEinspruchsText(
                         dataReader.GetInt32(iId),
                         dataReader.GetString(iBeschreibung),
                         byteArrayAnschreiben,
@@ -275,7 +275,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
                         dataReader.GetDateTime(iLastChange)
                         );
 
-                    retList.Add(mette);
+                    retList.Add(einspruchsText);
                 }
 
                 return retList;
