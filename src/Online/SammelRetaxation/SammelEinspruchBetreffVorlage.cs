@@ -186,14 +186,14 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
                 {
                     // GetString throws on a NULL column, so all three text columns must hold
                     // values.
-                    SammelEinspruchBetreffVorlage mette = new SammelEinspruchBetreffVorlage(
+                    SammelEinspruchBetreffVorlage betreffVorlage = new SammelEinspruchBetreffVorlage(
                         dataReader.GetInt32(iBetreffId),
                         dataReader.GetString(iBezeichnung),
                         dataReader.GetString(iBetreff1),
                         dataReader.GetString(iBetreff2)
                         );
 
-                    retList.Add(mette);
+                    retList.Add(betreffVorlage);
                 }
 
                 return retList;
