@@ -458,11 +458,11 @@ namespace De.BradeFen.CommonLib.Objects.Online.AnlageDerBerichtigungen
                             // With neither a single nor a collective retax, a stored manual check
                             // mark can still mark the row as done.
                             newRow["Art"] = DBNull.Value;
-                            ADBChecked checkedApothekenecAGdoch = ADBChecked.FromJJJJMMandTA1(adbd.abrechJJMM + 200000, adbd.ta1);
-                            if (checkedApothekenecAGdoch != null)
+                            ADBChecked adbChecked = ADBChecked.FromJJJJMMandTA1(adbd.abrechJJMM + 200000, adbd.ta1);
+                            if (adbChecked != null)
                             {
                                 newRow["IsChecked"] = true;
-                                newRow["UserNameErledigt"] = checkedApothekenecAGdoch.UserNameErledigt;
+                                newRow["UserNameErledigt"] = adbChecked.UserNameErledigt;
                             }
                         }
                     }
