@@ -380,7 +380,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.AnlageDerBerichtigungen
                         RetaxV5 retaxV5Beleg = RetaxV5.FromJJJJMMandTA1(jjjjmm, adbd.ta1);
 
                         SammelRetax sammelRetax = retaxHelper.GetSammelRetaxFor(listOfSammelRetaxe, jjjjmm, adbd.ta1);
-                        RetaxBeleg sammelRetaxBelege = sammelRetax == null ? null : retaxHelper.GetRetaxBelegFor(sammelRetax, jjjjmm, adbd.ta1);
+                        RetaxBeleg sammelRetaxBeleg = sammelRetax == null ? null : retaxHelper.GetRetaxBelegFor(sammelRetax, jjjjmm, adbd.ta1);
                         RetaxEinspruch aktuellsterRetaxEinspruch = retaxHelper.GetAktuellstenRetaxEinspruchFrom(sammelRetax);
 
                         // A single retax for the same month and TA1 takes precedence. The
@@ -449,9 +449,9 @@ namespace De.BradeFen.CommonLib.Objects.Online.AnlageDerBerichtigungen
                             newRow["HasEinspruch"] = retaxV5Beleg.HasEinspruch();
 
                         }
-                        else if (sammelRetax != null && sammelRetaxBelege != null)
+                        else if (sammelRetax != null && sammelRetaxBeleg != null)
                         {
-                            FillRowWithSammelRetaxValues(newRow, sammelRetax, sammelRetaxBelege, aktuellsterRetaxEinspruch);
+                            FillRowWithSammelRetaxValues(newRow, sammelRetax, sammelRetaxBeleg, aktuellsterRetaxEinspruch);
                         }
                         else
                         {
