@@ -80,13 +80,13 @@ namespace De.BradeFen.CommonLib.Objects.Online.AnlageDerBerichtigungen
             {
                 return false;
             }
-            ADBVermerkeDerApotheke statusZB = obj as ADBVermerkeDerApotheke;
-            if (statusZB == null)
+            ADBVermerkeDerApotheke other = obj as ADBVermerkeDerApotheke;
+            if (other == null)
             {
                 return false;
             }
             // Throws NullReferenceException if this belegNummer is null.
-            return this.jjmm == statusZB.JJMM && this.zeilenNummer == statusZB.zeilenNummer && this.belegNummer.Equals(statusZB.belegNummer);
+            return this.jjmm == other.JJMM && this.zeilenNummer == other.zeilenNummer && this.belegNummer.Equals(other.belegNummer);
         }
 
         public override int GetHashCode()
