@@ -88,12 +88,12 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax
         {
             List<int> distinctApoIkName = new List<int>();
             this.listOfPPOKsWithEinzelRetaxData.Clear();
-            foreach (RetaxV5 rux in this.listOfRetax)
+            foreach (RetaxV5 retax in this.listOfRetax)
             {
-                if (!distinctApoIkName.Contains(rux.apoIK))
+                if (!distinctApoIkName.Contains(retax.apoIK))
                 {
-                    distinctApoIkName.Add(rux.apoIK);
-                    listOfPPOKsWithEinzelRetaxData.Add(PrivatePublicOnlineKey.getKeyPairFromDB(rux.apoIK));
+                    distinctApoIkName.Add(retax.apoIK);
+                    listOfPPOKsWithEinzelRetaxData.Add(PrivatePublicOnlineKey.getKeyPairFromDB(retax.apoIK));
                 }
             }
         }
@@ -107,11 +107,11 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax
             foreach (PrivatePublicOnlineKey pppok in this.listOfPPOKsWithEinzelRetaxData)
             {
                 List<RetaxV5> retaxList = new List<RetaxV5>();
-                foreach (RetaxV5 rux in this.listOfRetax)
+                foreach (RetaxV5 retax in this.listOfRetax)
                 {
-                    if (rux.apoIK == pppok.ApoIK)
+                    if (retax.apoIK == pppok.ApoIK)
                     {
-                        retaxList.Add(rux);
+                        retaxList.Add(retax);
                     }
                 }
                 this.dic.Add(pppok.ApoIK, retaxList);
@@ -349,37 +349,37 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax
             DataTable dt = new DataTable(apothekenIK.ToString() + "-" + filterIndex.ToString());
             defineDataStructure(dt);
 
-            foreach (RetaxV5 rux in filterListOfRetax)
+            foreach (RetaxV5 retax in filterListOfRetax)
             {
-                if (!rux.isDeleted && rux.IsRetaxVomEqualsOrBefore(filterVergleichsDatum))
+                if (!retax.isDeleted && retax.IsRetaxVomEqualsOrBefore(filterVergleichsDatum))
                 {
                     if (filterIndex == FILTER_INDEX_KEIN_FILTER_ALLE)
                     {
-                        addRow(rux, dt);
+                        addRow(retax, dt);
                     }
-                    else if (filterIndex == FILTER_INDEX_MIT_EINSPRUCH && rux.isEinspruch)
+                    else if (filterIndex == FILTER_INDEX_MIT_EINSPRUCH && retax.isEinspruch)
                     {
-                        addRow(rux, dt);
+                        addRow(retax, dt);
                     }
-                    else if (filterIndex == FILTER_INDEX_OHNE_EINSPRUCH && !rux.isEinspruch)
+                    else if (filterIndex == FILTER_INDEX_OHNE_EINSPRUCH && !retax.isEinspruch)
                     {
-                        addRow(rux, dt);
+                        addRow(retax, dt);
                     }
-                    else if (filterIndex == FILTER_INDEX_BEARBEITUNGS_ABGESCHLOSSEN && rux.isChecked)
+                    else if (filterIndex == FILTER_INDEX_BEARBEITUNGS_ABGESCHLOSSEN && retax.isChecked)
                     {
-                        addRow(rux, dt);
+                        addRow(retax, dt);
                     }
-                    else if (filterIndex == FILTER_INDEX_BEARBEITUNG_NICHT_ABGESCHLOSSEN && !rux.isChecked)
+                    else if (filterIndex == FILTER_INDEX_BEARBEITUNG_NICHT_ABGESCHLOSSEN && !retax.isChecked)
                     {
-                        addRow(rux, dt);
+                        addRow(retax, dt);
                     }
-                    else if (filterIndex == FILTER_INDEX_REKLA_VORGANG_VON_DORDADEX_AVN && rux.typeOfRetax == 1)
+                    else if (filterIndex == FILTER_INDEX_REKLA_VORGANG_VON_DORDADEX_AVN && retax.typeOfRetax == 1)
                     {
-                        addRow(rux, dt);
+                        addRow(retax, dt);
                     }
-                    else if (filterIndex == FILTER_INDEX_REKLA_VORGANG_VON_APOTHEKE_SELBST && rux.typeOfRetax == 0)
+                    else if (filterIndex == FILTER_INDEX_REKLA_VORGANG_VON_APOTHEKE_SELBST && retax.typeOfRetax == 0)
                     {
-                        addRow(rux, dt);
+                        addRow(retax, dt);
                     }
                 }
             }
