@@ -86,13 +86,13 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax
         /// </summary>
         private void setupDistinctPrivatePublicOnlineKey()
         {
-            List<int> distinctApoIkName = new List<int>();
+            List<int> distinctApoIKs = new List<int>();
             this.listOfPPOKsWithEinzelRetaxData.Clear();
             foreach (RetaxV5 retax in this.listOfRetax)
             {
-                if (!distinctApoIkName.Contains(retax.apoIK))
+                if (!distinctApoIKs.Contains(retax.apoIK))
                 {
-                    distinctApoIkName.Add(retax.apoIK);
+                    distinctApoIKs.Add(retax.apoIK);
                     listOfPPOKsWithEinzelRetaxData.Add(PrivatePublicOnlineKey.getKeyPairFromDB(retax.apoIK));
                 }
             }
