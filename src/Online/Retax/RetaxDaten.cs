@@ -373,11 +373,11 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax
                     {
                         addRow(retax, dt);
                     }
-                    else if (filterIndex == FILTER_INDEX_REKLA_VORGANG_VON_DORDADEX_AVN && retax.typeOfRetax == 1)
+                    else if (filterIndex == FILTER_INDEX_REKLA_VORGANG_VON_DORDADEX_AVN && retax.typeOfRetax == (int)RetaxV5.TypeOfRetax.DORDADEX_AVN)
                     {
                         addRow(retax, dt);
                     }
-                    else if (filterIndex == FILTER_INDEX_REKLA_VORGANG_VON_APOTHEKE_SELBST && retax.typeOfRetax == 0)
+                    else if (filterIndex == FILTER_INDEX_REKLA_VORGANG_VON_APOTHEKE_SELBST && retax.typeOfRetax == (int)RetaxV5.TypeOfRetax.APOTHEKE_SELBST)
                     {
                         addRow(retax, dt);
                     }
