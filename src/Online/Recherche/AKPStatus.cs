@@ -51,7 +51,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Recherche
                 return false;
             }
             // An unrecognised submandant keeps the value 0, which is MANDANTBEREICH_DORDADEX.
-            byte mandantBereich = 0;
+            byte mandantBereich = Abrechnungsmonat.MANDANTBEREICH_DORDADEX;
             if (submandant.ToLower().Equals("berlin"))
             {
                 mandantBereich = Abrechnungsmonat.MANDANTBEREICH_BERLIN;
@@ -116,7 +116,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Recherche
                     foreach (ApoIkSubMandant apoIKSub in listOfApoIKSubMandant)
                     {
                         string submandant = apoIKSub.subMandant;
-                        byte mandantBereich = 0;
+                        byte mandantBereich = Abrechnungsmonat.MANDANTBEREICH_DORDADEX;
                         if (submandant.ToLower().Equals("berlin"))
                         {
                             mandantBereich = Abrechnungsmonat.MANDANTBEREICH_BERLIN;
