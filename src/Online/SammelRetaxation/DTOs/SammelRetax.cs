@@ -355,7 +355,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation.DTOs
         internal string GetTypeOfRetaxAsText()
         {
             // 0 means pharmacy. Any other value, not just 1, gives the second text.
-            if (this.typeOfRetax == 0)
+            if (this.typeOfRetax == (int)SammelRetaxResource.TypeOfRetax.ANGELEGT_VON_APOTHEKE)
                 return "Apotheke";
             else
                 return "DORDADEX/AVN";
