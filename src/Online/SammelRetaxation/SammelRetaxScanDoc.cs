@@ -245,7 +245,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
                     byte[] data = new byte[sizeOfBlob];
                     // Reads the whole blob in one call at offset 0, with length taken from
                     // DocSize.
-                    r.GetBytes(idxDocData, 0, data, 0, (int)sizeOfBlob);
+                    r.GetBytes(idxDocData, 0, data, 0, sizeOfBlob);
 
                     // sammelRetaxId comes from the parameter, not the row; the WHERE clause makes
                     // them equal.
@@ -325,7 +325,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
                 {
                     var sizeOfBlob = r.GetInt32(idxDocSize);
                     byte[] data = new byte[sizeOfBlob];
-                    r.GetBytes(idxDocData, 0, data, 0, (int)sizeOfBlob);
+                    r.GetBytes(idxDocData, 0, data, 0, sizeOfBlob);
 
                     sammelRetaxScanDoc = new SammelRetaxScanDoc(idOfDoc,
                                                           r.GetInt64(idxSammelRetaxId),
