@@ -145,9 +145,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Mitteilungssystem
                 return null;
             }
 
-            byte[] vs = Convert.FromBase64String(base64FileData);
-
-            return vs;
+            return Convert.FromBase64String(base64FileData);
         }
         /// <summary>
         /// Prüft, ob Nachricht-Byte-Daten vorhanden sind!
@@ -561,8 +559,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Mitteilungssystem
         }
         private static string getSqlWhereBedingungFilteredRubriken()
         {
-            string sqlWhereBedingung = " AND MessageTyp NOT IN (SELECT MessageTyp FROM " + DatabaseCatalog + "..RubrikenFilter WHERE BenutzerNr = @BenutzerNr) ";
-            return sqlWhereBedingung;
+            return " AND MessageTyp NOT IN (SELECT MessageTyp FROM " + DatabaseCatalog + "..RubrikenFilter WHERE BenutzerNr = @BenutzerNr) ";
         }
         private static void addParameterBenutzerNr(SqlCommand sqlCommand)
         {
