@@ -35,8 +35,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Retax {
 		/// bytes, not a string.
 		/// </summary>
 		public byte[] getEinspruchsTextAsRtfByteData() {
-			byte[] rtfData = Convert.FromBase64String(einspruchsText);
-			return rtfData;
+			return Convert.FromBase64String(einspruchsText);
 		}
 
 		public string getEinspruchsTextAsBase64() {
