@@ -132,7 +132,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation.DTOs
 
         public override string ToString()
         {
-            string r = "SammelRetax [id=" + id + ", vorgangsNr=" + vorgangsNr + ", apoIK=" + apoIK + ", angelegtAm=" + angelegtAm + ", retaxVom=" + retaxVom + ", kategorie=" + kategorie + ", memoText=" + memoText
+            return "SammelRetax [id=" + id + ", vorgangsNr=" + vorgangsNr + ", apoIK=" + apoIK + ", angelegtAm=" + angelegtAm + ", retaxVom=" + retaxVom + ", kategorie=" + kategorie + ", memoText=" + memoText
                 + ", retaxGrund=" + retaxGrund + ", isTrackingByRezept=" + isTrackingByRezept
                 + ", gesamtRueckforderungsbetragKasse=" + gesamtRueckforderungsbetragKasse + ", gesamtAkzeptierterBetragApo=" + gesamtAkzeptierterBetragApo + ", gutschriftStatus=" + gutschriftStatus
                 + ", buchungsBetrag=" + buchungsBetrag + ", buchungAmJJJJMM=" + buchungAmJJJJMM + ", status=" + status
@@ -141,7 +141,6 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation.DTOs
                 + ", createDate=" + createDate + ", setOfRetaxBelege.size()="
                 + (setOfRetaxBelege == null ? 0 : setOfRetaxBelege.Count) + ", setOfRetaxEinsprueche.size()="
                 + (setOfRetaxEinsprueche == null ? 0 : setOfRetaxEinsprueche.Count) + "]";
-            return r;
         }
 
         /// <summary>
