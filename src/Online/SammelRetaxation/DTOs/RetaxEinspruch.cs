@@ -72,12 +72,11 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation.DTOs
 
         public override string ToString()
         {
-            string r = "RetaxEinspruch [sammelRetaxId=" + sammelRetaxId + ", id=" + id + ", betreff=" + betreff
+            return "RetaxEinspruch [sammelRetaxId=" + sammelRetaxId + ", id=" + id + ", betreff=" + betreff
                     + ", optionalBetreff=" + optionalBetreff + ", einspruchTextZippedBase64=" + einspruchTextZippedBase64
                     + ", einspruchVom=" + einspruchVom + ", status=" + status + ", pruefZentrumName="
                     + pruefZentrumName + ", strasse=" + strasse + ", plz=" + plz + ", ort=" + ort + ", optionalTextPruefzentrum=" +
                     "" + optionalTextPruefzentrum + ", hinzugefuegtAm=" + hinzugefuegtAm + ", sachbearbeiter=" + sachbearbeiter + "]";
-            return r;
         }
 
 
