@@ -71,9 +71,9 @@ namespace De.BradeFen.CommonLib.Objects.Online.SammelRetaxation
 
         private void FillData(DataTable dt, List<RetaxEinspruch> listOfRetaxEinsprueche)
         {
-            foreach (RetaxEinspruch rb in listOfRetaxEinsprueche)
+            foreach (RetaxEinspruch re in listOfRetaxEinsprueche)
             {
-                AddRetaxEinspruch(rb);
+                AddRetaxEinspruch(re);
             }
         }
 
