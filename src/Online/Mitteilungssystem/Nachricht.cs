@@ -247,8 +247,8 @@ namespace De.BradeFen.CommonLib.Objects.Online.Mitteilungssystem
                     // for a row without data it is 0, giving an empty array, and if it disagrees
                     // with the stored bytes the buffer is short or only partly filled.
                     int anzSize                         = reader.GetInt32(pos_NachrichtByteDataSize);
-                    byte[] imageBytes                   = new byte[anzSize];
-                    reader.GetBytes( pos_NachrichtByteData, 0, imageBytes, 0, anzSize);
+                    byte[] nachrichtBytes               = new byte[anzSize];
+                    reader.GetBytes( pos_NachrichtByteData, 0, nachrichtBytes, 0, anzSize);
                     bool isCrypted                      = reader.GetBoolean(pos_isCrypted);
 
                     int apoIk                           = reader.GetInt32(pos_ApoIK);
@@ -261,9 +261,9 @@ namespace De.BradeFen.CommonLib.Objects.Online.Mitteilungssystem
                     if (isCrypted == true)
                     {
                         Log.getInstance().info("Nachricht", "### IsCrypted TRUE ###");
-                        DeCryptedAESData deCryptedAESData = new DeCryptedAESData(imageBytes, aesKeyByteData);
-                        imageBytes = deCryptedAESData.getDeCryptedData();
-                        Log.getInstance().info("Nachricht", string.Format("NachrichtByteDate entschlüsselt: {0}", imageBytes.Length));
+                        DeCryptedAESData deCryptedAESData = new DeCryptedAESData(nachrichtBytes, aesKeyByteData);
+                        nachrichtBytes = deCryptedAESData.getDeCryptedData();
+                        Log.getInstance().info("Nachricht", string.Format("NachrichtByteDate entschlüsselt: {0}", nachrichtBytes.Length));
                     }
                     nachricht = new Nachricht(  mitteilungsId, 
                                                 reader.GetBoolean(pos_IsSofortanzeigen),
@@ -279,7 +279,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Mitteilungssystem
                                                 reader.GetDateTime(pos_UserReadDate),
                                                 reader.GetString(pos_Username),
                                                 reader.GetDateTime(pos_ReceiveDate),
-                                                imageBytes,
+                                                nachrichtBytes,
                                                 reader.GetDateTime(pos_LastChangeDate),
                                                 isCrypted
                                                 );
@@ -463,13 +463,13 @@ namespace De.BradeFen.CommonLib.Objects.Online.Mitteilungssystem
                     int anzSize                             = reader.GetInt32(pos_NachrichtByteDataSize);
                     // anzSize comes from NachrichtSize and may be 0, which gives an empty array
                     // rather than null.
-                    byte[] imageBytes                       = new byte[anzSize];
+                    byte[] nachrichtBytes                   = new byte[anzSize];
                     bool isCrypted                          = reader.GetBoolean(pos_IsCrypted);
                     int apoIk                               = reader.GetInt32(pos_ApoIK);
                     // The byte data is only copied when requested; otherwise the array allocated
                     // above is discarded and the object gets null, so isDataAvailable() is false.
                     if(isLoadFileDataFromDB)
-                        reader.GetBytes(pos_NachrichtByteData, 0, imageBytes, 0, anzSize);
+                        reader.GetBytes(pos_NachrichtByteData, 0, nachrichtBytes, 0, anzSize);
                     
                     DateTime userReadDate = new DateTime(1800, 1, 1);
                     try { userReadDate = reader.GetDateTime(pos_UserReadDate); } catch { }
@@ -488,7 +488,7 @@ namespace De.BradeFen.CommonLib.Objects.Online.Mitteilungssystem
                                                         userReadDate,
                                                         reader.GetString(pos_Username),
                                                         reader.GetDateTime(pos_ReceiveDate),
-                                                        isLoadFileDataFromDB ? imageBytes : null,
+                                                        isLoadFileDataFromDB ? nachrichtBytes : null,
                                                         reader.GetDateTime(pos_LastChangeDate),
                                                         isCrypted
                                                         );
