@@ -32,10 +32,9 @@ namespace De.BradeFen.CommonLib.Objects.Online.Telemetrie
         /// </summary>
         public static bool TryGetTpmMajorVersion(out string tpmSpecVersion)
         {
-            string result = "";
             // The out value is set to an empty string first, so callers always get a non-null
             // value even when false is returned.
-            tpmSpecVersion = result;
+            tpmSpecVersion = "";
 
             int tpmVersion = 0;
 
