@@ -22,9 +22,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
         /// <summary>
         /// Format32bppArgb is stored as blue, green, red, alpha in memory, so byte k is blue and
-        /// byte k+2 is red. The variables below use the opposite names, and the swapped argument
-        /// order in the calls puts the real red byte back into each filter's red parameter. Keep
-        /// both in step or the channels end up crossed.
+        /// byte k+2 is red. Each filter gets the channels in red, green, blue order.
         /// </summary>
         public static Bitmap ColorSubstitutionM16Rezept(Bitmap sourceBitmap, byte grenzwertRot, byte spreizung, byte grauToleranz, int indexOfM16Algo, bool isPart)
         {
@@ -44,9 +42,9 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
             // while the result stays locked until the write-back.
             sourceBitmap.UnlockBits(SourceData);
 
-            byte sourceRed = 0;
-            byte sourceGreen = 0;
             byte sourceBlue = 0;
+            byte sourceGreen = 0;
+            byte sourceRed = 0;
 
             byte alphaChanel = 0;
 
@@ -63,18 +61,18 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
             for (int k = 0; k < pixelBuffer.Length; k += 4)
             {
                 alphaChanel = pixelBuffer[k + 3];
-                sourceRed = pixelBuffer[k];
+                sourceBlue = pixelBuffer[k];
                 sourceGreen = pixelBuffer[k + 1];
-                sourceBlue = pixelBuffer[k + 2];
+                sourceRed = pixelBuffer[k + 2];
 
                 bool isWhitePixel = false;
                 switch(indexOfM16Algo)
                 {
                     case 0:
-                        isWhitePixel = isWhitePixelDefaultM16A1(grenzwertRot, sourceBlue, sourceGreen, sourceRed, spreizung, grauToleranz);
+                        isWhitePixel = isWhitePixelDefaultM16A1(grenzwertRot, sourceRed, sourceGreen, sourceBlue, spreizung, grauToleranz);
                         break;
                     case 1:
-                        isWhitePixel = isWhitePixelM16A2(grenzwertRot, sourceBlue, sourceGreen, sourceRed, spreizung, grauToleranz);
+                        isWhitePixel = isWhitePixelM16A2(grenzwertRot, sourceRed, sourceGreen, sourceBlue, spreizung, grauToleranz);
                         break;
                 }
 
@@ -242,8 +240,8 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
             long cntRedPixel = 0;
 
-            // This loop reads the channels in the correct memory order (red at k+2), unlike the
-            // substitution methods.
+            // This loop reads the channels in memory order, red at k+2, like the substitution
+            // methods.
             for (int k = 0; k < pixelBuffer.Length; k += 4)
             {
                 sourceRed = pixelBuffer[k + 2];
@@ -274,9 +272,8 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
         }
 
         /// <summary>
-        /// Same layout as the M16 method: the swapped variable names and the swapped argument order
-        /// cancel out, so each filter gets the real red channel as sourceRed. An index outside 0 to
-        /// 2 makes every pixel black.
+        /// Same layout as the M16 method: each filter gets the channels in red, green, blue order.
+        /// An index outside 0 to 2 makes every pixel black.
         /// </summary>
         public static Bitmap ColorSubstitutionForBTM(Bitmap sourceBitmap, byte grauGrenzwert, byte grauToleranz, byte rotGrenzwert, int indexOfBTMAlgo)
         {
@@ -292,31 +289,31 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
             sourceBitmap.UnlockBits(SourceData);
 
-            byte sourceRed = 0;
-            byte sourceGreen = 0;
             byte sourceBlue = 0;
+            byte sourceGreen = 0;
+            byte sourceRed = 0;
 
             byte alphaChanel = 0;
 
             for (int k = 0; k < pixelBuffer.Length; k += 4)
             {
                 alphaChanel = pixelBuffer[k + 3];
-                sourceRed = pixelBuffer[k];
+                sourceBlue = pixelBuffer[k];
                 sourceGreen = pixelBuffer[k + 1];
-                sourceBlue = pixelBuffer[k + 2];
+                sourceRed = pixelBuffer[k + 2];
 
                 bool isWhitePixel = false;
 
                 switch (indexOfBTMAlgo)
                 {
                     case 0:
-                        isWhitePixel = isWhiteDefaultBTMFilterA1(grauToleranz, grauGrenzwert, sourceBlue, sourceGreen, sourceRed, rotGrenzwert);
+                        isWhitePixel = isWhiteDefaultBTMFilterA1(grauToleranz, grauGrenzwert, sourceRed, sourceGreen, sourceBlue, rotGrenzwert);
                         break;
                     case 1:
-                        isWhitePixel = isWhiteByBTMFilterA2(grauToleranz, grauGrenzwert, sourceBlue, sourceGreen, sourceRed, rotGrenzwert);
+                        isWhitePixel = isWhiteByBTMFilterA2(grauToleranz, grauGrenzwert, sourceRed, sourceGreen, sourceBlue, rotGrenzwert);
                         break;
                     case 2:
-                        isWhitePixel = isWhiteByBTMFilterA3(grauToleranz, grauGrenzwert, sourceBlue, sourceGreen, sourceRed, rotGrenzwert);
+                        isWhitePixel = isWhiteByBTMFilterA3(grauToleranz, grauGrenzwert, sourceRed, sourceGreen, sourceBlue, rotGrenzwert);
                         break;
                 }
 
@@ -1096,8 +1093,8 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
         }
 
         /// <summary>
-        /// The swapped variable names and the swapped argument order cancel out, so the filter gets
-        /// the real channels. Each call writes the pixel counts to the console.
+        /// The filter gets the channels in red, green, blue order. Each call writes the pixel counts
+        /// to the console.
         /// </summary>
         public static Bitmap ColorSubstitutionPKVBlue(Bitmap sourceBitmap, byte grenzwertBlue, byte cutoffBlue, byte grauToleranz, byte cutoffOther)
         {
@@ -1113,9 +1110,9 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
             sourceBitmap.UnlockBits(SourceData);
 
-            byte red = 0;
-            byte green = 0;
             byte blue = 0;
+            byte green = 0;
+            byte red = 0;
 
             byte alphaChanel = 0;
 
@@ -1125,11 +1122,11 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
             for (int k = 0; k < pixelBuffer.Length; k += 4)
             {
                 alphaChanel = pixelBuffer[k + 3];
-                red = pixelBuffer[k];
+                blue = pixelBuffer[k];
                 green = pixelBuffer[k + 1];
-                blue = pixelBuffer[k + 2];
+                red = pixelBuffer[k + 2];
 
-                if (isWhitePixelBlueFilter(grenzwertBlue, blue, green, red, cutoffBlue, grauToleranz, cutoffOther))
+                if (isWhitePixelBlueFilter(grenzwertBlue, red, green, blue, cutoffBlue, grauToleranz, cutoffOther))
                 {
                     pixelBuffer[k] = 255;
                     pixelBuffer[k + 1] = 255;
@@ -1203,8 +1200,8 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
         }
 
         /// <summary>
-        /// Same structure as the blue PKV method, with the same cancelling channel swap and the
-        /// same console output per call.
+        /// Same structure as the blue PKV method, with the same channel order and the same console
+        /// output per call.
         /// </summary>
         public static Bitmap ColorSubstitutionPKVGreen(Bitmap sourceBitmap, byte grenzwertGreen, byte cutoffGreen, byte grauToleranz, byte cutoffOther)
         {
@@ -1220,9 +1217,9 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
             sourceBitmap.UnlockBits(SourceData);
 
-            byte red = 0;
-            byte green = 0;
             byte blue = 0;
+            byte green = 0;
+            byte red = 0;
             
             byte alphaChanel = 0;
 
@@ -1232,11 +1229,11 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
             for (int k = 0; k < pixelBuffer.Length; k += 4)
             {
                 alphaChanel = pixelBuffer[k + 3];
-                red = pixelBuffer[k];
+                blue = pixelBuffer[k];
                 green = pixelBuffer[k + 1];
-                blue = pixelBuffer[k + 2];
+                red = pixelBuffer[k + 2];
 
-                if (isWhitePixelGreenFilter(grenzwertGreen, blue, green, red, cutoffGreen, grauToleranz, cutoffOther))
+                if (isWhitePixelGreenFilter(grenzwertGreen, red, green, blue, cutoffGreen, grauToleranz, cutoffOther))
                 {
                     pixelBuffer[k] = 255;
                     pixelBuffer[k + 1] = 255;
