@@ -717,7 +717,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
             {
                 DataRow row = dataTableAlleERezepte.NewRow();
 
-                string msg = sdr.GetString(artOrdinal);
+                string art = sdr.GetString(artOrdinal);
                 // The summary row is always labelled "Alle", whatever Art the query returns.
                 row["Art"] = "Alle";
 
@@ -757,8 +757,8 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
 
             while (sdr.Read())
             {
-                string ig = sdr.GetString(eRezeptIdOrdinal);
-                this.listOfERezeptIdsFromWawiNotFound.Add(ig);
+                string eRezeptId = sdr.GetString(eRezeptIdOrdinal);
+                this.listOfERezeptIdsFromWawiNotFound.Add(eRezeptId);
             }
 
             sdr.Close();
@@ -1069,7 +1069,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
             int einreichungsdatumOrdinal = sdr.GetOrdinal("EinreichungsDatum");
             int signierungsdatumOrdinal = sdr.GetOrdinal("SignierungsDatum");
             int quittungsdatumOrdinal = sdr.GetOrdinal("QuittungsDatum");
-            int augeChecked = sdr.GetOrdinal("Auge");
+            int augeOrdinal = sdr.GetOrdinal("Auge");
             int customZustandOrdinal = sdr.GetOrdinal("CustomZustand");
 
             List<string> listOfVisitedPicAndPositionCombination = new List<string>();
@@ -1238,7 +1238,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
 
                         row["RowFormatId"] = isAlternateRowColor ? 0 : 1;
 
-                        row["IsAuge"] = sdr.GetInt32(augeChecked) == 1;
+                        row["IsAuge"] = sdr.GetInt32(augeOrdinal) == 1;
 
                         if (sdr.IsDBNull(customZustandOrdinal))
                         {
@@ -1370,16 +1370,16 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
             bool isAlternateRowColor = false;
             string lastERezeptId = "";
 
-            foreach (var ig in this.listOfERezeptIdsFromWawiNotFound)
+            foreach (var eRezeptId in this.listOfERezeptIdsFromWawiNotFound)
             {
                 DataRow row = dtEinlieferungsabgleich.NewRow();
 
-                row["ERezeptId"] = ig;
+                row["ERezeptId"] = eRezeptId;
 
                 row["Statustext"] = TEXT_NICHT_VORHANDEN;
                 row["Zustandtext"] = TEXT_NICHT_VORHANDEN;
 
-                if (!lastERezeptId.Equals(ig))
+                if (!lastERezeptId.Equals(eRezeptId))
                 {
                     isAlternateRowColor = !isAlternateRowColor;
                 }
@@ -1388,9 +1388,9 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
 
                 // The eye flag is looked up per id, because these rows have no database row to
                 // read it from.
-                row["IsAuge"] = AugeResource.IsERezeptIdExistingForAuge(ig);
+                row["IsAuge"] = AugeResource.IsERezeptIdExistingForAuge(eRezeptId);
 
-                lastERezeptId = ig;
+                lastERezeptId = eRezeptId;
 
                 row["JJMM"] = DBNull.Value;
                 row["PIC"] = DBNull.Value;
