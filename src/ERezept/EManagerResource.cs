@@ -170,7 +170,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
                     // must stay on sqlConn, or they will not see it. The width of 22 matches the
                     // @value1 parameter size.
                     sqlCmd.CommandText = string.Format("CREATE Table #TMP_ERezept_Id (ERezeptId VARCHAR({0}) NOT NULL)",
-                        22);
+                        Constants.MAX_LEN_OF_EREZEPTID);
                     sqlCmd.CommandTimeout = 600;
                     sqlCmd.ExecuteNonQuery();
 
