@@ -45,28 +45,28 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
         internal static void Delete(string eRezeptId)
         {
             SqlConnection con = null;
-            SqlCommand insertCommand = null;
+            SqlCommand deleteCommand = null;
 
             try
             {
                 con = DBWork.getConnectionForCatalogEREZEPT();
-                insertCommand = con.CreateCommand();
+                deleteCommand = con.CreateCommand();
                 con.Open();
 
-                insertCommand.CommandText = "DELETE FROM ERezeptData "
+                deleteCommand.CommandText = "DELETE FROM ERezeptData "
                                           + "WHERE ERezeptId = @eRezeptId";
 
                 // The id is sent as VarChar of length 22, so a value longer than 22 characters is
                 // cut to 22 before it reaches the query.
-                insertCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
+                deleteCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
 
-                insertCommand.Parameters["@eRezeptId"].Value = eRezeptId;
+                deleteCommand.Parameters["@eRezeptId"].Value = eRezeptId;
 
                 // Prepare needs every parameter to have an explicit type and size, which is why
                 // they are declared before it.
-                insertCommand.Prepare();
+                deleteCommand.Prepare();
 
-                insertCommand.ExecuteNonQuery();
+                deleteCommand.ExecuteNonQuery();
             }
             catch (Exception e)
             {
@@ -91,24 +91,24 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
         public void Delete()
         {
             SqlConnection con = null;
-            SqlCommand insertCommand = null;
+            SqlCommand deleteCommand = null;
 
             try
             {
                 con = DBWork.getConnectionForCatalogEREZEPT();
-                insertCommand = con.CreateCommand();
+                deleteCommand = con.CreateCommand();
                 con.Open();
 
-                insertCommand.CommandText = "DELETE FROM ERezeptData "
+                deleteCommand.CommandText = "DELETE FROM ERezeptData "
                                           + "WHERE ERezeptId = @eRezeptId";
 
-                insertCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
+                deleteCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
 
-                insertCommand.Parameters["@eRezeptId"].Value = this.eRezeptId;
+                deleteCommand.Parameters["@eRezeptId"].Value = this.eRezeptId;
 
-                insertCommand.Prepare();
+                deleteCommand.Prepare();
 
-                insertCommand.ExecuteNonQuery();
+                deleteCommand.ExecuteNonQuery();
             }
             catch (Exception e)
             {

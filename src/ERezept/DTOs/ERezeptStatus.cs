@@ -154,24 +154,24 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
         internal static void Delete(string eRezeptId)
         {
             SqlConnection con = null;
-            SqlCommand insertCommand = null;
+            SqlCommand deleteCommand = null;
 
             try
             {
                 con = DBWork.getConnectionForCatalogEREZEPT();
-                insertCommand = con.CreateCommand();
+                deleteCommand = con.CreateCommand();
                 con.Open();
 
-                insertCommand.CommandText = "DELETE FROM ERezeptStatus "
+                deleteCommand.CommandText = "DELETE FROM ERezeptStatus "
                                           + "WHERE ERezeptId = @eRezeptId";
 
-                insertCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
+                deleteCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
 
-                insertCommand.Parameters["@eRezeptId"].Value = eRezeptId;
+                deleteCommand.Parameters["@eRezeptId"].Value = eRezeptId;
 
-                insertCommand.Prepare();
+                deleteCommand.Prepare();
 
-                insertCommand.ExecuteNonQuery();
+                deleteCommand.ExecuteNonQuery();
             }
             catch (Exception e)
             {
@@ -191,24 +191,24 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
         public void Delete()
         {
             SqlConnection con = null;
-            SqlCommand insertCommand = null;
+            SqlCommand deleteCommand = null;
 
             try
             {
                 con = DBWork.getConnectionForCatalogEREZEPT();
-                insertCommand = con.CreateCommand();
+                deleteCommand = con.CreateCommand();
                 con.Open();
 
-                insertCommand.CommandText = "DELETE FROM ERezeptStatus "
+                deleteCommand.CommandText = "DELETE FROM ERezeptStatus "
                                           + "WHERE ERezeptId = @eRezeptId";
 
-                insertCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
+                deleteCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
 
-                insertCommand.Parameters["@eRezeptId"].Value = this.eRezeptId;
+                deleteCommand.Parameters["@eRezeptId"].Value = this.eRezeptId;
 
-                insertCommand.Prepare();
+                deleteCommand.Prepare();
 
-                insertCommand.ExecuteNonQuery();
+                deleteCommand.ExecuteNonQuery();
             }
             catch (Exception e)
             {
@@ -232,15 +232,15 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
         public void Update()
         {
             SqlConnection con = null;
-            SqlCommand insertCommand = null;
+            SqlCommand updateCommand = null;
 
             try
             {
                 con = DBWork.getConnectionForCatalogEREZEPT();
-                insertCommand = con.CreateCommand();
+                updateCommand = con.CreateCommand();
                 con.Open();
 
-                insertCommand.CommandText = "UPDATE ERezeptStatus "
+                updateCommand.CommandText = "UPDATE ERezeptStatus "
                                           + "SET ApoIK = @ApoIK, "
                                           + "JJMM = @JJMM, "
                                           + "ZustandId = @ZustandId, "
@@ -248,21 +248,21 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
                                           + "ModifyDate = getDate() "
                                           + "WHERE ERezeptId = @eRezeptId";
 
-                insertCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
-                insertCommand.Parameters.Add("@ApoIK", SqlDbType.Int);
-                insertCommand.Parameters.Add("@JJMM", SqlDbType.Int);
-                insertCommand.Parameters.Add("@ZustandId", SqlDbType.SmallInt);
-                insertCommand.Parameters.Add("@StatusId", SqlDbType.SmallInt);
+                updateCommand.Parameters.Add("@eRezeptId", SqlDbType.VarChar, 22);
+                updateCommand.Parameters.Add("@ApoIK", SqlDbType.Int);
+                updateCommand.Parameters.Add("@JJMM", SqlDbType.Int);
+                updateCommand.Parameters.Add("@ZustandId", SqlDbType.SmallInt);
+                updateCommand.Parameters.Add("@StatusId", SqlDbType.SmallInt);
 
-                insertCommand.Parameters["@eRezeptId"].Value = this.eRezeptId;
-                insertCommand.Parameters["@ApoIK"].Value = this.apoIK;
-                insertCommand.Parameters["@JJMM"].Value = this.jjmm;
-                insertCommand.Parameters["@ZustandId"].Value = this.zustandId;
-                insertCommand.Parameters["@StatusId"].Value = this.statusId;
+                updateCommand.Parameters["@eRezeptId"].Value = this.eRezeptId;
+                updateCommand.Parameters["@ApoIK"].Value = this.apoIK;
+                updateCommand.Parameters["@JJMM"].Value = this.jjmm;
+                updateCommand.Parameters["@ZustandId"].Value = this.zustandId;
+                updateCommand.Parameters["@StatusId"].Value = this.statusId;
 
-                insertCommand.Prepare();
+                updateCommand.Prepare();
 
-                insertCommand.ExecuteNonQuery();
+                updateCommand.ExecuteNonQuery();
             }
             catch (Exception e)
             {
