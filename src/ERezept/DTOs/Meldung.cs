@@ -475,7 +475,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.DTOs
                 {
                     // Apostrophes are removed from title, text and art but not from fehlercode,
                     // and the cut here keeps the full maximum length, unlike Insert.
-                    dt.Rows.Add(jjmm, apoIK, kvp.Key, (meldung.titel.Length > MAX_LEN_OF_TITEL ? meldung.titel.Substring(0, MAX_LEN_OF_TITEL).Replace("'", "") : meldung.titel.Replace("'", "")), (meldung.text.Length > MAX_LEN_OF_TEXT ? meldung.text.Substring(0, MAX_LEN_OF_TEXT).Replace("'", "") : meldung.text.Replace("'", "")), (meldung.art.Length > MAX_LEN_OF_ART ? meldung.art.Substring(0, MAX_LEN_OF_ART).Replace("'", "") : meldung.art.Replace("'", "")), meldung.fehlercode.Length > MAX_LEN_OF_FEHLERCODE ? meldung.fehlercode.Substring(0, 32) : meldung.fehlercode, meldung.hauptfehler, datetimeNow);
+                    dt.Rows.Add(jjmm, apoIK, kvp.Key, (meldung.titel.Length > MAX_LEN_OF_TITEL ? meldung.titel.Substring(0, MAX_LEN_OF_TITEL).Replace("'", "") : meldung.titel.Replace("'", "")), (meldung.text.Length > MAX_LEN_OF_TEXT ? meldung.text.Substring(0, MAX_LEN_OF_TEXT).Replace("'", "") : meldung.text.Replace("'", "")), (meldung.art.Length > MAX_LEN_OF_ART ? meldung.art.Substring(0, MAX_LEN_OF_ART).Replace("'", "") : meldung.art.Replace("'", "")), meldung.fehlercode.Length > MAX_LEN_OF_FEHLERCODE ? meldung.fehlercode.Substring(0, MAX_LEN_OF_FEHLERCODE) : meldung.fehlercode, meldung.hauptfehler, datetimeNow);
                 }
 
             }
