@@ -77,12 +77,12 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.Entities
         {
             // Inserted before the print media block so the borderless td rule applies on screen as
             // well.
-            string loverOntMargintReducedEVerordnungAsHTML = eVerordnungAsHTML.Replace("@media print {", "#eVerordnung td { border:0px solid grey; } @media print {");
-            loverOntMargintReducedEVerordnungAsHTML = loverOntMargintReducedEVerordnungAsHTML.Replace("#gesamtrahmen {", "#eVerordnung #gesamtrahmen { background-color: rgb(255, 255, 255);");
-            loverOntMargintReducedEVerordnungAsHTML = loverOntMargintReducedEVerordnungAsHTML.Replace("body {", "#eVerordnung body {");
+            string fixedEVerordnungAsHTML = eVerordnungAsHTML.Replace("@media print {", "#eVerordnung td { border:0px solid grey; } @media print {");
+            fixedEVerordnungAsHTML = fixedEVerordnungAsHTML.Replace("#gesamtrahmen {", "#eVerordnung #gesamtrahmen { background-color: rgb(255, 255, 255);");
+            fixedEVerordnungAsHTML = fixedEVerordnungAsHTML.Replace("body {", "#eVerordnung body {");
             // The leading tab matches only a tab-indented p rule, so the "p {" inside other
             // selectors is left alone.
-            loverOntMargintReducedEVerordnungAsHTML = loverOntMargintReducedEVerordnungAsHTML.Replace("\tp {", "#eVerordnung p {");
+            fixedEVerordnungAsHTML = fixedEVerordnungAsHTML.Replace("\tp {", "#eVerordnung p {");
             string fixedEAbgabedatenAsHTML = eAbgabedatenAsHTML.Replace("#gesamtrahmen {", "#eAbgabedaten #gesamtrahmen { background-color: rgb(255, 255, 255); width: 53em;");
             fixedEAbgabedatenAsHTML = fixedEAbgabedatenAsHTML.Replace("table {", "#eAbgabedaten table {");
             fixedEAbgabedatenAsHTML = fixedEAbgabedatenAsHTML.Replace("td {", "#eAbgabedaten td {");
@@ -93,7 +93,7 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.Entities
                     "<h1 style=\"font-family:Arial\">" + eRezeptId + " - " + Tools.GetMonatJahrAsTextFromJJMM(this.jjmm) + " - " + apoName + " - " + apoIK + "</h1> " +
                     "<div id=\"eAbgabedaten\">" + fixedEAbgabedatenAsHTML + "</div> " +
                     " <div id=\"dtArznei\">" + htmlOfArzeiData + "</div> " +
-                    " <div id=\"eVerordnung\">" + loverOntMargintReducedEVerordnungAsHTML + "</div>" +
+                    " <div id=\"eVerordnung\">" + fixedEVerordnungAsHTML + "</div>" +
                     " <div>" + htmlOfERezeptMeldungen + "</div> " +
                     "</body> " +
                     "</html>";
@@ -110,12 +110,12 @@ namespace De.BradeFen.CommonLib.Objects.ERezept.Entities
             fixedEAbgabedatenAsHTML = fixedEAbgabedatenAsHTML.Replace("table {", "#eAbgabedaten table {");
             fixedEAbgabedatenAsHTML = fixedEAbgabedatenAsHTML.Replace("td {", "#eAbgabedaten td {");
 
-            string evOmarginReduced = eVerordnungAsHTML.Replace("\tp {", "#eVerordnung p {");
+            string fixedEVerordnungAsHTML = eVerordnungAsHTML.Replace("\tp {", "#eVerordnung p {");
             return "<html> " +
                     "<head>  </head> " +
                     "<body>" +
                     "<h1 style=\"font-family:Arial\">" + eRezeptId + " - " + Tools.GetMonatJahrAsTextFromJJMM(this.jjmm) + " - " + apoName + " - " + apoIK + "</h1> " +
-                    "<div id=\"eVerordnung\">" + evOmarginReduced + "</div> " +
+                    "<div id=\"eVerordnung\">" + fixedEVerordnungAsHTML + "</div> " +
                     " <div id=\"eAbgabedaten\">" + fixedEAbgabedatenAsHTML + "</div> " +
                     "<div id=\"dtArznei\">" + htmlOfArzeiData + "</div> " +
                     "<div>" + htmlOfERezeptMeldungen + "</div> " +
