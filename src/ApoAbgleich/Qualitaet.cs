@@ -19,12 +19,12 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
         /// </summary>
         public static string getQualitaetAsString(int qualitaet) {
             switch (qualitaet) {
-                case 10000: return "PZN Übereinstimmung";
-                case 5000: return "Produktname Übereinstimmung";
-                case 4000: return "PZN u. Produktnamen Subsitution";
-                case 3000: return "PZN mit Subsitution";
-                case 2000: return "Produktnamen mit Subsitution";
-                case 0: return "Keine Übereinstimmungen";
+                case (int)Level.PZN_UEBEREINSTUMMUNG: return "PZN Übereinstimmung";
+                case (int)Level.ARTIKELNAME_UEBEREINSTIMMUNG: return "Produktname Übereinstimmung";
+                case (int)Level.PZN_UND_ARTIKELNAME_SUBSTITUTION: return "PZN u. Produktnamen Subsitution";
+                case (int)Level.PZN_MIT_SUBSTITUTION: return "PZN mit Subsitution";
+                case (int)Level.ARTIKELNAME_MIT_SUBSTITUTION: return "Produktnamen mit Subsitution";
+                case (int)Level.KEINE_UEBEREINSTIMMUNG: return "Keine Übereinstimmungen";
                 default: return "unbekannt";
             }
         }
