@@ -466,7 +466,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich {
     /// Category 4 is the only one treated as not billable; it is also one of the red categories.
     /// </summary>
     public bool isNotAbrechnungsfaehig() { 
-      return plausiKategorieId == 4;
+      return plausiKategorieId == (short)COKategorienErg.NOCTU_ROT;
     }
 
     /// <summary>
@@ -474,22 +474,22 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich {
     /// none of these groups.
     /// </summary>
     public bool isRot() {
-      return plausiKategorieId == 4 || plausiKategorieId == 2 || plausiKategorieId == 1;
+      return plausiKategorieId == (short)COKategorienErg.NOCTU_ROT || plausiKategorieId == (short)COKategorienErg.APODATEN_ROT || plausiKategorieId == (short)COKategorienErg.ROT;
     }
 
     public bool isGelb() {
-      return plausiKategorieId == 3;
+      return plausiKategorieId == (short)COKategorienErg.ROEKONTROLLE;
     }
 
     /// <summary>
     /// 99 counts as green as well as done, so isErledigt implies isGruen.
     /// </summary>
     public bool isGruen() {
-      return plausiKategorieId == 0 || plausiKategorieId == 99;
+      return plausiKategorieId == (short)COKategorienErg.GRUEN || plausiKategorieId == (short)COKategorienErg.NOKATEGORIE;
     }
 
     public bool isErledigt() {
-      return plausiKategorieId == 99;
+      return plausiKategorieId == (short)COKategorienErg.ERLEDIGT;
     }
 
     /// <summary>
