@@ -31,7 +31,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich {
                 if (fr.isRot()) {
                     // Plausibility category 4 counts as red whatever the amount. Otherwise the
                     // same zero-or-threshold rule applies as for green and yellow.
-                    if (fr.plausiKategorieId == 4 || fr.gesamtBrutto == 0 || fr.gesamtBrutto >= ApoKonfig.GesamtBruttoInCentSchwellwertRotBeiApoabgleich) {
+                    if (fr.plausiKategorieId == (short)COKategorienErg.NOCTU_ROT || fr.gesamtBrutto == 0 || fr.gesamtBrutto >= ApoKonfig.GesamtBruttoInCentSchwellwertRotBeiApoabgleich) {
                         ampelStatistik.cntRot++;
                     }
                 }
@@ -39,7 +39,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich {
                 if (fr.isNotAbrechnungsfaehig()) {
                     // Uses the red threshold and the category 4 exception here too, so the
                     // non-billable count follows the same amount filter as the red count.
-                    if (fr.plausiKategorieId == 4 || fr.gesamtBrutto == 0 || fr.gesamtBrutto >= ApoKonfig.GesamtBruttoInCentSchwellwertRotBeiApoabgleich) {
+                    if (fr.plausiKategorieId == (short)COKategorienErg.NOCTU_ROT || fr.gesamtBrutto == 0 || fr.gesamtBrutto >= ApoKonfig.GesamtBruttoInCentSchwellwertRotBeiApoabgleich) {
                         ampelStatistik.cntAnzahlNichtAbrechenbar++;
                     }
                 }
