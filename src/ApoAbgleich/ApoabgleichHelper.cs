@@ -492,26 +492,26 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich {
             // is unviewed. Every other case gives status 5.
             if (listOfRezepteUngeprueftSonstige.Count + listOfRezepteUngeprueftHimiSonder.Count == 0) {
                 if (auftrag.isPKV()) {
-                    auftrag.StatusLocal = 999;
+                    auftrag.StatusLocal = LocalStatus.PRUEFUNG_ABGESCHLOSSEN;
                 }
                 else {
                     if (ApoKonfig.ApoabgleichPruefungsauswahl == 0) {
-                        auftrag.StatusLocal = 999;
+                        auftrag.StatusLocal = LocalStatus.PRUEFUNG_ABGESCHLOSSEN;
                     }
                     else if (ApoKonfig.ApoabgleichPruefungsauswahl == 2 && auftrag.getAnzahlUngesichtet() == 0) {
-                        auftrag.StatusLocal = 999;
+                        auftrag.StatusLocal = LocalStatus.PRUEFUNG_ABGESCHLOSSEN;
                     }
                     else {
-                        auftrag.StatusLocal = 5;
+                        auftrag.StatusLocal = LocalStatus.TEILWEISE_GEPRUEFT;
                     }
                 }
             }
             else {
-                auftrag.StatusLocal = 5;
+                auftrag.StatusLocal = LocalStatus.TEILWEISE_GEPRUEFT;
             }
 
             auftrag.QueueNr = -1;
-            auftrag.StatusRZ = 3;
+            auftrag.StatusRZ = RZStatus.AUFTRAG_DURCH_APOTHEKE_ABGERUFEN;
 
             auftrag.setAnzahlGeprueft(listOfRezepteGeprueftDurchApo.Count + listOfRezepteGeprueftDurchDordadexAvn.Count);
             auftrag.setAnzahlUngeprueft(listOfRezepteUngeprueftSonstige.Count + listOfRezepteUngeprueftHimiSonder.Count);
