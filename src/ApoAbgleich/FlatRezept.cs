@@ -708,10 +708,10 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich {
       int dd = dt.Day;
       // Only the last two digits of the year are kept, for example 2023 becomes "23" and year 1
       // becomes "01".
-      string yyyyStr = String.Format("{0:D2}", yyyy % 100);
+      string yyStr = String.Format("{0:D2}", yyyy % 100);
       string MMStr = String.Format("{0:D2}", MM);
       string ddStr = String.Format("{0:D2}", dd);
-      return ddStr + "." + MMStr + "." + yyyyStr;
+      return ddStr + "." + MMStr + "." + yyStr;
     }
 
     /// <summary>
