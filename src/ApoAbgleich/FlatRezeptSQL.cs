@@ -27,11 +27,11 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
             this.fr = flatRezept;
             this.auftrag = auftrag;
 
-            string ddd = auftrag.Id.ToString() + " - " + apoName;
+            string auftragUndApoName = auftrag.Id.ToString() + " - " + apoName;
             // Keeps the label within the 40 characters of the @AuftragUndApoName parameter. For
             // example, Id 12345 gives the prefix "12345 - " of 8 characters, so at most 32
             // characters of the pharmacy name survive.
-            auftragsBezeichungUndApoName = (ddd.Length > 40) ? ddd.Substring(0, 40) : ddd;
+            auftragsBezeichungUndApoName = (auftragUndApoName.Length > 40) ? auftragUndApoName.Substring(0, 40) : auftragUndApoName;
         }
 
         public FlatRezept getFlatRezept()
