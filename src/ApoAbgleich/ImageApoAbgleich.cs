@@ -184,13 +184,13 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 		/// MANUELL_GELOESCHT.
 		/// </summary>
 		public bool isBackSignaturChecked()	{
-			return this.backSignaturState != 0;
+			return this.backSignaturState != BACK_SIGNATUR_KEINE_ERKENNUNG;
 		}
 		public int getBackDatumState() {
 			return this.backDatumState;
 		}
 		public bool isBackDatumChecked() {
-			return this.backDatumState != 0;
+			return this.backDatumState != BACK_DATUM_KEINE_ERKENNUNG;
 		}
 		/// <summary>
 		/// Only a detected or manually confirmed date counts as present. A manually deleted one
@@ -265,25 +265,25 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 			this.typeOfRecognition = typeOfRecog;
 		}
 		public bool isNochNichtErkannt() {
-			return this.typeOfRecognition == 0;
+			return this.typeOfRecognition == TypeOfRecognition.NOCH_NICHT_ERKANNT;
 		}
 		public bool isErkennungNichtMoeglich() {
-			return this.typeOfRecognition == 1;
+			return this.typeOfRecognition == TypeOfRecognition.ERKENNUNG_NICHT_MOEGLICH;
 		}
 		public bool isErkanntDurchRZ() {
-			return this.typeOfRecognition == 2;
+			return this.typeOfRecognition == TypeOfRecognition.ERKANNT_DURCH_RZ;
 		}
 		public bool isErfassungDurchApotheke() {
-			return this.typeOfRecognition == 3;
+			return this.typeOfRecognition == TypeOfRecognition.ERFASSUNG_DURCH_APO;
 		}
 		public bool isKorrekturDurchApotheke() {
-			return this.typeOfRecognition == 4;
+			return this.typeOfRecognition == TypeOfRecognition.KORREKTUR_DURCH_APO;
 		}
 		public bool isBestaetigtDurchApotheke() {
-			return this.typeOfRecognition == 5;
+			return this.typeOfRecognition == TypeOfRecognition.BESTAETIGT_DURCH_APO;
 		}
 		public bool isReset2Muster16Erfassung() {
-			return this.typeOfRecognition == 6;
+			return this.typeOfRecognition == TypeOfRecognition.RESET_TO_M16_ERFASSUNG;
 		}
 		/// <summary>
 		/// Both the plain and the manual unchecked states count as unchecked here.
