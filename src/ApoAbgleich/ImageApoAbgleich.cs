@@ -84,7 +84,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 			// the multiplication so that large order ids do not overflow int arithmetic.
 			// getRezeptNr reads the running number back from the last four digits, so it must stay
 			// below FAKTOR.
-			this.imageId = (long)auftragsId * FAKTOR + (long)lfdNr;
+			this.imageId = (long)auftragsId * FAKTOR + lfdNr;
 
 			this.tiffImageData = tiffImageData;
 			this.jpgByteData = jpgByteData;		//not encrypted
