@@ -45,9 +45,9 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
         public bool isBlue()
         {
             // ein Drittel der blauen wird mit den roten, grünen verglichen.
-            long anzahlInverpixeltesRot = AnzahlBluePixel / 3;
-            return (anzahlInverpixeltesRot > this.anzahlGreenPixel
-                   && anzahlInverpixeltesRot > this.anzahlRedPixel);
+            long anzahlInverpixeltesBlau = AnzahlBluePixel / 3;
+            return (anzahlInverpixeltesBlau > this.anzahlGreenPixel
+                   && anzahlInverpixeltesBlau > this.anzahlRedPixel);
         }
 
 
@@ -58,9 +58,9 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
         public bool isGreen()
         {
             // ein Drittel der grünen wird mit den blauen, roten verglichen.
-            long anzahlInverpixeltesRot = AnzahlGreenPixel / 3;
-            return (anzahlInverpixeltesRot > this.anzahlBluePixel
-                   && anzahlInverpixeltesRot > this.anzahlRedPixel);
+            long anzahlInverpixeltesGruen = AnzahlGreenPixel / 3;
+            return (anzahlInverpixeltesGruen > this.anzahlBluePixel
+                   && anzahlInverpixeltesGruen > this.anzahlRedPixel);
         }
 
         public bool isUnkown()
