@@ -67,7 +67,7 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
         /// </summary>
         internal Double getGesamtBruttoAsEuro() {
             if (this.gesamtBruttoInCent == 0) return 0;
-            return (Double)this.gesamtBruttoInCent / 100D;
+            return this.gesamtBruttoInCent / 100D;
         }
 
     }
