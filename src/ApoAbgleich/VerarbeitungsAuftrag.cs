@@ -151,13 +151,13 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
                 // Derives StatusLocal from the status reported by RZ: 0 gives 1, 1 gives 2, 2 and
                 // 3 give 3, anything else falls back to 1.
-                short statusLocal = 1;
+                short statusLocal = LocalStatus.WARTET_AUF_VERARBEITUNG_BEI_DORDADEX_AVN;
                 switch (status) {
-                    case 3:     statusLocal = 3; break;
-                    case 0:     statusLocal = 1; break;
-                    case 1:     statusLocal = 2; break;
-                    case 2:     statusLocal = 3; break;
-                    default:    statusLocal = 1; break;
+                    case RZStatus.AUFTRAG_DURCH_APOTHEKE_ABGERUFEN:     statusLocal = LocalStatus.BEREIT_ZUR_PRUEFUNG; break;
+                    case RZStatus.WARTET_AUF_VERARBEITUNG_BEI_DORDADEX_AVN:     statusLocal = LocalStatus.WARTET_AUF_VERARBEITUNG_BEI_DORDADEX_AVN; break;
+                    case RZStatus.IN_VERARBEITUNG_BEI_DORDADEX_AVN:     statusLocal = LocalStatus.IN_VERARBEITUNG_BEI_DORDADEX_AVN; break;
+                    case RZStatus.WARTET_AUF_ABRUF_DURCH_APOTHEKE:     statusLocal = LocalStatus.BEREIT_ZUR_PRUEFUNG; break;
+                    default:    statusLocal = LocalStatus.WARTET_AUF_VERARBEITUNG_BEI_DORDADEX_AVN; break;
                 }
 
                 
@@ -237,13 +237,13 @@ namespace De.BradeFen.CommonLib.Objects.ApoAbgleich
 
                 // Must stay identical to the mapping in update, or the two methods would store
                 // different StatusLocal values for the same status.
-                short statusLocal           = 1;
+                short statusLocal           = LocalStatus.WARTET_AUF_VERARBEITUNG_BEI_DORDADEX_AVN;
                 switch (status) {
-                    case 3:     statusLocal = 3; break;
-                    case 0:     statusLocal = 1; break;
-                    case 1:     statusLocal = 2; break;
-                    case 2:     statusLocal = 3; break;
-                    default:    statusLocal = 1; break;
+                    case RZStatus.AUFTRAG_DURCH_APOTHEKE_ABGERUFEN:     statusLocal = LocalStatus.BEREIT_ZUR_PRUEFUNG; break;
+                    case RZStatus.WARTET_AUF_VERARBEITUNG_BEI_DORDADEX_AVN:     statusLocal = LocalStatus.WARTET_AUF_VERARBEITUNG_BEI_DORDADEX_AVN; break;
+                    case RZStatus.IN_VERARBEITUNG_BEI_DORDADEX_AVN:     statusLocal = LocalStatus.IN_VERARBEITUNG_BEI_DORDADEX_AVN; break;
+                    case RZStatus.WARTET_AUF_ABRUF_DURCH_APOTHEKE:     statusLocal = LocalStatus.BEREIT_ZUR_PRUEFUNG; break;
+                    default:    statusLocal = LocalStatus.WARTET_AUF_VERARBEITUNG_BEI_DORDADEX_AVN; break;
                 }
 
                 
