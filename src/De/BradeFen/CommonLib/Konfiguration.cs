@@ -493,15 +493,14 @@ namespace De.BradeFen.CommonLib
 
                     dataReader = cmd.ExecuteReader();
 
-                    // Despite its name, this holds the ordinal of FeldName.
-                    int benutzerNrIndex = dataReader.GetOrdinal("FeldName");
+                    int feldNameIndex = dataReader.GetOrdinal("FeldName");
                     int feldWertIndex = dataReader.GetOrdinal("FeldWert");
                     int feldTypIndex = dataReader.GetOrdinal("FeldTyp");
 
                     ArrayList parameterList = new ArrayList();
                     while (dataReader.Read())
                     {
-                        KonfigurationsParameter parameter = new KonfigurationsParameter(benutzer.BenutzerNr, dataReader.GetString(benutzerNrIndex), dataReader.GetString(feldWertIndex), dataReader.GetString(feldTypIndex));
+                        KonfigurationsParameter parameter = new KonfigurationsParameter(benutzer.BenutzerNr, dataReader.GetString(feldNameIndex), dataReader.GetString(feldWertIndex), dataReader.GetString(feldTypIndex));
                         parameterList.Add(parameter);     
                     }
                     return (KonfigurationsParameter[]) parameterList.ToArray(typeof (KonfigurationsParameter));
