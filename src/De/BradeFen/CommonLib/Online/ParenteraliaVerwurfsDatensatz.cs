@@ -307,9 +307,7 @@ namespace De.BradeFen.CommonLib.Online
 
         public override String ToString()
         {
-            String s;
-
-            s = "ParenteraliaVerwurfsDatensatz [rowId=" + rowId + ", jjmm=" + jjmm + ", apoIK=" + apoIK +
+            return "ParenteraliaVerwurfsDatensatz [rowId=" + rowId + ", jjmm=" + jjmm + ", apoIK=" + apoIK +
                     ", transactionNr=" + transactionNr + ", requestId=" + requestId + ", pic=" + pic +
                     ", nummer=" + nummer + ", idChargen=" + idChargen + ", position=" + position +
                     ", gesamtBrutto=" + gesamtBrutto + ", zuzahlung=" + zuzahlung + ", pzn=" + pzn +
@@ -325,8 +323,6 @@ namespace De.BradeFen.CommonLib.Online
                     + ", versNr=" + versNr + ", pznHerstellerNr=" + pznHerstellerNr
                     + ", herstellerRabattOriginale=" + herstellerRabattOriginale + ", herstellerRabattGenerika="
                     + herstellerRabattGenerika + ", herstellerRabattPreisMora=" + herstellerRabattPreisMora + "]";
-
-            return s;
         }
 
         /// <summary>
@@ -345,9 +341,7 @@ namespace De.BradeFen.CommonLib.Online
         public DateTime getHerstelldatumAsDateTime()
         {
             DateTime reference = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            DateTime dt;
-            dt = reference.AddMilliseconds(herstellDatum).ToLocalTime();
-            return dt;
+            return reference.AddMilliseconds(herstellDatum).ToLocalTime();
         }
 
         public double getGesamtBruttoAsEuro()
