@@ -358,12 +358,12 @@ namespace De.BradeFen.CommonLib.Online
         /// </summary>
         public double getSummeHerstellerRabatteAsEuro()
         {
-            int abr = herstellerRabattOriginale + herstellerRabattGenerika + herstellerRabattPreisMora;
+            int summeRabatte = herstellerRabattOriginale + herstellerRabattGenerika + herstellerRabattPreisMora;
 
-            if (abr == 0)
+            if (summeRabatte == 0)
                 return 0D;
 
-            return abr / 100.0;
+            return summeRabatte / 100.0;
         }
 
 
