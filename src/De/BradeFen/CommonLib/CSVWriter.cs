@@ -20,7 +20,7 @@ namespace De.BradeFen.CommonLib
         public static string WriteToString(DataTable table, bool header, bool quoteall)
         {
             StringWriter sw = new StringWriter();
-            WriteToStream((TextWriter)sw, table, header, quoteall);
+            WriteToStream(sw, table, header, quoteall);
             return sw.ToString();
         }
 
@@ -30,7 +30,7 @@ namespace De.BradeFen.CommonLib
             {
                 for (int i = 0; i < table.Columns.Count; i++)
                 {
-                    CSVWriter.WriteItem(stream, (object)table.Columns[i].Caption, quoteall);
+                    CSVWriter.WriteItem(stream, table.Columns[i].Caption, quoteall);
                     if (i < table.Columns.Count - 1)
                         stream.Write(CSVWriter.delimiter);
                     else
@@ -64,8 +64,7 @@ namespace De.BradeFen.CommonLib
             if (text == "System.Byte[]")
             {
                 byte[] numArray = (byte[])item;
-                long length = (long)numArray.Length;
-                text = Encoding.Default.GetString(numArray, 0, Convert.ToInt32(length));
+                text = Encoding.Default.GetString(numArray, 0, numArray.Length);
             }
             // A field is quoted when quoteall is set or when it contains a quote, comma, CR, LF or
             // the delimiter. Inner quotes are doubled, so a"b is written as "a""b".
