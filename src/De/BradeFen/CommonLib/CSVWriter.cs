@@ -63,8 +63,8 @@ namespace De.BradeFen.CommonLib
             // with Encoding.Default, the system ANSI code page on .NET Framework.
             if (text == "System.Byte[]")
             {
-                byte[] numArray = (byte[])item;
-                text = Encoding.Default.GetString(numArray, 0, numArray.Length);
+                byte[] bytes = (byte[])item;
+                text = Encoding.Default.GetString(bytes, 0, bytes.Length);
             }
             // A field is quoted when quoteall is set or when it contains a quote, comma, CR, LF or
             // the delimiter. Inner quotes are doubled, so a"b is written as "a""b".
