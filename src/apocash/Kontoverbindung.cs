@@ -47,8 +47,7 @@ namespace De.BradeFen.CommonLib.Objects.apocash
         /// </summary>
         public override string ToString()
         {
-            string ret = bankName + " - " + iban + " - " + kontoInhaber;
-            return ret;
+            return bankName + " - " + iban + " - " + kontoInhaber;
         }
 
         /// <summary>
