@@ -21,8 +21,8 @@ namespace De.BradeFen.CommonLib.Objects.apocash.DTOs
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			var reesult = obj as VerrechneterAbschlag;
-			return reesult != null && this.id == reesult.id;
+			var other = obj as VerrechneterAbschlag;
+			return other != null && this.id == other.id;
 		}
 
 		public override int GetHashCode()
