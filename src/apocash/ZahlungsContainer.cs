@@ -31,26 +31,26 @@ namespace De.BradeFen.CommonLib.Objects.apocash
             List<ZahlungsResource> ret = new List<ZahlungsResource>();
 
             int currentIK = 0;
-            List<Zahlungsvorgang> listOfZahlungsvorgaenogeCurrentIK = null;
+            List<Zahlungsvorgang> listOfZahlungsvorgaengeCurrentIK = null;
             foreach (Zahlungsvorgang zahlungsvorgang in listOfZahlungsvorgaenge)
             {
                 if (zahlungsvorgang.apoIK != currentIK)
                 {
                     // neue Apotheke -> die gefundene Liste Zahlungsvorgang objecte uebergeben
-                    if (listOfZahlungsvorgaenogeCurrentIK != null)
+                    if (listOfZahlungsvorgaengeCurrentIK != null)
                     {
-                        ret.Add(new ZahlungsResource(listOfZahlungsvorgaenogeCurrentIK));
+                        ret.Add(new ZahlungsResource(listOfZahlungsvorgaengeCurrentIK));
                     }
-                    listOfZahlungsvorgaenogeCurrentIK = new List<Zahlungsvorgang>();
+                    listOfZahlungsvorgaengeCurrentIK = new List<Zahlungsvorgang>();
                     currentIK = zahlungsvorgang.apoIK;
                 }
-                listOfZahlungsvorgaenogeCurrentIK.Add(zahlungsvorgang);
+                listOfZahlungsvorgaengeCurrentIK.Add(zahlungsvorgang);
             }
 
             // letzte Aoptheke
-            if (listOfZahlungsvorgaenogeCurrentIK != null)
+            if (listOfZahlungsvorgaengeCurrentIK != null)
             {
-                ret.Add(new ZahlungsResource(listOfZahlungsvorgaenogeCurrentIK));
+                ret.Add(new ZahlungsResource(listOfZahlungsvorgaengeCurrentIK));
             }
 
             return ret;
