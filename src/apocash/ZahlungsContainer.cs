@@ -77,21 +77,21 @@ namespace De.BradeFen.CommonLib.Objects.apocash
         /// </summary>
         public void refreshDataForApoIK(List<Zahlungsvorgang> refreshedListOfZahlungsvorgaengeForApoIK, int apoIK)
         {
-            List<ZahlungsResource> refreshedListOfZahlungsvorgaenge = new List<ZahlungsResource>();
+            List<ZahlungsResource> refreshedListOfZahlungsResourcen = new List<ZahlungsResource>();
             foreach (ZahlungsResource zahlungsResource in listOfZahlungsResourcen)
             {
                 if (apoIK != zahlungsResource.ApoIK)
                 {
-                    refreshedListOfZahlungsvorgaenge.Add(zahlungsResource); // nur in die neue Liste uebernehmen, wenn es nicht die apoIK ist fuer die refreshed wird
+                    refreshedListOfZahlungsResourcen.Add(zahlungsResource); // nur in die neue Liste uebernehmen, wenn es nicht die apoIK ist fuer die refreshed wird
                 }
             }
 
             if (refreshedListOfZahlungsvorgaengeForApoIK != null && refreshedListOfZahlungsvorgaengeForApoIK.Count > 0)
             {
-                ZahlungsResource refreshedZahlungsvorgaenge = new ZahlungsResource(refreshedListOfZahlungsvorgaengeForApoIK);
-                refreshedListOfZahlungsvorgaenge.Add(refreshedZahlungsvorgaenge); // die aktualisierten Zahlungsvorgaenge der apoIK hinzufuegen
+                ZahlungsResource refreshedZahlungsResource = new ZahlungsResource(refreshedListOfZahlungsvorgaengeForApoIK);
+                refreshedListOfZahlungsResourcen.Add(refreshedZahlungsResource); // die aktualisierten Zahlungsvorgaenge der apoIK hinzufuegen
             }
-            listOfZahlungsResourcen = refreshedListOfZahlungsvorgaenge;
+            listOfZahlungsResourcen = refreshedListOfZahlungsResourcen;
         }
 
         /// <summary>
