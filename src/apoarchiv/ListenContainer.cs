@@ -64,33 +64,28 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 		/// </summary>
 		public bool isContainerKomplettLeer()
 		{
-			bool retorno = ( listOfAkten == null && listOfAkteAdressen == null && 
+			return ( listOfAkten == null && listOfAkteAdressen == null && 
 						  	listOfAkteDocs == null && listOfAkteFiles == null );
-			return retorno;
 		}
 		
 		public bool hasAkten()
 		{
-			bool retorno = listOfAkten != null ;
-			return retorno;
+			return listOfAkten != null ;
 		}
 		
 		public bool hasAdressen()
 		{
-			bool retorno = listOfAkteAdressen != null ;
-			return retorno;
+			return listOfAkteAdressen != null ;
 		}
 		
 		public bool hasDocs()
 		{
-			bool retorno = listOfAkteDocs != null ;
-			return retorno;
+			return listOfAkteDocs != null ;
 		}
 		
 		public bool hasFiles()
 		{
-			bool retorno = listOfAkteFiles != null ;
-			return retorno;
+			return listOfAkteFiles != null ;
 		}
 	}
 }
