@@ -100,20 +100,17 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 		
 		public Bitmap getFarbBitmap()
 		{
-			Bitmap retorno = Tools.getBitmapFromBytes( imageFarbeBytes );
-			return retorno;	
+			return Tools.getBitmapFromBytes( imageFarbeBytes );
 		}
 
 		public Bitmap getGreyScaleBitmap()
 		{
-			Bitmap retorno = Tools.getBitmapFromBytes( imageGreyScale );
-			return retorno;	
+			return Tools.getBitmapFromBytes( imageGreyScale );
 		}
 		
 		public Bitmap getTiffBitmap()
 		{
-			Bitmap retorno = Tools.getBitmapFromBytes( imageSWBytes );
-			return retorno;	
+			return Tools.getBitmapFromBytes( imageSWBytes );
 		}
 
 		/// <summary>
@@ -122,22 +119,19 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 		public string getTiffSHA224Hash()
 		{
 			Hasher hasher = new Hasher();
-			string hash = hasher.getSHA224HexHashForByteArray( imageSWBytes );
-			return hash;
+			return hasher.getSHA224HexHashForByteArray( imageSWBytes );
 		}
 
 		public string getFarbSHA224Hash()
 		{
 			Hasher hasher = new Hasher();
-			string hash = hasher.getSHA224HexHashForByteArray( imageFarbeBytes );
-			return hash;
+			return hasher.getSHA224HexHashForByteArray( imageFarbeBytes );
 		}
 
 		public string getGreyScaleSHA224Hash()
 		{
 			Hasher hasher = new Hasher();
-			string hash = hasher.getSHA224HexHashForByteArray( imageGreyScale );
-			return hash;
+			return hasher.getSHA224HexHashForByteArray( imageGreyScale );
 		}
 
 		/// <summary>
