@@ -530,8 +530,7 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 				SqlCommand readCommand = readcon.CreateCommand();
 				readCommand.CommandText = "Select count(*) As Anzahl FROM stamm..AkteTrans";
 				readCommand.Prepare();
-				int anzahl = Convert.ToInt32(readCommand.ExecuteScalar());
-				return anzahl;
+				return Convert.ToInt32(readCommand.ExecuteScalar());
 			}
 			catch (Exception ex)
 			{
