@@ -134,7 +134,7 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
         /// </summary>
         public double getSpeicherverbrauchInProzent() 
         {
-            return (double)((this.speicherverbrauch * 100.0) / this.gebuchterspeicher);
+            return (this.speicherverbrauch * 100.0) / this.gebuchterspeicher;
         }
         
         #endregion // Get-/Set-Methods
