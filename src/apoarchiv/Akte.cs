@@ -377,16 +377,16 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 		public static Akte GetAkteForEGK(string egk, List<ApothekenId> listOfRegistrierteApothekenIds, bool isWithDeleted)
 		{
 			Akte ret = null;
-			string zSUSATZ;
+			string zusatz;
 			// With isWithDeleted, rows marked "D" are included. Otherwise an AND clause excludes
 			// them, which relies on the WHERE clause already present in the query.
 			if (isWithDeleted)
 			{
-				zSUSATZ = "";
+				zusatz = "";
 			}
 			else
 			{
-				zSUSATZ = " AND LastAction != 'D'";
+				zusatz = " AND LastAction != 'D'";
 			}
 			SqlConnection sqlconnZ = null;
 			SqlCommand sqlcommandZ = null;
@@ -396,7 +396,7 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 				sqlconnZ = DBWork.getConnectionForCatalogSTAMM();
 				sqlcommandZ = sqlconnZ.CreateCommand();
 				sqlconnZ.Open();
-				sqlcommandZ.CommandText = "SELECT * FROM stamm..Akten WHERE eGK = @eGK" + Tools.GetSQLforRegistrierteApoIKs(listOfRegistrierteApothekenIds) + zSUSATZ;
+				sqlcommandZ.CommandText = "SELECT * FROM stamm..Akten WHERE eGK = @eGK" + Tools.GetSQLforRegistrierteApoIKs(listOfRegistrierteApothekenIds) + zusatz;
 				// Size 22 matches the eGK column length used in insert.
 				sqlcommandZ.Parameters.Add("@eGK", SqlDbType.VarChar, 22);
 				sqlcommandZ.Parameters["@eGK"].Value = egk;
@@ -468,14 +468,14 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 		public static Akte GetAkteForPICandJJMM(int apoIK, int pic, short jjmm, bool isWithDeleted)
 		{
 			Akte ret = null;
-			string zSUSATZ;
+			string zusatz;
 			if (isWithDeleted)
 			{
-				zSUSATZ = "";
+				zusatz = "";
 			}
 			else
 			{
-				zSUSATZ = " AND LastAction != 'D'";
+				zusatz = " AND LastAction != 'D'";
 			}
 			SqlConnection sqlconnZ = null;
 			SqlCommand sqlcommandZ = null;
@@ -485,7 +485,7 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 				sqlconnZ = DBWork.getConnectionForCatalogSTAMM();
 				sqlcommandZ = sqlconnZ.CreateCommand();
 				sqlconnZ.Open();
-				sqlcommandZ.CommandText = "SELECT * FROM stamm..Akten WHERE ApoIK = @ApoIK AND PIC = @PIC AND JJMM = @JJMM " + zSUSATZ;
+				sqlcommandZ.CommandText = "SELECT * FROM stamm..Akten WHERE ApoIK = @ApoIK AND PIC = @PIC AND JJMM = @JJMM " + zusatz;
 				sqlcommandZ.Parameters.Add("@ApoIK", SqlDbType.Int);
 				sqlcommandZ.Parameters.Add("@PIC", SqlDbType.Int);
 				sqlcommandZ.Parameters.Add("@JJMM", SqlDbType.SmallInt);
@@ -550,14 +550,14 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 		public static Akte GetAkteForTransaktionsNrAndJJMM(int apoIK, long transaktionsNr, short jjmm, bool isWithDeleted)
 		{
 			Akte ret = null;
-			string zSUSATZ;
+			string zusatz;
 			if (isWithDeleted)
 			{
-				zSUSATZ = "";
+				zusatz = "";
 			}
 			else
 			{
-				zSUSATZ = " AND LastAction != 'D'";
+				zusatz = " AND LastAction != 'D'";
 			}
 			SqlConnection sqlconnZ = null;
 			SqlCommand sqlcommandZ = null;
@@ -567,7 +567,7 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 				sqlconnZ = DBWork.getConnectionForCatalogSTAMM();
 				sqlcommandZ = sqlconnZ.CreateCommand();
 				sqlconnZ.Open();
-				sqlcommandZ.CommandText = "SELECT * FROM stamm..Akten WHERE ApoIK = @ApoIK AND TransaktionsNr = @TransaktionsNr AND JJMM = @JJMM " + zSUSATZ;
+				sqlcommandZ.CommandText = "SELECT * FROM stamm..Akten WHERE ApoIK = @ApoIK AND TransaktionsNr = @TransaktionsNr AND JJMM = @JJMM " + zusatz;
 				sqlcommandZ.Parameters.Add("@ApoIK", SqlDbType.Int);
 				sqlcommandZ.Parameters.Add("@TransaktionsNr", SqlDbType.BigInt);
 				sqlcommandZ.Parameters.Add("@JJMM", SqlDbType.SmallInt);
@@ -772,16 +772,16 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 		public static List<Akte> GetAlleAkten(bool isWithDeleted)
 		{
 			List<Akte> ret = new List<Akte>();
-			string zSUSATZ;
+			string zusatz;
 			if (isWithDeleted)
 			{
-				zSUSATZ = "";
+				zusatz = "";
 			}
 			else
 			{
 				// Here the deleted filter starts with WHERE, not AND, because the base query has
 				// no WHERE clause.
-				zSUSATZ = " WHERE LastAction != 'D'";
+				zusatz = " WHERE LastAction != 'D'";
 			}
 			SqlConnection sqlconnZ = null;
 			SqlCommand sqlcommandZ = null;
@@ -791,7 +791,7 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 				sqlconnZ = DBWork.getConnectionForCatalogSTAMM();
 				sqlcommandZ = sqlconnZ.CreateCommand();
 				sqlconnZ.Open();
-				sqlcommandZ.CommandText = "SELECT * FROM stamm..Akten" + zSUSATZ;
+				sqlcommandZ.CommandText = "SELECT * FROM stamm..Akten" + zusatz;
 				sqlcommandZ.Prepare();
 				sqlreaderZ = sqlcommandZ.ExecuteReader();
 				int accessId = sqlreaderZ.GetOrdinal("AkteId");
