@@ -18,8 +18,7 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 	public class Akte
 	{
 		/// <summary>
-		/// Values of typeOfAkte. The is...() methods and getTypOfAktenAsText compare against the
-		/// bare numbers 1 to 5, so these constants and those literals must be changed together.
+		/// Values of typeOfAkte.
 		/// </summary>
 		public const byte TYPE_AKTE_EGK = 1;
 
@@ -157,42 +156,42 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 		/// </summary>
 		public bool isApoabgleich()
 		{
-			return this.typeOfAkte == 3;
+			return this.typeOfAkte == TYPE_AKTE_TRANSAKTIONS_NR_JJMM;
 		}
 
 		public bool isRezeptBezogen()
 		{
-			return this.typeOfAkte == 2 || this.typeOfAkte == 3;
+			return this.typeOfAkte == TYPE_AKTE_PIC_JJMM || this.typeOfAkte == TYPE_AKTE_TRANSAKTIONS_NR_JJMM;
 		}
 
 		public bool isKundenBezogenEGK()
 		{
-			return this.typeOfAkte == 1;
+			return this.typeOfAkte == TYPE_AKTE_EGK;
 		}
 
 		public bool isTransaktionsNrBezogen()
 		{
-			return this.typeOfAkte == 3;
+			return this.typeOfAkte == TYPE_AKTE_TRANSAKTIONS_NR_JJMM;
 		}
 
 		public bool isApotresor()
 		{
-			return this.typeOfAkte == 4 || this.typeOfAkte == 5;
+			return this.typeOfAkte == TYPE_AKTE_TRESOR_MIT_PASSWORT || this.typeOfAkte == TYPE_AKTE_TRESOR_OHNE_PASSWORT;
 		}
 
 		public bool isApotresorWithPW()
 		{
-			return this.typeOfAkte == 4;
+			return this.typeOfAkte == TYPE_AKTE_TRESOR_MIT_PASSWORT;
 		}
 
 		public bool isApotresorWithoutPW()
 		{
-			return this.typeOfAkte == 5;
+			return this.typeOfAkte == TYPE_AKTE_TRESOR_OHNE_PASSWORT;
 		}
 
 		public bool isPicBezogen()
 		{
-			return this.typeOfAkte == 2;
+			return this.typeOfAkte == TYPE_AKTE_PIC_JJMM;
 		}
 
 		/// <summary>
@@ -261,15 +260,15 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 			// Any value outside 1 to 5 gives the fallback text instead of throwing.
 			switch (this.typeOfAkte)
 			{
-				case 1:
+				case TYPE_AKTE_EGK:
                     return "Kundenbezogen";
-				case 2:
+				case TYPE_AKTE_PIC_JJMM:
                     return "Rezeptbezogen.";
-				case 3:
+				case TYPE_AKTE_TRANSAKTIONS_NR_JJMM:
                     return "Rezeptbezogen - apoabgleich";
-				case 4:
+				case TYPE_AKTE_TRESOR_MIT_PASSWORT:
                     return "apotresor mit Passwortschutz";
-				case 5:
+				case TYPE_AKTE_TRESOR_OHNE_PASSWORT:
                     return "apotresor ohne Passwortschutz";
 
                 default:
