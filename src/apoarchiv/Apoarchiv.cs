@@ -166,23 +166,23 @@ namespace De.BradeFen.CommonLib.Objects.apoarchiv
 
         public bool isKundenBezogen()
         {
-            return typeOfAkte == 1;
+            return typeOfAkte == Akte.TYPE_AKTE_EGK;
         }
 
         public bool isRezeptBezogen()
         {
-            return typeOfAkte == 2;
+            return typeOfAkte == Akte.TYPE_AKTE_PIC_JJMM;
         }
 
         public bool isApoabgleich()
         {
-            return typeOfAkte == 3;
+            return typeOfAkte == Akte.TYPE_AKTE_TRANSAKTIONS_NR_JJMM;
         }
 
         public bool isApotresor()
         {
             // Types 4 and 5 both count as safe deposit (Apotresor).
-            return typeOfAkte == 4 || typeOfAkte == 5;
+            return typeOfAkte == Akte.TYPE_AKTE_TRESOR_MIT_PASSWORT || typeOfAkte == Akte.TYPE_AKTE_TRESOR_OHNE_PASSWORT;
         }
     }
 
