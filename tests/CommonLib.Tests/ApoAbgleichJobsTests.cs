@@ -13,7 +13,7 @@ using Xunit;
 namespace CommonLib.Tests
 {
     /// <summary>
-    /// ApoAbgleich jobs of jobs.md that run without SQL Server (D01, D05, D07, D09–D14, D18, D19, A35).
+    /// ApoAbgleich jobs that run without SQL Server.
     /// </summary>
     public class ApoAbgleichJobsTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 namespace CommonLib.Tests
 {
     /// <summary>
-    /// Issue 17: the slips on the jobs' paths, each through the job that showed the wrong result.
+    /// The slips on the jobs' paths, each through the job that showed the wrong result.
     /// </summary>
     public class SlipsTests
     {
