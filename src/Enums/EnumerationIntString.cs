@@ -15,11 +15,8 @@ namespace De.BradeFen.CommonLib.Objects.Enums
 
         protected  EnumerationIntString(int id, string name)
         {
-            int p_id = id;
-            string p_name = name;
-
-            Id = p_id;
-            Name = p_name;
+            Id = id;
+            Name = name;
         }
 
         public override string ToString()

@@ -15,11 +15,8 @@ namespace De.BradeFen.CommonLib.Objects.Enums
 
         protected EnumerationStringString(string kz, string name)
         {
-            string p_kz = kz;
-            string p_name = name;
-
-            Kz = p_kz;
-            Name = p_name;
+            Kz = kz;
+            Name = name;
         }
 
         public override string ToString()
