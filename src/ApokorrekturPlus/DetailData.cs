@@ -59,7 +59,7 @@ namespace De.BradeFen.CommonLib.Objects.ApokorrekturPlus
                     return "0,00 Euro";
                 }
                 else
-                    return string.Format("{0:c} Euro", (double)(Convert.ToDouble(summe) / 100));
+                    return string.Format("{0:c} Euro", Convert.ToDouble(summe) / 100);
             }
 
         }
