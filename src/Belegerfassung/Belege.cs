@@ -73,32 +73,32 @@ namespace De.BradeFen.CommonLib.Objects.Belegerfassung
                         if (double.TryParse(dataRow["Gesamtbetrag1"].ToString(), out var tmp))
                         {
                             if (tmp != 0)
-                                dataRow["Gesamtbetrag1"] = (double)(tmp / 100);
+                                dataRow["Gesamtbetrag1"] = tmp / 100;
                         }
                         if (double.TryParse(dataRow["Gesamtbetrag2"].ToString(), out tmp))
                         {
                             if (tmp != 0)
-                                dataRow["Gesamtbetrag2"] = (double)(tmp / 100);
+                                dataRow["Gesamtbetrag2"] = tmp / 100;
                         }
                         if (double.TryParse(dataRow["Betrag3Laien"].ToString(), out tmp))
                         {
                             if (tmp != 0)
-                                dataRow["Betrag3Laien"] = (double)(tmp / 100);
+                                dataRow["Betrag3Laien"] = tmp / 100;
                         }
                         if (double.TryParse(dataRow["Betrag4UeberSelbst"].ToString(), out tmp))
                         {
                             if (tmp != 0)
-                                dataRow["Betrag4UeberSelbst"] = (double)(tmp / 100);
+                                dataRow["Betrag4UeberSelbst"] = tmp / 100;
                         }
                         if (double.TryParse(dataRow["Betrag5ManuelleGenesZert"].ToString(), out tmp))
                         {
                             if (tmp != 0)
-                                dataRow["Betrag5ManuelleGenesZert"] = (double)(tmp / 100);
+                                dataRow["Betrag5ManuelleGenesZert"] = tmp / 100;
                         }
                         if (double.TryParse(dataRow["Betrag6AutoGenesZert"].ToString(), out tmp))
                         {
                             if (tmp != 0)
-                                dataRow["Betrag6AutoGenesZert"] = (double)(tmp / 100);
+                                dataRow["Betrag6AutoGenesZert"] = tmp / 100;
                         }
                         // A stored 01.01.1800 date stands for "not billed" and is shown as an
                         // empty cell instead.
