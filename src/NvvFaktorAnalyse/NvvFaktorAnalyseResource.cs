@@ -364,7 +364,7 @@ namespace De.BradeFen.CommonLib.Objects.NvvFaktorAnalyse {
             foreach (AuswertungsDatensatz datensatz in _nvvFaktorAnalyseResult.ListOfAuswertungsDatensaetze) {
                 // Type 0 marks a pharmacy row; one such row is enough to return false, and an
                 // empty list returns true.
-                if (datensatz.typeOfValueId == 0) {
+                if (datensatz.typeOfValueId == (int)NvvHelper.TypeOfValue.Apotheke) {
                     return false;
                 }
             }
