@@ -90,7 +90,7 @@ namespace De.BradeFen.CommonLib.Objects.NvvFaktorAnalyse.Entities
         {
             // 0 is the ordinal of TypeOfValue.Apotheke. Other row types return 0, which lies
             // outside the valid IK range.
-            if (this.typeOfValueId == 0)
+            if (this.typeOfValueId == (int)NvvHelper.TypeOfValue.Apotheke)
             {
                 return this.identifier;
             }
@@ -103,7 +103,7 @@ namespace De.BradeFen.CommonLib.Objects.NvvFaktorAnalyse.Entities
         /// </summary>
         internal object GetBundeslandId()
         {
-            if (this.typeOfValueId == 1)
+            if (this.typeOfValueId == (int)NvvHelper.TypeOfValue.Bundesland)
             {
                 return this.identifier;
             }
