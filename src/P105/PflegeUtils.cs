@@ -289,27 +289,27 @@ namespace De.BradeFen.CommonLib.Objects.P105
                 // A null history is treated as empty, so the full monthly fixed sum is available.
                 listOfZahlbetraege = new List<Zahlbetraege>();
             }
-            double tmpZahlbetragKasseUebriggeblieben = 0.0;
+            double summeZahlbetraegeKasse = 0.0;
             foreach (Zahlbetraege zahlbetragTmp in listOfZahlbetraege)
             {
-                tmpZahlbetragKasseUebriggeblieben += zahlbetragTmp.ZahlbetragKassePG54;
+                summeZahlbetraegeKasse += zahlbetragTmp.ZahlbetragKassePG54;
             }
 
-            double tmpZahlbetragKasse = 0.0;
+            double restZahlbetragKasse = 0.0;
             if (isBeihilfeberechtigt)
             {
-                tmpZahlbetragKasse = GetPG54FestbetragMitBeihilfeInAbhaengigkeitVomVersorgungsMonat() - tmpZahlbetragKasseUebriggeblieben;
+                restZahlbetragKasse = GetPG54FestbetragMitBeihilfeInAbhaengigkeitVomVersorgungsMonat() - summeZahlbetraegeKasse;
             }
             else
             {
-                tmpZahlbetragKasse = GetPG54FestbetragOhneBeihilfeInAbhaengigkeitVomVersorgungsMonat() - tmpZahlbetragKasseUebriggeblieben;
+                restZahlbetragKasse = GetPG54FestbetragOhneBeihilfeInAbhaengigkeitVomVersorgungsMonat() - summeZahlbetraegeKasse;
             }
 
             // Overpayment in the history never yields a negative budget. It is clamped to 0.
-            if (tmpZahlbetragKasse < 0.0)
-                tmpZahlbetragKasse = 0.0;
+            if (restZahlbetragKasse < 0.0)
+                restZahlbetragKasse = 0.0;
 
-            return tmpZahlbetragKasse;
+            return restZahlbetragKasse;
         }
 
         /// <summary>
@@ -332,28 +332,28 @@ namespace De.BradeFen.CommonLib.Objects.P105
                 listOfZahlbetraege = new List<Zahlbetraege>();
             }
 
-            double tmpZahlbetragBeihilfeUebriggeblieben = 0.0;
+            double summeZahlbetraegeBeihilfe = 0.0;
             foreach (Zahlbetraege zahlbetragTmp in listOfZahlbetraege)
             {
-                tmpZahlbetragBeihilfeUebriggeblieben += zahlbetragTmp.ZahlbetragBeihilfePG54;
+                summeZahlbetraegeBeihilfe += zahlbetragTmp.ZahlbetragBeihilfePG54;
             }
 
-            double tmpZahlbetragBeihilfe = 0.0;
+            double restZahlbetragBeihilfe = 0.0;
             if (isBeihilfeberechtigt)
             {
-                tmpZahlbetragBeihilfe = GetPG54FestbetragMitBeihilfeInAbhaengigkeitVomVersorgungsMonat () - tmpZahlbetragBeihilfeUebriggeblieben;
+                restZahlbetragBeihilfe = GetPG54FestbetragMitBeihilfeInAbhaengigkeitVomVersorgungsMonat () - summeZahlbetraegeBeihilfe;
             }
             else
             {
                 // Without Beihilfe entitlement there is no Beihilfe budget at all, so every caller
                 // receives 0.
-                tmpZahlbetragBeihilfe = 0;
+                restZahlbetragBeihilfe = 0;
             }
 
-            if (tmpZahlbetragBeihilfe < 0.0)
-                tmpZahlbetragBeihilfe = 0.0;
+            if (restZahlbetragBeihilfe < 0.0)
+                restZahlbetragBeihilfe = 0.0;
 
-            return tmpZahlbetragBeihilfe;
+            return restZahlbetragBeihilfe;
         }
 
         /// <summary>
@@ -366,26 +366,26 @@ namespace De.BradeFen.CommonLib.Objects.P105
             {
                 listOfZahlbetraege = new List<Zahlbetraege>();
             }
-            double tmpZahlbetragKasseUebriggeblieben = 0.0;
+            double summeZahlbetraegeKasse = 0.0;
             foreach (Zahlbetraege zahlbetragTmp in listOfZahlbetraege)
             {
-                tmpZahlbetragKasseUebriggeblieben += zahlbetragTmp.ZahlbetragKassePG54;
+                summeZahlbetraegeKasse += zahlbetragTmp.ZahlbetragKassePG54;
             }
 
-            double tmpZahlbetragKasse = 0.0;
+            double restZahlbetragKasse = 0.0;
             if (isBeihilfeberechtigt)
             {
-                tmpZahlbetragKasse = GetPG54FestbetragMitBeihilfeInAbhaengigkeitVomVersorgungsMonat()  - tmpZahlbetragKasseUebriggeblieben;
+                restZahlbetragKasse = GetPG54FestbetragMitBeihilfeInAbhaengigkeitVomVersorgungsMonat()  - summeZahlbetraegeKasse;
             }
             else
             {
-                tmpZahlbetragKasse = GetPG54FestbetragOhneBeihilfeInAbhaengigkeitVomVersorgungsMonat()  - tmpZahlbetragKasseUebriggeblieben;
+                restZahlbetragKasse = GetPG54FestbetragOhneBeihilfeInAbhaengigkeitVomVersorgungsMonat()  - summeZahlbetraegeKasse;
             }
 
-            if (tmpZahlbetragKasse < 0.0)
-                tmpZahlbetragKasse = 0.0;
+            if (restZahlbetragKasse < 0.0)
+                restZahlbetragKasse = 0.0;
 
-            return tmpZahlbetragKasse;
+            return restZahlbetragKasse;
         }
 
         /// <summary>
