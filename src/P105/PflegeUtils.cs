@@ -523,12 +523,12 @@ namespace De.BradeFen.CommonLib.Objects.P105
 
                 if (isAnlage3OrGenehmigungsantragAnlage2 == true)
                 {
-                    // The Anlage3 path adds full VAT for the delivery date, even though the
-                    // variable is named net. For example, quantity 100, price unit 50 and price
-                    // 10.00 give 20.00, and at a rate of 19 percent 23.80.
-                    double packungswertNetto =  (((double)menge / (double)preisEinheit) * (double)verkaufspreisInEuro) * ((DordadexKonstante.GetVolleMwStInProzent(abgabedatum) / 100.0) + 1.0);
+                    // The Anlage3 path adds full VAT for the delivery date. For example, quantity
+                    // 100, price unit 50 and price 10.00 give 20.00, and at a rate of 19 percent
+                    // 23.80.
+                    double packungswertBrutto =  (((double)menge / (double)preisEinheit) * (double)verkaufspreisInEuro) * ((DordadexKonstante.GetVolleMwStInProzent(abgabedatum) / 100.0) + 1.0);
                                         
-                    return KaufmaenischRunden(packungswertNetto);
+                    return KaufmaenischRunden(packungswertBrutto);
                 }
                 else
                 {
