@@ -712,16 +712,16 @@ namespace De.BradeFen.CommonLib.Objects.P105
             }
 
 
-            double einzelPreisBruttoInEuro = (double)einzelPreisNettoInCent / 100.0;
+            double einzelPreisNettoInEuro = (double)einzelPreisNettoInCent / 100.0;
 
             // Only the VAT share is computed, not the gross price. For example, quantity 2,
             // rechengroesse 1, 1000 cents net and 19 percent give 20.00 × 0.19 = 3.80 euros.
-            double weitererGesamtPreisMwStBruttoInEuroUndDayFormat = ((double)belieferteMenge / (double)rechengroesse * einzelPreisBruttoInEuro) * ((DordadexKonstante.GetVolleMwStInProzent(abgabedatum) / 100.0) );
+            double gesamtMwStInEuro = ((double)belieferteMenge / (double)rechengroesse * einzelPreisNettoInEuro) * ((DordadexKonstante.GetVolleMwStInProzent(abgabedatum) / 100.0) );
 
             // The value is rounded commercially to cents in euros first, then scaled by 100.
             // Math.Round removes floating residue before the int cast, so 3.80 becomes 380, not
             // 379.
-            int mwstInCent = (int)Math.Round(this.KaufmaenischRunden(weitererGesamtPreisMwStBruttoInEuroUndDayFormat) * 100.0);
+            int mwstInCent = (int)Math.Round(this.KaufmaenischRunden(gesamtMwStInEuro) * 100.0);
 
             return mwstInCent;
         }
