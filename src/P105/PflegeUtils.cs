@@ -526,7 +526,7 @@ namespace De.BradeFen.CommonLib.Objects.P105
                     // The Anlage3 path adds full VAT for the delivery date. For example, quantity
                     // 100, price unit 50 and price 10.00 give 20.00, and at a rate of 19 percent
                     // 23.80.
-                    double packungswertBrutto =  (((double)menge / (double)preisEinheit) * (double)verkaufspreisInEuro) * ((DordadexKonstante.GetVolleMwStInProzent(abgabedatum) / 100.0) + 1.0);
+                    double packungswertBrutto =  (((double)menge / (double)preisEinheit) * verkaufspreisInEuro) * ((DordadexKonstante.GetVolleMwStInProzent(abgabedatum) / 100.0) + 1.0);
                                         
                     return KaufmaenischRunden(packungswertBrutto);
                 }
@@ -534,7 +534,7 @@ namespace De.BradeFen.CommonLib.Objects.P105
                 {
                     // Quantity is multiplied before dividing by the price unit. This result is not
                     // rounded unless it is halved below.
-                    double packungswert =((double)menge * (double)verkaufspreisInEuro) / (double)preisEinheit;
+                    double packungswert =((double)menge * verkaufspreisInEuro) / (double)preisEinheit;
 
                     if (isBeihilfeberechtigt == true &  isForDruckausgabe == true && isAnlage3OrGenehmigungsantragAnlage2 == false )
                     {
@@ -553,7 +553,7 @@ namespace De.BradeFen.CommonLib.Objects.P105
             // Rounding goes through decimal so that a value like 2.345 is rounded as the decimal
             // it prints as, giving 2.35 away from zero. It is not rounded as its slightly lower
             // binary double. Values outside the decimal range make Convert.ToDecimal throw.
-            return (double)(double)Math.Round ( Convert.ToDecimal(wert),2,MidpointRounding.AwayFromZero);
+            return (double)Math.Round ( Convert.ToDecimal(wert),2,MidpointRounding.AwayFromZero);
         }
 
         /// <summary>
@@ -721,9 +721,7 @@ namespace De.BradeFen.CommonLib.Objects.P105
             // The value is rounded commercially to cents in euros first, then scaled by 100.
             // Math.Round removes floating residue before the int cast, so 3.80 becomes 380, not
             // 379.
-            int mwstInCent = (int)Math.Round(this.KaufmaenischRunden(gesamtMwStInEuro) * 100.0);
-
-            return mwstInCent;
+            return (int)Math.Round(this.KaufmaenischRunden(gesamtMwStInEuro) * 100.0);
         }
     }
 }
