@@ -57,10 +57,10 @@ namespace De.BradeFen.CommonLib.Objects.P105.Anlage3
         /// <returns>true, falls es der gleiche Artikel ist</returns>
         public override bool Equals(object obj)
         {
-            P105ArtikelBeliefertDTO pOld = obj as P105ArtikelBeliefertDTO;
+            P105ArtikelBeliefertDTO other = obj as P105ArtikelBeliefertDTO;
             // Two lines with the same nr but different positions or quantities count as equal, so
             // a HashSet would drop one of them.
-            return (pOld != null && this.nr == pOld.nr);
+            return (other != null && this.nr == other.nr);
         }
 
         /// <summary>

@@ -45,8 +45,8 @@ namespace De.BradeFen.CommonLib.Objects.P105.Anlage3
         /// <returns>true, falls es der gleiche Artikel ist</returns>
         public override bool Equals(object obj)
         {
-            P105ArtikelstammDTO pOld = obj as P105ArtikelstammDTO;
-            return (pOld != null && this.nr == pOld.nr);
+            P105ArtikelstammDTO other = obj as P105ArtikelstammDTO;
+            return (other != null && this.nr == other.nr);
         }
 
         /// <summary>
