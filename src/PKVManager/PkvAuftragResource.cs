@@ -255,9 +255,9 @@ namespace De.BradeFen.CommonLib.Objects.PKVManager
 	    /// </summary>
 	    private static bool IsPkvAuftragWithBtmPZNs(PkvAuftrag pkvAuftrag)
 	    {
-		    foreach (long bayPzn in ListOfBtmPzns)
+		    foreach (long btmPzn in ListOfBtmPzns)
 		    {
-			    if ( pkvAuftrag.Pzn1 == bayPzn || pkvAuftrag.Pzn2 == bayPzn || pkvAuftrag.Pzn3 == bayPzn ) {
+			    if ( pkvAuftrag.Pzn1 == btmPzn || pkvAuftrag.Pzn2 == btmPzn || pkvAuftrag.Pzn3 == btmPzn ) {
 				    return true;
 			    }
 		    }
