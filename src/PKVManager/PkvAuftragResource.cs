@@ -223,7 +223,6 @@ namespace De.BradeFen.CommonLib.Objects.PKVManager
         /// </summary>
         private static string CheckFristueberschreitung(PkvAuftrag pkvAuftrag)
 	    {
-            DateTime ausstellungsDatum = pkvAuftrag.AustellungsDatum;
             DateTime abgabeDatum = pkvAuftrag.AbgabeDatum;
 		    // Both sides are cut to the date, so the time of day cannot shift the day count.
 		    TimeSpan difference = abgabeDatum.Date.Subtract(pkvAuftrag.AustellungsDatum.Date);
