@@ -155,7 +155,7 @@ namespace  De.BradeFen.CommonLib.Objects.PKVManager
         /// </summary>
         public bool hasVormund()
         {
-            return OidOfFuersorge > 0 && TypeOfFuersorge == 2;
+            return OidOfFuersorge > 0 && TypeOfFuersorge == (int)PkvConstants.Fuersorge.VORMUND;
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace  De.BradeFen.CommonLib.Objects.PKVManager
         /// </summary>
         public bool hasErziehungsberechtigten()
         {
-            return OidOfFuersorge > 0 && TypeOfFuersorge == 1;
+            return OidOfFuersorge > 0 && TypeOfFuersorge == (int)PkvConstants.Fuersorge.MINDERJAEHRIG_BZW_ERZIEHUNGSBERECHTIGTER_ERFORDERLICH;
         }
       
         /// <summary>
