@@ -97,12 +97,12 @@ namespace  De.BradeFen.CommonLib.Objects.PKVManager
         /// </summary>
         public bool hasVormund()
         {
-            return TypeOfFuersorge == 2;
+            return TypeOfFuersorge == (int)PkvConstants.Fuersorge.VORMUND;
         }
 
         public bool hasErziehungsberechtigten()
         {
-            return TypeOfFuersorge == 1;
+            return TypeOfFuersorge == (int)PkvConstants.Fuersorge.MINDERJAEHRIG_BZW_ERZIEHUNGSBERECHTIGTER_ERFORDERLICH;
         }
        
 
