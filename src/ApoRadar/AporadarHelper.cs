@@ -93,9 +93,9 @@ namespace De.BradeFen.CommonLib.Objects.ApoRadar {
 
             // For jjmm 2403 this gives 2403 % 100 = 3 here and 2403 / 100 + 2000 = 2024 on the
             // next line.
-            int kurzeJahreszahl = jjmm % 100;
+            int monat = jjmm % 100;
             int jahreszahl = jjmm / 100 + 2000;
-            string monatsname = Tools.GetMonatsKurzname(kurzeJahreszahl);
+            string monatsname = Tools.GetMonatsKurzname(monat);
 
             if(isSignaldateiVorliegend == false) { 
                 return monatsname + " " + jahreszahl + " noch nicht verfügbar";
