@@ -47,7 +47,7 @@ namespace De.BradeFen.CommonLib.Objects.Faktura
                 int apoIK = auftrag.ApoIK;
                 // With no period and type -1, getDataTable only searches the cache. Null here
                 // means this pharmacy has no table yet.
-                DataTable dataTableForApo = this.getDataTable(apoIK, null, -1);
+                DataTable dataTableForApo = this.getDataTable(apoIK, null, (int)Auftrag.TYPE_OF_AUFTRAG.ALL);
                 if (dataTableForApo == null)
                 {
                     // The table name ends with the ApoIK. getDataTable finds cached tables by this
@@ -69,7 +69,7 @@ namespace De.BradeFen.CommonLib.Objects.Faktura
         {
             // Null period together with type -1 is the only case served from the cache. Every
             // other combination queries the database anew and builds an uncached table.
-            if ((periode == null) && (typeOfAuftrag == -1))
+            if ((periode == null) && (typeOfAuftrag == (int)Auftrag.TYPE_OF_AUFTRAG.ALL))
             {
                 // bereits kalkulierte Daten verwenden
                 foreach (DataTable singleTable in listOfDataTables)
@@ -82,7 +82,7 @@ namespace De.BradeFen.CommonLib.Objects.Faktura
             {
                 // With a type but no period, all orders of that type for this pharmacy are loaded,
                 // regardless of date.
-                if ((periode == null) && (typeOfAuftrag != -1))
+                if ((periode == null) && (typeOfAuftrag != (int)Auftrag.TYPE_OF_AUFTRAG.ALL))
                 {
                     DataTable dt = new DataTable();
                     defineDataStructureAuftragsUebersicht(dt);
