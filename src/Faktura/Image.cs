@@ -389,13 +389,11 @@ namespace De.BradeFen.CommonLib.Objects.Faktura {
 		/// constructor throws.
 		/// </summary>
 		public Bitmap GetFrontJPGImageAsBitmap() {
-			var image = new Bitmap(new MemoryStream(Front), false);
-			return image;
+			return new Bitmap(new MemoryStream(Front), false);
 		}
 
 		public Bitmap GetBackJPGImageAsBitmap() {
-			var image = new Bitmap(new MemoryStream(Back), false);
-			return image;
+			return new Bitmap(new MemoryStream(Back), false);
 		}
 	}
 }
