@@ -299,9 +299,9 @@ namespace De.BradeFen.CommonLib.Objects.Faktura {
 		/// empty.
 		/// </summary>
 		public static List<IdAnzahl> GetAlleVorgangsIdsMitAnzahlVonZuTransferierendenImages(List<PrivatePublicOnlineKey> listOfPPOKs) {
-			List<IdAnzahl> image_list = new List<IdAnzahl>();
+			List<IdAnzahl> listOfIdAnzahl = new List<IdAnzahl>();
 			if (listOfPPOKs.Count == 0) {
-				return image_list;
+				return listOfIdAnzahl;
 			}
 			SqlConnection connection = null;
 			SqlDataReader reader = null;
@@ -322,9 +322,9 @@ namespace De.BradeFen.CommonLib.Objects.Faktura {
 					int vorgangsId = reader.GetInt32(ordinalVorgangsId);
 					int anzahl = reader.GetInt32(ordinalAnzahl);
 					IdAnzahl idAnzahl = new IdAnzahl(vorgangsId, anzahl);
-					image_list.Add(idAnzahl);
+					listOfIdAnzahl.Add(idAnzahl);
 				}
-				return image_list;
+				return listOfIdAnzahl;
 			} catch (Exception ex) {
 				Log.getInstance().error("Image", "Exception bei Methode: GetAlleVorgangsIdsMitAnzahlVonZuTransferierendenImages()", ex);
 				throw;
