@@ -43,11 +43,11 @@ namespace De.BradeFen.CommonLib.Objects.Datenuebernahme
 
             foreach (string header in headers)
             {
-                foreach (SpaltenIds ultimo in (SpaltenIds[])Enum.GetValues(typeof(SpaltenIds)))
+                foreach (SpaltenIds spaltenId in (SpaltenIds[])Enum.GetValues(typeof(SpaltenIds)))
                 {
-                    if (String.Equals(header, Enum.GetName(typeof(SpaltenIds), ultimo)))
+                    if (String.Equals(header, Enum.GetName(typeof(SpaltenIds), spaltenId)))
                     {
-                        spaltenMap[(int)ultimo] = i;
+                        spaltenMap[(int)spaltenId] = i;
                     }
                 }
                 i++;
