@@ -143,7 +143,7 @@ WHERE ApoIK in ({0})
         private static string getTA1lfdNrfromRezeptNr(int rezeptId)
         {
           int[] mult = { 3, 1, 3, 1, 3, 1, 3, 1 };        
-          int rezeptId2 = 1;
+          int stellenwert = 1;
           int pruefzi = 0;
 
           for (int j = 0; j < mult.Length; j++)
@@ -151,8 +151,8 @@ WHERE ApoIK in ({0})
             // Takes the digit at the current position, counted from the right, and weights it
             // alternately with 3 and 1, starting with 3 at the ones digit. Only the lowest eight
             // digits of the id enter the sum.
-            pruefzi = pruefzi + (int)(rezeptId / rezeptId2 % 10 * mult[j]);
-            rezeptId2 = rezeptId2 * 10;
+            pruefzi = pruefzi + (int)(rezeptId / stellenwert % 10 * mult[j]);
+            stellenwert = stellenwert * 10;
           }
               
           // Appends the check digit as the last digit and pads to nine digits. Example: id 1234
