@@ -151,7 +151,7 @@ WHERE ApoIK in ({0})
             // Takes the digit at the current position, counted from the right, and weights it
             // alternately with 3 and 1, starting with 3 at the ones digit. Only the lowest eight
             // digits of the id enter the sum.
-            pruefzi = pruefzi + (int)(rezeptId / stellenwert % 10 * mult[j]);
+            pruefzi = pruefzi + rezeptId / stellenwert % 10 * mult[j];
             stellenwert = stellenwert * 10;
           }
               
