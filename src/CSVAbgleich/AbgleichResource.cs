@@ -446,16 +446,16 @@ namespace De.BradeFen.CommonLib.Objects.CSVAbgleich {
             pc.CsvZugeordneterSHA224Hashcode = cr.Sha224Hashcode;
         }
 
-        private bool IsRelevantForAutoZuordnung(PositionCore.StatusCsv statusCsv) {
+        private bool IsNichtRelevantForAutoZuordnung(PositionCore.StatusCsv statusCsv) {
             // Returns true for every status except unmatched, meaning the item is already taken.
             // Every isFound method rejects a pair when either side returns true here.
             return statusCsv != PositionCore.StatusCsv.NichtZugeordnet;
         }
 
         private bool isFoundPznAbgabedatumAndM16Id(PositionCore pc, CSVRow cr) {
-            if (IsRelevantForAutoZuordnung(pc.Status))
+            if (IsNichtRelevantForAutoZuordnung(pc.Status))
                 return false;
-            if (IsRelevantForAutoZuordnung(cr.Status))
+            if (IsNichtRelevantForAutoZuordnung(cr.Status))
                 return false;
 
             // The guard passes only pairs where both sides are still unmatched, so a position or
@@ -466,9 +466,9 @@ namespace De.BradeFen.CommonLib.Objects.CSVAbgleich {
         }
 
         private bool isFoundPznAbgabedatumTaxe(PositionCore pc, CSVRow cr) {
-            if (IsRelevantForAutoZuordnung(pc.Status))
+            if (IsNichtRelevantForAutoZuordnung(pc.Status))
                 return false;
-            if (IsRelevantForAutoZuordnung(cr.Status))
+            if (IsNichtRelevantForAutoZuordnung(cr.Status))
                 return false;
 
             // The billed price is compared per pack and must equal the export price exactly. For
@@ -478,45 +478,45 @@ namespace De.BradeFen.CommonLib.Objects.CSVAbgleich {
         }
 
         private bool isFoundPznAbgabedatum(PositionCore pc, CSVRow cr) {
-            if (IsRelevantForAutoZuordnung(pc.Status))
+            if (IsNichtRelevantForAutoZuordnung(pc.Status))
                 return false;
-            if (IsRelevantForAutoZuordnung(cr.Status))
+            if (IsNichtRelevantForAutoZuordnung(cr.Status))
                 return false;
 
             return (pc.Pzn == cr.Pzn && DateTime.Compare(pc.Abgabedatum, cr.Abgabedatum) == 0);
         }
 
         private bool isFoundPznAndM16Id(PositionCore pc, CSVRow cr) {
-            if (IsRelevantForAutoZuordnung(pc.Status))
+            if (IsNichtRelevantForAutoZuordnung(pc.Status))
                 return false;
-            if (IsRelevantForAutoZuordnung(cr.Status))
+            if (IsNichtRelevantForAutoZuordnung(cr.Status))
                 return false;
 
             return (pc.Pzn == cr.Pzn && pc.Muster16Id == cr.Muster16Id && cr.Muster16Id != 0);
         }
 
         private bool isFoundAbgabedatumAndM16Id(PositionCore pc, CSVRow cr) {
-            if (IsRelevantForAutoZuordnung(pc.Status))
+            if (IsNichtRelevantForAutoZuordnung(pc.Status))
                 return false;
-            if (IsRelevantForAutoZuordnung(cr.Status))
+            if (IsNichtRelevantForAutoZuordnung(cr.Status))
                 return false;
 
             return (DateTime.Compare(pc.Abgabedatum, cr.Abgabedatum) == 0 && pc.Muster16Id == cr.Muster16Id && cr.Muster16Id != 0);
         }
 
         private bool isFoundM16Id(PositionCore pc, CSVRow cr) {
-            if (IsRelevantForAutoZuordnung(pc.Status))
+            if (IsNichtRelevantForAutoZuordnung(pc.Status))
                 return false;
-            if (IsRelevantForAutoZuordnung(cr.Status))
+            if (IsNichtRelevantForAutoZuordnung(cr.Status))
                 return false;
 
             return (pc.Muster16Id == cr.Muster16Id && cr.Muster16Id != 0);
         }
 
         private bool isFoundPzn(PositionCore pc, CSVRow cr) {
-            if (IsRelevantForAutoZuordnung(pc.Status))
+            if (IsNichtRelevantForAutoZuordnung(pc.Status))
                 return false;
-            if (IsRelevantForAutoZuordnung(cr.Status))
+            if (IsNichtRelevantForAutoZuordnung(cr.Status))
                 return false;
 
             return (pc.Pzn == cr.Pzn);
