@@ -31,8 +31,8 @@ namespace De.BradeFen.CommonLib.Objects.ImportAnalyse {
         }
 
         public override bool Equals(object obj) {
-            if (obj is TypApoIK aA) {
-                return this.Typ == aA.Typ && this.ApoIK == aA.ApoIK;
+            if (obj is TypApoIK other) {
+                return this.Typ == other.Typ && this.ApoIK == other.ApoIK;
             }
 
             return false;
