@@ -68,7 +68,7 @@ namespace De.BradeFen.CommonLib.Objects.Dauerverordnungen.DTOs
         /// </summary>
         public ZahlungsplanData Clone()
         {
-            ZahlungsplanData clone = new ZahlungsplanData
+            return new ZahlungsplanData
             {
                 id = id,
                 apoIK = apoIK,
@@ -94,7 +94,6 @@ namespace De.BradeFen.CommonLib.Objects.Dauerverordnungen.DTOs
                 isChangedAktion = isChangedAktion,
                 aktionChangedTo = aktionChangedTo
             };
-            return clone;
         }
 
         public override string ToString()
