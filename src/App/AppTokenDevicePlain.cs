@@ -142,7 +142,7 @@ namespace De.BradeFen.CommonLib.Objects.App
                     appTokenDevicePlain.deviceId = reader.GetString(oDeviceId);
                     appTokenDevicePlain.deviceName = reader.GetString(oDeviceName);                    
                     appTokenDevicePlain.workstation = reader.GetString(oWorkstation);
-                    appTokenDevicePlain.username = (string)reader.GetString(oUsername);
+                    appTokenDevicePlain.username = reader.GetString(oUsername);
                     listOfAppTokenDecvicesPlain.Add(appTokenDevicePlain);
                 }
                 return listOfAppTokenDecvicesPlain;
