@@ -72,7 +72,7 @@ namespace De.BradeFen.CommonLib.Objects.MwSt
 
         private System.Data.DataTable CreateAndDefineDataTable(string bezeichnung)
         {
-            System.Data.DataTable dt = new System.Data.DataTable(bezeichnung)
+            return new System.Data.DataTable(bezeichnung)
             {
                 Columns = {
                     { "PZN", System.Type.GetType("System.Int64") },
@@ -93,7 +93,6 @@ namespace De.BradeFen.CommonLib.Objects.MwSt
                     { "HerstellerOrt", System.Type.GetType("System.String") }
                 }
             };
-            return dt;
         }
 
         /// <summary>
