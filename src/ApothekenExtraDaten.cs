@@ -578,7 +578,7 @@ namespace De.BradeFen.CommonLib.Objects
             // handed back to the caller through the ref parameters.
             sqlSelect = "SELECT * FROM stamm..ApothekenExtraDaten WHERE ApoIK =@apoIK";
             sqlUpdate = "UPDATE stamm..ApothekenExtraDaten SET BearbeitetAm = @BearbeitetAm, BearbeitetVon = @BearbeitetVon " +
-                        "WHERE ApoIK = @apoIK AND (BearbeitetAm IS NULL OR BearbeitetAm < @BearbeitetAmVorher)";
+                        "WHERE ApoIK = @apoIK AND (BearbeitetAm IS NULL OR BearbeitetAm < DATEADD(minute, -1, @BearbeitetAm))";
 
             try
             {
@@ -645,8 +645,6 @@ namespace De.BradeFen.CommonLib.Objects
                 mySqlCmd.Parameters["@ApoIK"].Value = apoIK;
                 // The update repeats the lock test in the database, so a lock written by another
                 // user after the read above is not overwritten.
-                mySqlCmd.Parameters.Add(new SqlParameter("@BearbeitetAmVorher", SqlDbType.DateTime));
-                mySqlCmd.Parameters["@BearbeitetAmVorher"].Value = bearbeitetAm.AddMinutes(-1.0);
 
                 if (mySqlCmd.ExecuteNonQuery() > 0)
                 {
