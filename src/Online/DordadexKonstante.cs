@@ -166,37 +166,6 @@ namespace De.BradeFen.CommonLib.Objects.Online
             }
         }
 
-        private static void TruncateTableDordadexKonstante()
-        {
-            SqlConnection oConnection = null;
-            SqlCommand commandSql = null;
-
-            try
-            {
-                oConnection = DBWork.getConnectionForCatalogSTAMM();
-                commandSql = oConnection.CreateCommand();
-                oConnection.Open();
-
-                commandSql.CommandText = @"TRUNCATE TABLE stamm..DordadexKonstante";
-
-                commandSql.Prepare();
-                commandSql.ExecuteNonQuery();
-            }
-            catch (Exception e)
-            {
-                Log.getInstance().error(typeof(DordadexKonstante).Name, "Exception bei Methode: TruncateTableDordadexKonstante().", e);
-                throw;
-            }
-            finally
-            {
-                if (oConnection != null)
-                {
-                    oConnection.Close();
-                    oConnection.Dispose();
-                }
-            }
-        }
-
         /// <summary>
         /// Returns the row whose GueltigVon..GueltigBis range contains the date, or null after
         /// logging a warning when none does.
