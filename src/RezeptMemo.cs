@@ -294,18 +294,18 @@ namespace De.BradeFen.CommonLib.Objects
 				cmd.Parameters.Add("@jjmm", System.Data.SqlDbType.Int);
 				cmd.Parameters.Add("@pic", System.Data.SqlDbType.Int);
 				cmd.Parameters.Add("@apoIK", System.Data.SqlDbType.Int);
-				// Each VarBinary and VarChar size is taken from the current value's length. The
-				// image data, rtfData, rtfKorrHinwData and headline must therefore not be null
-				// here, or reading Length throws before anything is written.
-				cmd.Parameters.Add("@ByteData", System.Data.SqlDbType.VarBinary, this.tiffimage.ByteData.Length);
+				// The VarBinary and VarChar sizes are those of the columns, so empty data or an empty
+				// headline can be prepared. The image data, rtfData and headline must not be null;
+				// a memo without correction hint data stores NULL in InfoData and InfoDataSize.
+				cmd.Parameters.Add("@ByteData", System.Data.SqlDbType.VarBinary, -1);
 				cmd.Parameters.Add("@dataSize", System.Data.SqlDbType.Int);
-				cmd.Parameters.Add("@rtfData", System.Data.SqlDbType.VarBinary, this.rtfData.Length);
+				cmd.Parameters.Add("@rtfData", System.Data.SqlDbType.VarBinary, -1);
 				cmd.Parameters.Add("@rtfDataSize", System.Data.SqlDbType.Int);
-				cmd.Parameters.Add("@headline", System.Data.SqlDbType.VarChar, this.headline.Length);
+				cmd.Parameters.Add("@headline", System.Data.SqlDbType.VarChar, 200);
 				cmd.Parameters.Add("@dateFrom", System.Data.SqlDbType.DateTime);
 				cmd.Parameters.Add("@kategorieNr", System.Data.SqlDbType.Int);
 				cmd.Parameters.Add("@statusNr", System.Data.SqlDbType.Int);
-				cmd.Parameters.Add("@infoData", System.Data.SqlDbType.VarBinary, this.rtfKorrHinwData.Length);
+				cmd.Parameters.Add("@infoData", System.Data.SqlDbType.VarBinary, -1);
 				cmd.Parameters.Add("@infoDataSize", System.Data.SqlDbType.Int);
 				cmd.Parameters["@jjmm"].Value = checkValid(this.tiffimage.JJMM);
 				cmd.Parameters["@pic"].Value = this.tiffimage.Pic;
@@ -318,8 +318,8 @@ namespace De.BradeFen.CommonLib.Objects
 				cmd.Parameters["@dateFrom"].Value = this.dateFrom;
 				cmd.Parameters["@kategorieNr"].Value = this.kategorieNr;
 				cmd.Parameters["@statusNr"].Value = this.statusNr;
-				cmd.Parameters["@infoData"].Value = this.rtfKorrHinwData;
-				cmd.Parameters["@infoDataSize"].Value = this.rtfKorrHinwData.Length;
+				cmd.Parameters["@infoData"].Value = (object)this.rtfKorrHinwData ?? DBNull.Value;
+				cmd.Parameters["@infoDataSize"].Value = this.rtfKorrHinwData == null ? (object)DBNull.Value : this.rtfKorrHinwData.Length;
 				cmd.Prepare();
 
 				cmd.ExecuteNonQuery();
@@ -612,11 +612,12 @@ namespace De.BradeFen.CommonLib.Objects
 			// the log messages.
 			CreateTable("RezeptMemoKategorien", CATALOGNAME);
 
+			SqlConnection conSTAMM = null;
 			SqlCommand cmd = null;
 
 			try
 			{
-				SqlConnection conSTAMM = DBWork.getConnectionForCatalogSTAMM();
+				conSTAMM = DBWork.getConnectionForCatalogSTAMM();
 				cmd = conSTAMM.CreateCommand();
 				conSTAMM.Open();
 				SqlTransaction tran = conSTAMM.BeginTransaction();
@@ -653,6 +654,14 @@ namespace De.BradeFen.CommonLib.Objects
 			{
 				Log.getInstance().error(TABLENAME, $"Exception beim Erzeugen der neue Tabelle: '{"RezeptMemoKategorien"}'\n\n", exc);
 				throw;
+			}
+			finally
+			{
+				if (conSTAMM != null)
+				{
+					conSTAMM.Close();
+					conSTAMM.Dispose();
+				}
 			}
 
 			return true;
