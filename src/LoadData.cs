@@ -96,9 +96,9 @@ namespace De.BradeFen.CommonLib.Objects
         }
 
         /// <summary>
-        /// Loads the medical aids zip when it exists and is newer than the stored stand, records
-        /// the new stand, then copies the aids into the drug data; returns true only when a newer
-        /// stand was loaded.
+        /// Loads the medical aids zip when it exists and is newer than the stored stand, copies the
+        /// aids into the drug data, then records the new stand; returns true only when a newer
+        /// stand was loaded. A failed copy throws and leaves the stored stand as it was.
         /// </summary>
         public bool loadHiMiDaten()
         { 
@@ -123,6 +123,10 @@ namespace De.BradeFen.CommonLib.Objects
             {
                 isDatenLoaded = true;
                 Hilfsmitteldaten.clearCache(); // ist nicht noetig, da Anwendung neu zu starten ist
+                // Nachdem neue Hilfsmitteldaten-Daten, nun noch in Arzneimitteldaten hinzufügen;
+                // der neue Stand wird erst danach gemerkt, damit ein Fehler beim Kopieren beim
+                // nächsten Laden wiederholt wird:
+                doAddHiMi2Arzneidaten();
                 // FALLS DB-ARTIKELDATEI FEHLT
                 // ARTIKELDATEI NEU EINSPIELEN
                 if (currStandHilfsmitteldatenYYYYMMDD == 0)
@@ -134,8 +138,6 @@ namespace De.BradeFen.CommonLib.Objects
                 {
                     Update( neuerStandHilfsmitteldatenYYYYMMDD, TAB_HIMI_DATEN );
                 }
-                // Nachdem neue Hilfsmitteldaten-Daten, nun noch in Arzneimitteldaten hinzufügen:
-                doAddHiMi2Arzneidaten();
             }
             return isDatenLoaded;
 
@@ -506,6 +508,7 @@ namespace De.BradeFen.CommonLib.Objects
             catch( Exception e )
             {
                 Log.getInstance().error( this, "Exception bei Add Hilfsmitteldaten zu Arzneimitteldaten hinzufügen!", e );
+                throw;
             }
 
         }
