@@ -2294,13 +2294,14 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
             int position)
         {
             // Every detail table is scanned, so the custom status shows up wherever the
-            // prescription position appears. A null text clears it to DBNull.
+            // prescription position appears. A null text clears it to DBNull. Rows without a
+            // position (Stelle is DBNull) match no position.
             foreach (var keyVal in dicOfDataTableOfDetaildaten)
             {
                 foreach (DataRow row in keyVal.Value.Rows)
                 {
                     string eRezeptIdOfDatatable = row["ERezeptId"].ToString();
-                    int positionOfDataTable = Convert.ToInt32(row["Stelle"].ToString());
+                    int? positionOfDataTable = row.IsNull("Stelle") ? (int?)null : Convert.ToInt32(row["Stelle"].ToString());
                     if (eRezeptIdOfDatatable.Equals(eRezeptId) && positionOfDataTable == position)
                     {
                         if (customZustandText == null)
