@@ -465,8 +465,8 @@ namespace De.BradeFen.CommonLib.Objects
         }
 
         /// <summary>
-        /// Each entry of the returned list is a two-element ArrayList holding GrNr then
-        /// GruppenName.
+        /// The customer groups of Stamm..KundenGrp. Each entry of the returned list is a
+        /// two-element ArrayList holding GrNr then GruppenName.
         /// </summary>
         public static ArrayList getAllKundenGrpAsArray()
         {
@@ -481,7 +481,7 @@ namespace De.BradeFen.CommonLib.Objects
 
                 conn.Open();
 
-                cmd.CommandText = "SELECT * FROM PFLHIMI..HIMIArtikel";
+                cmd.CommandText = "SELECT * FROM Stamm..KundenGrp";
                 cmd.Prepare();
 
                 reader = cmd.ExecuteReader();
