@@ -436,11 +436,9 @@ namespace De.BradeFen.CommonLib.Objects
                 SqlCommand sqlCmd = new SqlCommand(sql, connection);
                 sqlCmd.CommandTimeout = 240;
                 // And the corresponding parameter(s)
-                System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-                // The RTF texts are converted with ASCIIEncoding, which replaces every character
-                // above 127 with '?'. Umlauts typed directly survive only when the RTF writes them
-                // as escapes such as \'fc. For example, the pharmacy name in the default templates
-                // is inserted verbatim, so "Löwen" would be stored as "L?wen".
+                // The RTF texts are converted with code page 1252, the \ansicpg1252 of the RTF
+                // header, so a pharmacy name inserted verbatim such as "Löwen" is stored as is.
+                System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(1252);
                 byte[] kopftextRtfToSql = encoding.GetBytes(kopftext);
                 byte[] fusstextRtfToSql = encoding.GetBytes(fusstext);
                 byte[] zusatztextQuittungenRtfToSql = encoding.GetBytes(zusatztextQuittungen);
@@ -623,8 +621,8 @@ namespace De.BradeFen.CommonLib.Objects
 
             // Message lesen
             long fieldOffset;
-            System.Text.ASCIIEncoding encoding;
-            encoding = new System.Text.ASCIIEncoding();
+            System.Text.Encoding encoding;
+            encoding = System.Text.Encoding.GetEncoding(1252);
             int iTemp;
 
             // Kopftext:
@@ -636,9 +634,9 @@ namespace De.BradeFen.CommonLib.Objects
                 // Convert.ToInt32 throws for fields longer than Int32.MaxValue bytes.
                 byte[] chunk = new byte[Convert.ToInt32(sdr.GetBytes(iTemp, 0, null, 0, System.Int32.MaxValue))];
                 fieldOffset = sdr.GetBytes(iTemp, 0, chunk, 0, chunk.Length);
-                // The text is decoded as ASCII to match how it was written in
-                // doInsertUpdateFormularTexte. Changing the encoding on only one side would garble
-                // stored texts.
+                // The text is decoded with code page 1252 to match how it was written in
+                // doInsertUpdateFormularTexte; texts stored as ASCII read the same. Changing the
+                // encoding on only one side would garble stored texts.
                 kopftext = encoding.GetString(chunk, 0, Convert.ToInt32(fieldOffset));
             }
 
