@@ -35,14 +35,13 @@ namespace De.BradeFen.CommonLib.Objects.PKVManager
         }
 
         /// <summary>
-        /// Combines the base hash with the Oid text; the constants are the usual multiply-and-add
+        /// Takes the base hash only, like PkvKunde; the constants are the usual multiply-and-add
         /// hash seeds.
         /// </summary>
         public override int GetHashCode()
         {
             int hashCode = 1448772473;
             hashCode = hashCode * -1521134295 + base.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Oid.ToString());
             return hashCode;
         }
 

@@ -123,8 +123,6 @@ namespace De.BradeFen.CommonLib.Objects.PKVManager
         {
             int hashCode = 1448772473;
             hashCode = hashCode * -1521134295 + base.GetHashCode();
-            // The Oid is hashed through its string form; this hash must stay in line with Equals.
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Oid.ToString());
             return hashCode;
         }
     }

@@ -54,7 +54,6 @@ namespace De.BradeFen.CommonLib.Objects.PKVManager
         {
             int hashCode = 1448872473;
             hashCode = hashCode * -1521234295 + base.GetHashCode();
-            hashCode = hashCode * -1521234295 + EqualityComparer<string>.Default.GetHashCode(Oid.ToString());
             return hashCode;
         }
     }

@@ -128,7 +128,6 @@ namespace  De.BradeFen.CommonLib.Objects.PKVManager
         {
             var hashCode = 1448772473;
             hashCode = hashCode * -1521134295 + base.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Oid.ToString());
             return hashCode;
         }
     }

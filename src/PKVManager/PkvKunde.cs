@@ -181,14 +181,13 @@ namespace  De.BradeFen.CommonLib.Objects.PKVManager
         }
 
         /// <summary>
-        /// Combines the base hash with the hash of the Oid text, so objects that are equal always
-        /// hash the same.
+        /// Takes the base hash only: Equals needs base equality, and the Oid changes when a new
+        /// object is saved, so a hash over it would lose the object in a hashed collection.
         /// </summary>
         public override int GetHashCode()
         {
             var hashCode = 1448772473;
             hashCode = hashCode * -1521134295 + base.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Oid.ToString());
             return hashCode;
         }
     }

@@ -134,12 +134,12 @@ namespace CommonLib.Objects.PKVManager
         }
 
         /// <summary>
-        /// Oid feeds into the hash, so an object whose Oid changes while it sits in a hashed
-        /// collection can no longer be found there.
+        /// Takes the base hash only, like PkvKunde, so an object saved while it sits in a hashed
+        /// collection, which changes its Oid, can still be found there.
         /// </summary>
         public override int GetHashCode() {
             // unchecked lets the constant product wrap around instead of throwing on overflow.
-            return unchecked(1448772473 * -1521134295 + base.GetHashCode()) * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Oid.ToString() ?? "");
+            return unchecked(1448772473 * -1521134295 + base.GetHashCode());
         }
     }
 }
