@@ -1,5 +1,6 @@
 namespace De.BradeFen.CommonLib.Objects {
     using System;
+    using System.Configuration;
     using System.Data;
     using System.Data.OracleClient;
     using System.Data.SqlClient;
@@ -73,8 +74,9 @@ namespace De.BradeFen.CommonLib.Objects {
 
                 /**
                 * OracleConnect wird ab .Net 4.0 nicht mehr unterstützt aber noch auf den Maschinen, die das .Net 4.0 Framework installiert haben verfügbar.
+                * Die Verbindung steht in der app.config des Aufrufers unter connectionStrings "Oracle"; fehlt sie, wirft Open.
                 */
-                cn = new OracleConnection("User Id=stamm;Password=<password>;Data Source=(DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL=TCP)(HOST=db.example)(PORT=1521)))(CONNECT_DATA=(SERVICE_NAME=prod)));");
+                cn = new OracleConnection(ConfigurationManager.ConnectionStrings["Oracle"]?.ConnectionString);
                 cn.Open();
                 OracleCommand cmd = cn.CreateCommand();
                 cmd.CommandText = sqlStm;
@@ -132,8 +134,9 @@ namespace De.BradeFen.CommonLib.Objects {
 
                 /**
                 * OracleConnect wird ab .Net 4.0 nicht mehr unterstützt aber noch auf den Maschinen, die das .Net 4.0 Framework installiert haben verfügbar.
+                * Die Verbindung steht in der app.config des Aufrufers unter connectionStrings "Oracle"; fehlt sie, wirft Open.
                 */
-                cn = new OracleConnection("User Id=stamm;Password=<password>;Data Source=(DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL=TCP)(HOST=db.example)(PORT=1521)))(CONNECT_DATA=(SERVICE_NAME=prod)));");
+                cn = new OracleConnection(ConfigurationManager.ConnectionStrings["Oracle"]?.ConnectionString);
                 cn.Open();
                 OracleCommand cmd = cn.CreateCommand();
                 cmd.CommandText = sqlStm;
