@@ -493,10 +493,9 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
                 DataTable dtVorPruefung = GetNewDataTableForDetaildaten(key);
                 this.dicOfDataTableOfDetaildaten.Add(key, dtVorPruefung);
 
-                // The pre-check rows feed the PZN dictionary only when neither pre-check nor
-                // cancelled prescriptions are hidden from "Alle".
-                bool isWithZusatzdaten = !Konfiguration.isEManagerVorPruefungInReiterAlleAusblenden &&
-                                         !Konfiguration.isEManagerStornierteInReiterAlleAusblenden;
+                // The pre-check rows feed the PZN dictionary only when "Alle" hides them; otherwise
+                // "Alle" has already put them there.
+                bool isWithZusatzdaten = Konfiguration.isEManagerVorPruefungInReiterAlleAusblenden;
                 FillDataTablesWithDetaildaten(sdrVorPruefungDetails, dtVorPruefung, isWithZusatzdaten);
                 sqlCmd.Dispose();
 
@@ -1090,10 +1089,10 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
                     var chargenNrValue = sdr.IsDBNull(chargenNrOrdinal) ? "" : sdr.GetInt16(chargenNrOrdinal) + "";
                     var chargenPosValue = sdr.IsDBNull(chargenPosOrdinal) ? "" : sdr.GetInt16(chargenPosOrdinal) + "";
                     // Rows are de-duplicated per table by prescription id, position, batch number
-                    // and batch position, joined without a separator. Only the first reader row
+                    // and batch position, joined with a separator. Only the first reader row
                     // for a combination becomes a row; later ones are skipped completely,
                     // including their entry in the PZN dictionary.
-                    string distinctCombination = eRezeptId + position + chargenNrValue + chargenPosValue;
+                    string distinctCombination = eRezeptId + "|" + position + "|" + chargenNrValue + "|" + chargenPosValue;
                     if (!listOfVisitedPicAndPositionCombination.Contains(distinctCombination))
                     {
                         listOfVisitedPicAndPositionCombination.Add(distinctCombination);
@@ -2333,8 +2332,9 @@ namespace De.BradeFen.CommonLib.Objects.ERezept
 
                 sqlCmd = sqlConn.CreateCommand();
                 // The LEFT JOIN keeps prescriptions that have no positions. Their sums come back
-                // as 0 through IsNull.
-                sqlCmd.CommandText = "SELECT c.ERezeptId, c.StatusId, c.ZustandId, IsNull(sum(p.EinzelTaxe), 0) As Taxe, IsNull(sum(p.BerechneteTaxe), 0) As BerechneteTaxe FROM ERezeptCore c LEFT JOIN EPositionsdaten p On c.ERezeptId = p.ERezeptId WHERE c.JJMM = @JJMM AND c.ApoIK = @ApoIK GROUP BY c.ERezeptId, c.StatusId, c.ZustandId ORDER BY c.ERezeptId ASC";
+                // as 0 through IsNull. Positions are taken from the same month only, as an id
+                // sent again in a later month has positions in both.
+                sqlCmd.CommandText = "SELECT c.ERezeptId, c.StatusId, c.ZustandId, IsNull(sum(p.EinzelTaxe), 0) As Taxe, IsNull(sum(p.BerechneteTaxe), 0) As BerechneteTaxe FROM ERezeptCore c LEFT JOIN EPositionsdaten p On c.ERezeptId = p.ERezeptId AND p.JJMM = c.JJMM WHERE c.JJMM = @JJMM AND c.ApoIK = @ApoIK GROUP BY c.ERezeptId, c.StatusId, c.ZustandId ORDER BY c.ERezeptId ASC";
 
                 sqlCmd.CommandTimeout = 600;
                 sqlCmd.Parameters.Add("@ApoIK", SqlDbType.Int);
