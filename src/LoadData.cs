@@ -214,13 +214,17 @@ namespace De.BradeFen.CommonLib.Objects
         }
 
         /// <summary>
-        /// Unlike the other loaders there is no File.Exists check, so a missing insurer zip is
-        /// handed to Kassen.FillTableKassen as is.
+        /// Same pattern for the insurer zip.
         /// </summary>
         public bool loadKassen()
         {
             bool isDatenLoaded = false;
             String dataFile1 = dataPath + FILE_KASSEN_ZIP;
+
+            if( !File.Exists( dataFile1 ) )
+            {
+                return isDatenLoaded;
+            }
 
             int currStandKassenYYYYMMDD = GetStandKassenYYYYMMDD();
 
